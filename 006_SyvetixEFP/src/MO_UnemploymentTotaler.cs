@@ -1,0 +1,76 @@
+using System;
+using System.Collections.Generic;
+
+namespace Syvetix.EFP
+{
+    internal class MO_UnemploymentTotaler : IEFPTotaler
+    {
+        public bool SupportsSubmissionType(SubmissionType submissionType)
+        {
+            return submissionType == SubmissionType.RegularFiling || submissionType == SubmissionType.FilingAndPayment;
+        }
+
+        public bool SupportsAtlasType(string atlasType)
+        {
+            return atlasType == "Unemployment";
+        }
+
+        public bool SupportsJurisdiction(string jurisdiction)
+        {
+            return jurisdiction == "US-MO";
+        }
+
+        public int Priority
+        {
+            get { return 4; }
+        }
+
+        public List<EFPTotal> GetTotals(IDataProvider dataProvider, Syvetix.EFP.EFPCommon.EFPWebServiceSpace.FilingInfo eFiling, DateTime reportingPeriodStart, DateTime reportingPeriodEnd, List<EFPTotal> totalsFromCreator, List<EFPError> additionalErrors, SourceWorkspaceType sourceWorkspaceType)
+        {
+            var jurisdiction = "US-MO";
+            var state = "MO";
+
+            var totals = new List<EFPTotal>();
+            foreach (var company in dataProvider.CompaniesForState(state))
+            {
+                var companyId = (string)company["CompanyID"];
+                var companyName = (string)company["CompanyName"];
+                decimal sutaTaxRate = company.GetDecimal("SutaTaxRate");
+                decimal contributionsDue = dataProvider.TotalLiability(companyId, jurisdiction, "Unemployment", "Employer");
+                decimal penalty = dataProvider.TotalLiability(companyId, jurisdiction, "Unemployment", "Penalty");
+                decimal interest = dataProvider.TotalLiability(companyId, jurisdiction, "Unemployment", "Interest");
+                decimal credit = -dataProvider.TotalLiability(companyId, jurisdiction, "Unemployment", "Credit");
+                decimal automationSurcharge = dataProvider.TotalLiability(companyId, jurisdiction, "Unemployment", "Automation Surcharge");
+                decimal previousUnderpayment = dataProvider.TotalLiability(companyId, jurisdiction, "Unemployment", "Previous Underpayment");
+                decimal federalAdvancesInterestAssessment = dataProvider.TotalLiability(companyId, jurisdiction, "Unemployment", "Federal Interest Assesment");
+                decimal outstandingAmount = contributionsDue + penalty + previousUnderpayment +
+                                        federalAdvancesInterestAssessment + interest;
+                decimal totalAmountDue = contributionsDue + penalty + previousUnderpayment +
+                                        federalAdvancesInterestAssessment + automationSurcharge + interest - credit;
+                decimal totalPaymentHistory = dataProvider.TotalPaymentHistory(companyId, jurisdiction, "Unemployment");
+
+                totals.Add(new EFPTotal("Total Employees", dataProvider.CountEmployeesForStateColumn(companyId, state, "QuarterlySutaWages"), companyId, TotalType.AVSRate));
+                totals.Add(new EFPTotal("Worked On 12th of Month 1", dataProvider.CountEmployeesForStateColumn(companyId, state, "WorkedOn12th1"), companyId, TotalType.EmployeeWorked12Thof_Month1));
+                totals.Add(new EFPTotal("Worked On 12th of Month 2", dataProvider.CountEmployeesForStateColumn(companyId, state, "WorkedOn12th2"), companyId, TotalType.EmployeeWorked12Thof_Month2));
+                totals.Add(new EFPTotal("Worked On 12th of Month 3", dataProvider.CountEmployeesForStateColumn(companyId, state, "WorkedOn12th3"), companyId, TotalType.EmployeeWorked12Thof_Month3));
+                totals.Add(new EFPTotal("Total Wages Paid", dataProvider.TotalEmployeesForStateColumn(companyId, state, "QuarterlySutaWages"), companyId, TotalType.WagesPaid));
+                totals.Add(new EFPTotal("Excess Wages", dataProvider.TotalEmployeesForStateColumn(companyId, state, "QuarterlySutaExcessWages"), companyId, TotalType.WagesExcess));
+                totals.Add(new EFPTotal("Taxable Wages", dataProvider.TotalEmployeesForStateColumn(companyId, state, "QuarterlyTaxableWages"), companyId, TotalType.WagesTaxable));
+                totals.Add(new EFPTotal("Unemployment Tax Rate", sutaTaxRate, companyId, TotalType.SutaTaxRate));
+                totals.Add(new EFPTotal("Contributions Due", contributionsDue, companyId, TotalType.TaxDue));
+                totals.Add(new EFPTotal("Federal Advances Interest Assesment", federalAdvancesInterestAssessment, companyId, TotalType.InterestDue));
+                totals.Add(new EFPTotal("Interest", interest, companyId, TotalType.InterestDue));
+                totals.Add(new EFPTotal("Penalty", penalty, companyId, TotalType.PenaltyDue));
+                totals.Add(new EFPTotal("Outstanding Amount", outstandingAmount, companyId, TotalType.Total));
+                totals.Add(new EFPTotal("Automation Surcharge", automationSurcharge, companyId, TotalType.Total));
+                if (credit > 0)
+                    totals.Add(new EFPTotal("Credit", credit, companyId, TotalType.Credit));
+                totals.Add(new EFPTotal("Total Amount Due", totalAmountDue, companyId, TotalType.Total));
+
+                ValidationHelper.ValidatePaymentsEqualLiabilities(totalAmountDue, totalPaymentHistory, additionalErrors, companyName);
+            }
+
+            return totals;
+        }
+    }
+}
