@@ -33,7 +33,7 @@ namespace Syvetix.Utils {
 
         public static byte[] UnzipFile(byte[] zippedFile) {
             using (var memoryStream = new MemoryStream()) {
-                using (var zipFile = Ionic.Zip.ZipFile.Read(zippedFile)) {
+                using (var zipFile = Ionic.Zip.ZipFile.Read(new MemoryStream(zippedFile))) {
                     // Only the first entry is extracted and any others are ignored. An archive
                     // with no entries fails here instead of returning an empty array.
                     zipFile[0].Extract(memoryStream);
@@ -45,7 +45,7 @@ namespace Syvetix.Utils {
         public static Dictionary<string, byte[]> UnzipFiles(byte[] zippedFile) {
             var unzippedFiles = new Dictionary<string, byte[]>();
 
-            using (var zipFile = Ionic.Zip.ZipFile.Read(zippedFile)) {
+            using (var zipFile = Ionic.Zip.ZipFile.Read(new MemoryStream(zippedFile))) {
                 foreach (var zipFileEntry in zipFile) {
                     using (var memoryStream = new MemoryStream()) {
                         zipFileEntry.Extract(memoryStream);

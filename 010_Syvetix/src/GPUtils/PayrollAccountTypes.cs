@@ -1,6 +1,3 @@
-using GSUtils;
-using GSUtils.Database;
-
 namespace Syvetix.GPUtils {
 	/// <summary>
 	/// Values run 1 through 14 with no zero member, so a default-initialized value matches no
