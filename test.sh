@@ -6,4 +6,4 @@ dotnet build Syvetix.sln -nologo -v q
 packages=$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')
 export MONO_IOMAP=all
 xvfb-run -a mono "$packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" \
-    tests/Syvetix.Tests/bin/Debug/net48/Syvetix.Tests.dll -noappdomain "$@"
+    tests/Syvetix.Tests/bin/Debug/net48/Syvetix.Tests.dll -noshadow "$@"
