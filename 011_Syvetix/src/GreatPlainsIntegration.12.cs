@@ -1,6 +1,6 @@
 namespace Syvetix
 {
-    using Syvetix.GSServiceSpace;
+    using Syvetix.InternetFilers.com.syvetix.www;
     using Syvetix.GSUtils;
     using IIntegration;
     using System;

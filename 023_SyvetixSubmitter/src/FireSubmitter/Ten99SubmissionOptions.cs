@@ -2,7 +2,7 @@ using System;
 using System.Windows.Forms;
 using System.Xml;
 using Syvetix.GSUtils;
-using Syvetix.StandAloneFiler.com.syvetix.www;
+using Syvetix.InternetFilers.com.syvetix.www;
 
 namespace Syvetix.Submitter.FireSubmitter
 {
