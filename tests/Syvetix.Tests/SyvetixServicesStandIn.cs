@@ -27,7 +27,7 @@ namespace Syvetix.Tests
     /// <item><c>Port</c>: the port it listens on.</item>
     /// <item><c>StoreFolder</c>: a new empty folder where it keeps what it is sent: Submissions/*.xml (one per
     /// StoreEFileSubmissionEncrypted2) and Uploads/&lt;fileName&gt; (UploadSyncDataFile).</item>
-    /// <item><c>Dispose()</c> kills it by its process id.</item>
+    /// <item><c>Dispose()</c> kills it by its process id and deletes StoreFolder.</item>
     /// </list>
     /// Its answers come from the data files in stubs/SyvetixServices/Data (keys.tsv lists the web keys it knows).
     /// </summary>
