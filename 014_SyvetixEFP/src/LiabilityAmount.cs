@@ -38,9 +38,9 @@ namespace Syvetix.EFP
         /// </summary>
         public static implicit operator string(LiabilityAmount la)
         {
-            // A null LiabilityAmount throws here, and GetPaymentLiability can return null when no
-            // checks were processed.
-            return la.ToString();
+            // A null LiabilityAmount, which GetPaymentLiability returns when no checks were
+            // processed, reads as 0.
+            return (la ?? new LiabilityAmount(0)).ToString();
         }
 
         /// <summary>
@@ -48,9 +48,8 @@ namespace Syvetix.EFP
         /// </summary>
         public static implicit operator decimal(LiabilityAmount la)
         {
-			// As with the string conversion, a null instance throws rather than converting to
-			// zero.
-			return la.Amount;
+			// As with the string conversion, a null instance reads as 0.
+			return la == null ? 0 : la.Amount;
         }
 
     }

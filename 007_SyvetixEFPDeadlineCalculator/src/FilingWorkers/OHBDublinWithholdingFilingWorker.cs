@@ -99,8 +99,8 @@ namespace Syvetix.EFP.DeadlineCalculator.FilingWorkers
                     }
 
                 // A month is split into two halves: the 1st to the 15th, and the 16th to month
-                // end. The half chosen depends on whether the last period end falls before the
-                // 16th.
+                // end. The half holding the last period end is used, or the next half when it
+                // shows no liability after that end. One step at most.
                 case "Semi-Monthly":
                     {
                         //WPIN 10001885 
@@ -112,13 +112,7 @@ namespace Syvetix.EFP.DeadlineCalculator.FilingWorkers
                             filingWorkerResult.ReportingPeriodStart = DTGetFirstDayOfMonth(periodEndDateOfMostRecentFiling);
                             //Check date from the end of most recent filing period through last day of the first calendar month reporting period, to determine if any wage is paid. 
                             if (payrollViewer.GetPaymentLiability(new TypeJur("Withholding", tj.Jurisdiction), periodEndDateOfMostRecentFiling.AddDays(1), DTGetDayOfMonth(filingWorkerResult.ReportingPeriodStart, 15)) <= 0)
-                                filingWorkerResult.ReportingPeriodStart = DTGetFirstDayOfMonth(filingWorkerResult.ReportingPeriodStart);
-
-                            // The period ends on the 15th. For example, a last end of March 10
-                            // gives March 1 to March 15.
-                            filingWorkerResult.ReportingPeriodEnd = DTGetDayOfMonth(filingWorkerResult.ReportingPeriodStart, 15);
-                            filingWorkerResult.FilingDueDateUTC = DTGetDayOfMonth(filingWorkerResult.ReportingPeriodEnd, 15);
-
+                                filingWorkerResult.ReportingPeriodStart = DTGetDayOfMonth(filingWorkerResult.ReportingPeriodStart, 16);
                         }
                         else
                         {
@@ -127,14 +121,22 @@ namespace Syvetix.EFP.DeadlineCalculator.FilingWorkers
                             filingWorkerResult.ReportingPeriodStart = DTGetDayOfMonth(periodEndDateOfMostRecentFiling, 16);
                             //Check date from the end of most recent filing period through last day of the first calendar month reporting period, to determine if any wage is paid. 
                             if (payrollViewer.GetPaymentLiability(new TypeJur("Withholding", tj.Jurisdiction), periodEndDateOfMostRecentFiling.AddDays(1), DTGetLastDayOfMonth(filingWorkerResult.ReportingPeriodStart)) <= 0)
-                                filingWorkerResult.ReportingPeriodStart = DTGetDayOfMonth(filingWorkerResult.ReportingPeriodStart, 16);
-
+                                filingWorkerResult.ReportingPeriodStart = DTGetFirstDayOfNextMonth(filingWorkerResult.ReportingPeriodStart);
+                        }
+                        if (filingWorkerResult.ReportingPeriodStart.Day == 1)
+                        {
+                            // The period ends on the 15th. For example, a last end of March 10
+                            // gives March 1 to March 15.
+                            filingWorkerResult.ReportingPeriodEnd = DTGetDayOfMonth(filingWorkerResult.ReportingPeriodStart, 15);
+                            filingWorkerResult.FilingDueDateUTC = DTGetDayOfMonth(filingWorkerResult.ReportingPeriodEnd, 15);
+                        }
+                        else
+                        {
                             // Second half: the period runs from the 16th through the last day of
                             // the month. For example, a last end of March 20 gives March 16 to
                             // March 31.
                             filingWorkerResult.ReportingPeriodEnd = DTGetLastDayOfMonth(filingWorkerResult.ReportingPeriodStart);
                             filingWorkerResult.FilingDueDateUTC = DTGetLastDayOfMonth(filingWorkerResult.ReportingPeriodEnd);
-
                         }
                         //WPIN 10002138
                         filingWorkerResult.FilingFrequency = "Semi-Monthly";

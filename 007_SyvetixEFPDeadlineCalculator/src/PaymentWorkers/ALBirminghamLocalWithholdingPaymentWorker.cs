@@ -1,5 +1,3 @@
-using Syvetix.EFP.DeadlineCalculator.PayrollViewer;
-
 namespace Syvetix.EFP.DeadlineCalculator.PaymentWorkers
 {
     /// <summary>
@@ -30,7 +28,7 @@ namespace Syvetix.EFP.DeadlineCalculator.PaymentWorkers
             // The lookup is keyed on the transaction date and a fixed Birmingham TypeJur, not on
             // liability.TJ.
             bool hadMonthlyLiabilityOver50 = HasHadAMonthlyLiabilityOver50DollarsDuringLastCalendarYear(liability.TransactionDate, new TypeJur("Withholding", "US-AL-BirminghamCity"));
-            if (hadMonthlyLiabilityOver50)
+            if (!hadMonthlyLiabilityOver50)
             {
                 liability.Frequency = "Quarterly";
                 liability.ExplanationFrequency = "AL Birmingham requires that you make payments quarterly if you did not have a monthly liability over $50 during the last calendar year";

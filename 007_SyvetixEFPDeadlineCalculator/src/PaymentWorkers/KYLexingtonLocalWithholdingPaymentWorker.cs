@@ -1,5 +1,3 @@
-using Syvetix.EFP.DeadlineCalculator.PayrollViewer;
-
 namespace Syvetix.EFP.DeadlineCalculator.PaymentWorkers
 {
     /// <summary>
@@ -54,13 +52,12 @@ namespace Syvetix.EFP.DeadlineCalculator.PaymentWorkers
                 case "Monthly":
                     liability.DueDate = DTGetDayOfNextMonth(liability.TransactionDate, 15);
                     liability.ExplanationDueDate = "Lexington-Fayette Urban monthly payments are always due the 15th of the next month.";
-                    // The test uses the month of the computed due date, not the transaction month.
-                    // A February transaction gives March 15, and March is divisible by 3, so it
-                    // moves to March 31. A March transaction gives April 15 and is left unchanged.
-                    if (liability.DueDate.Month % 3 == 0)
+                    // A period ending a quarter is due at the end of the next month: a March
+                    // transaction gives April 30, a February one stays on March 15.
+                    if (liability.TransactionDate.Month % 3 == 0)
                     {
-                    	// This moves the date to the last day of the due date's own month. June 15
-                    	// becomes June 30.
+                    	// This moves the date to the last day of the due date's own month. April 15
+                    	// becomes April 30.
                     	liability.DueDate = DTGetLastDayOfMonth(liability.DueDate);
                     	liability.ExplanationDueDate = "Lexington-Fayette Urban monthly payments are due on the last day of the month following the quarter when it is a quarter end month.";
                     }

@@ -1,5 +1,3 @@
-using Syvetix.EFP.DeadlineCalculator.PayrollViewer;
-
 namespace Syvetix.EFP.DeadlineCalculator.PaymentWorkers
 {
     /// <summary>

@@ -2,12 +2,6 @@ using System;
 
 using System.Data.Linq;
 
-using Syvetix.Framework;
-using Syvetix.EFP.TAXES;
-using Syvetix.EFP.DeadlineCalculator.DocumentGenerator;
-using Syvetix.EFP.DeadlineCalculator.EmailStuff;
-using Syvetix.EFP.DeadlineCalculator.PayrollViewer;
-using Syvetix.EFP.DeadlineCalculator.Reports;
 
 namespace Syvetix.EFP.DeadlineCalculator.PaymentWorkers
 {
@@ -70,7 +64,7 @@ namespace Syvetix.EFP.DeadlineCalculator.PaymentWorkers
             {
                 liability.ExplanationDueDate = "Quarterly withholding payments are due the last day of the month following the quarter.";
                 FillWithQuarterlyReportingPeriodDates(liability);
-                DTGetDayOfNextMonth(liability.ReportingPeriodEndDate, 15);
+                liability.DueDate = DTGetDayOfNextMonth(liability.ReportingPeriodEndDate, 15);
                 return true;
             }
             else if (liability.Frequency == "Monthly")

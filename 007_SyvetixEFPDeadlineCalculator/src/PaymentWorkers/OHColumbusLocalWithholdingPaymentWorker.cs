@@ -3,7 +3,6 @@ using System;
 
 
 
-using Syvetix.EFP.DeadlineCalculator.PayrollViewer;
 
 namespace Syvetix.EFP.DeadlineCalculator.PaymentWorkers
 {

@@ -1,0 +1,174 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Data.SqlClient;
+using System.Data.SqlTypes;
+
+namespace Syvetix.EFP.DeadlineCalculator
+{
+    /// <summary>
+    /// The payroll of a Great Plains company: liabilities from its EFP_LiabilitiesWithSubTypes view, hire
+    /// dates from its employee master UPR00100, its address from SY01500 in the system database.
+    /// </summary>
+    public class GreatPlainsPayrollViewer : IPayrollViewer
+    {
+        private static readonly TypeJur federalWithholding = new TypeJur("Withholding", "US");
+        private string database;
+        private string connectionString;
+        private string systemConnectionString;
+
+        public GreatPlainsPayrollViewer(string server, string database, string user, string password)
+        {
+            // TODO step 2: GreatPlains.GetSqlConnection(server, database, user, password) opens the same connection.
+            SyvetixCenter.GPUtils.SetConnectionInfo(server, database, user, password);
+            this.database = database;
+            connectionString = SyvetixCenter.GPUtils.SqlConnectionString;
+            systemConnectionString = SyvetixCenter.GPUtils.SqlSystemConnectionString;
+        }
+
+        public PayrollSources PayrollViewerID
+        {
+            get { return PayrollSources.AccountingPackageDirect; }
+        }
+
+        public List<TypeJur> GetAllEFPTypeJurs()
+        {
+            List<TypeJur> tjs = new List<TypeJur>();
+            foreach (DataRow row in Run(connectionString, "select distinct [Type], Jurisdiction from EFP_LiabilitiesWithSubTypes", SqlUtils2.ExecuteToDataTable).Rows)
+                tjs.Add(new TypeJur(((string)row[0]).Trim(), ((string)row[1]).Trim()));
+            tjs.Sort();
+            return tjs;
+        }
+
+        public LiabilityAmount GetPaymentLiability(TypeJur pk, DateTime starting, DateTime ending)
+        {
+            decimal? amount = Run(connectionString, "select sum(LiabilityAmount) from EFP_LiabilitiesWithSubTypes where [Type] = @Type and Jurisdiction = @Jurisdiction and [Date] between @BeginDate and @EndDate",
+                SqlUtils2.ExecuteScalarDecimalNullable, "@Type", pk.Type, "@Jurisdiction", pk.Jurisdiction, "@BeginDate", starting, "@EndDate", ending);
+            return amount == null ? null : new LiabilityAmount(amount.Value);
+        }
+
+        public List<BasicLiability> GetPaymentLiabilitiesGroupedByDate(TypeJur pk, DateTime starting, DateTime ending)
+        {
+            List<BasicLiability> liabilities = new List<BasicLiability>();
+            foreach (DataRow row in Run(connectionString, "select [Date], sum(LiabilityAmount), sum(SubjectWages) from EFP_LiabilitiesWithSubTypes where [Type] = @Type and Jurisdiction = @Jurisdiction and [Date] between @BeginDate and @EndDate group by [Date] order by [Date]",
+                SqlUtils2.ExecuteToDataTable, "@Type", pk.Type, "@Jurisdiction", pk.Jurisdiction, "@BeginDate", starting, "@EndDate", ending).Rows)
+                liabilities.Add(new BasicLiability(pk, (DateTime)row[0], (decimal)row[1], (decimal)row[2]));
+            return liabilities.Count == 0 ? null : liabilities;
+        }
+
+        public bool HasEverHadOverXLiabilityInAPayroll(TypeJur pk, decimal xLiability, DateTime minimumTransactionDate)
+        {
+            List<BasicLiability> payrolls = GetPaymentLiabilitiesGroupedByDate(pk, minimumTransactionDate, DateTime.MaxValue);
+            return payrolls != null && payrolls.Exists(payroll => payroll.LiabilityAmount >= xLiability);
+        }
+
+        public bool HasEarningsBetween(string jurisdiction, DateTime start, DateTime end)
+        {
+            return Run(connectionString, "select count(*) from EFP_LiabilitiesWithSubTypes where Jurisdiction = @Jurisdiction and [Date] between @BeginDate and @EndDate and SubjectWages > 0",
+                SqlUtils2.ExecuteScalarInt, "@Jurisdiction", jurisdiction, "@BeginDate", start, "@EndDate", end) > 0;
+        }
+
+        public DateTime GetDateOfFirstNewHireAfterLastReportingDate(DateTime lastReportingDate)
+        {
+            return Run(connectionString, "select min(STRTDATE) from UPR00100 where STRTDATE > @Date",
+                SqlUtils2.ExecuteScalarDateTimeNullable, "@Date", lastReportingDate) ?? DateTime.MaxValue;
+        }
+
+        public DateTime GetDateOfLastNewHireInFilingPeriod(DateTime reportingStartDate, DateTime filingDueDate)
+        {
+            return Run(connectionString, "select max(STRTDATE) from UPR00100 where STRTDATE >= @BeginDate and STRTDATE < @EndDate",
+                SqlUtils2.ExecuteScalarDateTimeNullable, "@BeginDate", reportingStartDate, "@EndDate", filingDueDate) ?? DateTime.MinValue;
+        }
+
+        public string GetCorporateCountryOfResidency()
+        {
+            return Run(systemConnectionString, "select CMPCNTRY from SY01500 where INTERID = @InterID", SqlUtils2.ExecuteScalarString, "@InterID", database)?.Trim();
+        }
+
+        public string GetCorporateStateOrProvinceOfResidency()
+        {
+            return Run(systemConnectionString, "select STATE from SY01500 where INTERID = @InterID", SqlUtils2.ExecuteScalarString, "@InterID", database)?.Trim();
+        }
+
+        /// <summary>
+        /// The IRS schedules: semi-weekly when the lookback period (July 1 two years ago to June 30 last
+        /// year) owed more than $50,000, else monthly; quarterly, with the return, when last quarter owed
+        /// less than $2,500.
+        /// </summary>
+        public FederalUSPaymentFrequencies GetFederalUSPaymentFrequency()
+        {
+            DateTime quarterStart = new DateTime(DateTime.Today.Year, (DateTime.Today.Month - 1) / 3 * 3 + 1, 1);
+            if (GetLatestDateCompanyAccruedLiability(federalWithholding) == DateTime.MinValue)
+                return FederalUSPaymentFrequencies.Unknown;
+            if (GetPaymentLiability(federalWithholding, quarterStart.AddMonths(-3), quarterStart.AddDays(-1)) < 2500M)
+                return FederalUSPaymentFrequencies.Quarterly;
+            if (GetPaymentLiability(federalWithholding, new DateTime(DateTime.Today.Year - 2, 7, 1), new DateTime(DateTime.Today.Year - 1, 6, 30)) > 50000M)
+                return FederalUSPaymentFrequencies.Semi_Weekly;
+            return FederalUSPaymentFrequencies.Monthly;
+        }
+
+        /// <summary>
+        /// The liability of the deposit period that holds the latest federal check date: its Wednesday to
+        /// Friday or Saturday to Tuesday when semi-weekly, its month, or its quarter.
+        /// </summary>
+        public decimal GetFederalUSNextDueAmount()
+        {
+            DateTime latest = GetLatestDateCompanyAccruedLiability(federalWithholding);
+            DateTime start;
+            switch (GetFederalUSPaymentFrequency())
+            {
+                case FederalUSPaymentFrequencies.Semi_Weekly:
+                    start = latest.AddDays(latest.DayOfWeek >= DayOfWeek.Wednesday && latest.DayOfWeek <= DayOfWeek.Friday ? DayOfWeek.Wednesday - latest.DayOfWeek : -((int)latest.DayOfWeek + 1) % 7);
+                    break;
+                case FederalUSPaymentFrequencies.Monthly:
+                    start = new DateTime(latest.Year, latest.Month, 1);
+                    break;
+                case FederalUSPaymentFrequencies.Quarterly:
+                    start = new DateTime(latest.Year, (latest.Month - 1) / 3 * 3 + 1, 1);
+                    break;
+                default:
+                    return 0;
+            }
+            return GetPaymentLiability(federalWithholding, start, latest);
+        }
+
+        /// <summary>
+        /// DateTime.MinValue when the pair has no liability.
+        /// </summary>
+        public DateTime GetFirstDateCompanyAccruedLiability(TypeJur pk)
+        {
+            return Run(connectionString, "select min([Date]) from EFP_LiabilitiesWithSubTypes where [Type] = @Type and Jurisdiction = @Jurisdiction",
+                SqlUtils2.ExecuteScalarDateTimeNullable, "@Type", pk.Type, "@Jurisdiction", pk.Jurisdiction) ?? DateTime.MinValue;
+        }
+
+        /// <summary>
+        /// DateTime.MinValue when the pair has no liability.
+        /// </summary>
+        public DateTime GetLatestDateCompanyAccruedLiability(TypeJur pk)
+        {
+            return Run(connectionString, "select max([Date]) from EFP_LiabilitiesWithSubTypes where [Type] = @Type and Jurisdiction = @Jurisdiction",
+                SqlUtils2.ExecuteScalarDateTimeNullable, "@Type", pk.Type, "@Jurisdiction", pk.Jurisdiction) ?? DateTime.MinValue;
+        }
+
+        /// <summary>
+        /// Runs sql with the given name and value pairs as parameters. Dates beyond SQL Server's datetime
+        /// range (DateTime.MinValue and MaxValue stand for "no limit") are brought to its ends.
+        /// </summary>
+        private static T Run<T>(string connection, string sql, Func<SqlCommand, T> read, params object[] namesAndValues)
+        {
+            using (SqlConnection conn = new SqlConnection(connection))
+            using (SqlCommand cmd = new SqlCommand(sql, conn))
+            {
+                for (int i = 0; i < namesAndValues.Length; i += 2)
+                {
+                    object value = namesAndValues[i + 1];
+                    if (value is DateTime)
+                        value = (DateTime)value < SqlDateTime.MinValue.Value ? SqlDateTime.MinValue.Value : (DateTime)value > SqlDateTime.MaxValue.Value ? SqlDateTime.MaxValue.Value : value;
+                    cmd.Parameters.AddWithValue((string)namesAndValues[i], value);
+                }
+                conn.Open();
+                return read(cmd);
+            }
+        }
+    }
+}
