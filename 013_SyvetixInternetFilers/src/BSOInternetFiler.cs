@@ -129,7 +129,7 @@ namespace Syvetix.InternetFilers
             {
                 Logger.WriteToLog("BSO Internet Filer to upload W2s started.");
                 // modifications for progress bar
-                pbTotal.Value = 0;
+                if (feedback) pbTotal.Value = 0;
                 //initialize the InternetExplorer
                 if (ie == null)
                 {
@@ -197,7 +197,7 @@ namespace Syvetix.InternetFilers
             }
             catch
             {
-                timer.Stop();
+                if (feedback) timer.Stop();
                 throw;
             }
         }
@@ -210,7 +210,7 @@ namespace Syvetix.InternetFilers
 
             Logger.WriteToLog("BSO Internet Filer to Get status of W2s started.");
             // modifications for progress bar
-            pbTotal.Value = 0;
+            if (feedback) pbTotal.Value = 0;
             //initialize the InternetExplorer
             if (ie == null)
             {
@@ -244,7 +244,7 @@ namespace Syvetix.InternetFilers
             }
 
             // have to hit this page to set a session variable(s)
-            ie.Navigate(string.Format("{0}?CFID={1}&CFTOKEN={2}&jsessionid={3}", toStatusMain, cfid, cftoken, jsessionid), "specific");
+            ie.Navigate(string.Format("{0}&CFID={1}&CFTOKEN={2}&jsessionid={3}", toStatusMain, cfid, cftoken, jsessionid), "specific");
             
             // and somehow (might be cause of the jsessionId) this page needs to be hit first
             f = false;

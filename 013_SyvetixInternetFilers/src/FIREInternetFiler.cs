@@ -7,6 +7,7 @@ using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using Syvetix.GSUtils;
 using Syvetix.InternetFilers.com.syvetix.www;
+using WebAutomater;
 
 namespace Syvetix.InternetFilers
 {
@@ -58,7 +59,7 @@ namespace Syvetix.InternetFilers
 		/// </summary>
 		private void OnConstruct(Type form)
 		{
-			ie = new InternetExplorer();
+			if (ie == null) ie = new InternetExplorer();
 			ie.Show();
 
 			GSService gs = new GSService();
@@ -122,13 +123,12 @@ namespace Syvetix.InternetFilers
 		/// <param name="ie"></param>
 		public FIREInternetFiler(DateTime rdate, Label curLabel, ProgressBar curProgress, ProgressBar totProgress, Type form, InternetExplorer ie) : base(rdate, curLabel, curProgress, totProgress)
 		{
+			this.ie = ie;
 			OnConstruct(form);
 
 			//Max current progress bar to 100
 			pbCurrent.Maximum = 100;
 			pbCurrent.Value = 0;
-
-			this.ie = ie;
 		}//FIREInternetFiler()
 //---------------------------------------------		
 		/// <summary>
@@ -426,7 +426,7 @@ namespace Syvetix.InternetFilers
 				return null;
 			}
 
-			matchGood = ie.GetMatch("ACCEPTABLE", RegexOptions.IgnoreCase);
+			matchGood = ie.GetMatch(@"(?<!NOT\s+)\bACCEPTABLE", RegexOptions.IgnoreCase);
 			if (matchGood.Success)
 			{
 				return "GOOD";
@@ -573,6 +573,7 @@ namespace Syvetix.InternetFilers
 					}				
 				}
 				Logger.WriteToLog("Navigated to Logout URL: " + ie.URL + " , after " + tries + " attempts.");
+				loggedin = false;
 
 				if (feedback)
 				{

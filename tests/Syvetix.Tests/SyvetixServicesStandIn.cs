@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Configuration;
 using System.Diagnostics;
 using System.IO;
@@ -17,8 +18,8 @@ namespace Syvetix.Tests
     /// [Collection(SyvetixServicesStandIn.Collection)]
     /// public class MyTests { public MyTests(SyvetixServicesStandIn services) { ... } }
     /// </code>
-    /// Test classes of that collection share one stand-in and never run side by side, as the settings are
-    /// process-wide. Outside a test class: <c>using (var services = new SyvetixServicesStandIn()) { ... }</c>.
+    /// Test classes of that collection share one stand-in (and one <see cref="GovSitesStandIn"/>) and never run side by
+    /// side, as the settings are process-wide. Outside a test class: <c>using (var services = new SyvetixServicesStandIn()) { ... }</c>.
     /// <list type="bullet">
     /// <item><c>new SyvetixServicesStandIn()</c> starts <c>mono SyvetixServices.exe &lt;port&gt; &lt;StoreFolder&gt;</c> on a
     /// free port of 127.0.0.1, waits until it listens, and writes the appSettings GSServiceUrl, Form94xWebServiceUrl,
@@ -42,34 +43,56 @@ namespace Syvetix.Tests
 
         public SyvetixServicesStandIn()
         {
+            processId = Start("SyvetixServices", out int port, out string storeFolder);
+            Port = port;
+            StoreFolder = storeFolder;
+            WriteAppSettings(UrlSettings.ToDictionary(key => key, key => $"http://127.0.0.1:{Port}/{key.Substring(0, key.Length - 3)}"));
+        }
+
+        public void Dispose()
+        {
+            Stop(processId, StoreFolder);
+        }
+
+        /// <summary>
+        /// Starts <c>mono stubs/&lt;name&gt;/.../&lt;name&gt;.exe &lt;port&gt; &lt;storeFolder&gt;</c> on a free port of 127.0.0.1
+        /// with a new empty store folder, waits until it listens (its first line of output) and gives its process id.
+        /// </summary>
+        internal static int Start(string name, out int port, out string storeFolder)
+        {
             string testFolder = Path.GetDirectoryName(typeof(SyvetixServicesStandIn).Assembly.Location);
-            string exe = Path.Combine(testFolder.Replace(Path.Combine("tests", "Syvetix.Tests"), Path.Combine("stubs", "SyvetixServices")),
-                "SyvetixServices.exe");
+            string exe = Path.Combine(testFolder.Replace(Path.Combine("tests", "Syvetix.Tests"), Path.Combine("stubs", name)), name + ".exe");
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
-            Port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            port = ((IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();
-            StoreFolder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "syvetix-services-" + Guid.NewGuid().ToString("N"))).FullName;
+            storeFolder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), name.ToLower() + "-" + Guid.NewGuid().ToString("N"))).FullName;
 
-            var process = Process.Start(new ProcessStartInfo("mono", $"\"{exe}\" {Port} \"{StoreFolder}\"")
+            var process = Process.Start(new ProcessStartInfo("mono", $"\"{exe}\" {port} \"{storeFolder}\"")
             {
                 UseShellExecute = false,
                 RedirectStandardOutput = true
             });
-            processId = process.Id;
             if (process.StandardOutput.ReadLine() == null)
-                throw new InvalidOperationException("The SyvetixServices stand-in did not start: " + exe);
+                throw new InvalidOperationException($"The {name} stand-in did not start: " + exe);
+            return process.Id;
+        }
 
+        /// <summary>
+        /// Writes the settings into the appSettings of this AppDomain's .config file (the other settings stay) and
+        /// makes ConfigurationManager read that file again, so stand-ins that set other keys do not undo each other.
+        /// </summary>
+        internal static void WriteAppSettings(IDictionary<string, string> settings)
+        {
             string config = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile;
             XDocument doc = File.Exists(config) ? XDocument.Load(config) : new XDocument(new XElement("configuration"));
             XElement appSettings = doc.Root.Element("appSettings") ?? new XElement("appSettings");
             if (appSettings.Parent == null)
                 doc.Root.Add(appSettings);
-            foreach (string key in UrlSettings)
+            foreach (KeyValuePair<string, string> setting in settings)
             {
-                appSettings.Elements("add").Where(e => (string)e.Attribute("key") == key).Remove();
-                appSettings.Add(new XElement("add", new XAttribute("key", key),
-                    new XAttribute("value", $"http://127.0.0.1:{Port}/{key.Substring(0, key.Length - 3)}")));
+                appSettings.Elements("add").Where(e => (string)e.Attribute("key") == setting.Key).Remove();
+                appSettings.Add(new XElement("add", new XAttribute("key", setting.Key), new XAttribute("value", setting.Value)));
             }
             doc.Save(config);
             ConfigurationManager.RefreshSection("appSettings");
@@ -86,7 +109,10 @@ namespace Syvetix.Tests
             }
         }
 
-        public void Dispose()
+        /// <summary>
+        /// Kills the stand-in by its process id and deletes its store folder.
+        /// </summary>
+        internal static void Stop(int processId, string storeFolder)
         {
             try
             {
@@ -96,12 +122,12 @@ namespace Syvetix.Tests
             {
                 // already gone
             }
-            Directory.Delete(StoreFolder, true);
+            Directory.Delete(storeFolder, true);
         }
     }
 
     [CollectionDefinition(SyvetixServicesStandIn.Collection)]
-    public class SyvetixServicesCollection : ICollectionFixture<SyvetixServicesStandIn>
+    public class SyvetixServicesCollection : ICollectionFixture<SyvetixServicesStandIn>, ICollectionFixture<GovSitesStandIn>
     {
     }
 }
