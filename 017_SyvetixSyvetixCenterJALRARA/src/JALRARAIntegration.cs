@@ -455,7 +455,7 @@ namespace Syvetix.SyvetixCenter.JALRARA
 			{ throw new ArgumentException("Unable to parse reporting date parameter."); }
 			if (doNewHire)
 			{
-				if (args[9] == null || args[11] == null) { throw new ArgumentException("No parameters for the reporting period were specified."); }
+				if (args[10] == null || args[11] == null) { throw new ArgumentException("No parameters for the reporting period were specified."); }
 				try
 				{
 					NHStart = DateTime.Parse(args[10]);
@@ -564,7 +564,7 @@ namespace Syvetix.SyvetixCenter.JALRARA
 
 			if (doNewHire)
 			{
-				if (args[9] == null || args[11] == null) { throw new ArgumentException("No parameters for the reporting period were specified."); }
+				if (args[10] == null || args[11] == null) { throw new ArgumentException("No parameters for the reporting period were specified."); }
 				try
 				{
 					NHStart = DateTime.Parse(args[10]);
@@ -700,7 +700,7 @@ namespace Syvetix.SyvetixCenter.JALRARA
 
 			if (doNewHire)
 			{
-				if (args[9] == null || args[11] == null) { throw new ArgumentException("No parameters for the reporting period were specified."); }
+				if (args[10] == null || args[11] == null) { throw new ArgumentException("No parameters for the reporting period were specified."); }
 				try
 				{
 					NHStart = DateTime.Parse(args[10]);
@@ -835,7 +835,7 @@ namespace Syvetix.SyvetixCenter.JALRARA
 
 			if (doNewHire)
 			{
-				if (args[9] == null || args[11] == null) { throw new ArgumentException("No parameters for the reporting period were specified."); }
+				if (args[10] == null || args[11] == null) { throw new ArgumentException("No parameters for the reporting period were specified."); }
 				try
 				{
 					NHStart = DateTime.Parse(args[10]);
@@ -1237,8 +1237,8 @@ namespace Syvetix.SyvetixCenter.JALRARA
 								row["Total941IncomeTaxWithheld"] = addStringValues(split[25], row["Total941IncomeTaxWithheld"] != DBNull.Value ? (string)row["Total941IncomeTaxWithheld"] : "0");
 								row["TaxableSocialSecurityWages"] = addStringValues(split[26], row["TaxableSocialSecurityWages"] != DBNull.Value ? (string)row["TaxableSocialSecurityWages"] : "0");
 								row["TaxableMedicareWagesTips"] = addStringValues(split[28], row["TaxableMedicareWagesTips"] != DBNull.Value ? (string)row["TaxableMedicareWagesTips"] : "0");
-								row["TaxableSocialSecurityTips"] = Get941EICPayements(cid);
-								row["AdvancedEICPayments"] = Get941SSTips(cid);
+								row["TaxableSocialSecurityTips"] = Get941SSTips(cid);
+								row["AdvancedEICPayments"] = Get941EICPayements(cid);
 								// Monthly and semiweekly are always set as opposites. A company
 								// missing from the 941 info ends up semiweekly.
 								row["MonthlyDepositorIndicator"] = Get941MonthlyDepositorIndicator(cid);
@@ -1451,8 +1451,8 @@ namespace Syvetix.SyvetixCenter.JALRARA
 								string localw2id = (string)LocalIds[key];
 								string[] keysplit = key.Split("~".ToCharArray());
 								row["CompanyID"] = cid;
-								row["State"] = keysplit[1];
-								row["LocalCode"] = keysplit[0];
+								row["State"] = keysplit[0];
+								row["LocalCode"] = keysplit[1];
 								row["MunicipalityCode"] = string.Empty;
 								row["LocalW2ID"] = localw2id;
 								mds.CompanyLocalW2.AddandCombine(row);
@@ -1512,8 +1512,8 @@ namespace Syvetix.SyvetixCenter.JALRARA
 				ArrayList vals = (ArrayList)LocalMaps[split[index]];
 				row["CompanyID"] = companyID;
 				row["EmployeeID"] = employeeID;
-				row["State"] = vals == null ? string.Empty : (string)vals[0];
-				row["LocalCode"] = vals == null ? split[index] : (string)vals[1];
+				row["State"] = vals == null ? string.Empty : (string)vals[1];
+				row["LocalCode"] = vals == null ? split[index] : (string)vals[0];
 				row["MunicipalityCode"] = vals == null ? string.Empty : (string)vals[2];
 				row["AnnualLocalWages"] = formatNumberString(split[index + 1].Trim());
 				row["AnnualLocalTaxWithheld"] = formatNumberString(split[index + 2].Trim());
@@ -1734,7 +1734,7 @@ namespace Syvetix.SyvetixCenter.JALRARA
 		}
 		/// <summary>
 		/// The mapping file maps a locality code to its state, local code and municipality. The ID
-		/// file maps a "code~state" key to a locality ID. Bad or duplicate lines are logged and
+		/// file maps a "state~code" key to a locality ID. Bad or duplicate lines are logged and
 		/// skipped one at a time, and a missing file leaves its table empty.
 		/// </summary>
 		private void LoadLocalLookups()
