@@ -129,9 +129,8 @@ namespace Syvetix.SyvetixCenter.JALRARA
 			filetypes.Add(".orc");
 			try
 			{
-				// This key path starts with a backslash unlike the other lookups; any failure here
-				// is logged and only skips the data files.
-				string path = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("\\Software\\Syvetix\\SyvetixCenter\\Components\\JALRARA", 
+				// Any failure here is logged and only skips the data files.
+				string path = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("SOFTWARE\\Syvetix\\SyvetixCenter\\Components\\JALRARA", 
 					false).GetValue("SourceData").ToString();
 				if (Directory.Exists(path))
 				{

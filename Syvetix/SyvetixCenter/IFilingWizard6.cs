@@ -8,15 +8,8 @@ namespace Syvetix.SyvetixCenter
 	/// GetWizardState, InitNewReturn (or InitOldReturnWithNewInfo), ShowWizard and then
 	/// GetFinalXML.
 	/// </summary>
-	public interface IFilingWizard6
+	public interface IFilingWizard6 : ICenterCore
 	{
-		string DisplayName { get; }
-		string ID { get; }
-		string UpdateKey { get; }
-		void Init(string[] args);
-		void SetRegistration(object ri);
-		bool SupportsPackage(string ID);
-
 		object PayrollViewer { get; }
 		bool SupportsPayrollViewer { get; }
 		object WizardFactory { get; }
