@@ -11,8 +11,8 @@ namespace Syvetix
 	public class DataTableEx : DataTable
 	{
 		/// <summary>
-		/// Marks the tables the integrations fill by key. Key lookups always go through the
-		/// primary key's index, so it changes nothing here.
+		/// Marks the tables the integrations fill by key. Lookups by key use the primary key's
+		/// index whether it is set or not.
 		/// </summary>
 		public bool dohash;
 

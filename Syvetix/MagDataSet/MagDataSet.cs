@@ -16,7 +16,7 @@ namespace Syvetix
 	public class MagDataSet : DataSet
 	{
 		private static readonly object logSync = new object();
-		private static StreamWriter log;
+		private static StreamWriter importLog;
 
 		public MagDataSet()
 		{
@@ -81,10 +81,10 @@ namespace Syvetix
 		{
 			lock (logSync)
 			{
-				if (log != null)
-					log.Close();
-				log = new StreamWriter(path, true);
-				log.AutoFlush = true;
+				if (importLog != null)
+					importLog.Close();
+				importLog = new StreamWriter(path, true);
+				importLog.AutoFlush = true;
 			}
 		}
 
@@ -95,8 +95,8 @@ namespace Syvetix
 		{
 			lock (logSync)
 			{
-				if (log != null)
-					log.WriteLine(message);
+				if (importLog != null)
+					importLog.WriteLine(message);
 			}
 		}
 
