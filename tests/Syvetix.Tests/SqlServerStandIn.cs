@@ -1,0 +1,73 @@
+using System;
+using System.Data.SqlClient;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text.RegularExpressions;
+using System.Threading;
+
+namespace Syvetix.Tests
+{
+    /// <summary>
+    /// Runs the SQL Server stand-in (stubs/SqlServer) for tests: on a free port with a fresh data folder, stopped (the
+    /// process it started, by its id) when disposed. Use it as a class fixture (IClassFixture&lt;SqlServerStandIn&gt;)
+    /// or through Start(); a database is created by the first connection to it.
+    /// </summary>
+    public sealed class SqlServerStandIn : IDisposable
+    {
+        static readonly string Folder = Path.GetDirectoryName(typeof(SqlServerStandIn).Assembly.Location);
+        readonly string dataFolder = Path.Combine(Path.GetTempPath(), "sqlserver-" + Guid.NewGuid().ToString("N"));
+        readonly Process process;
+
+        /// <summary>"127.0.0.1,port": the server name for a connection string or GreatPlains.GetSqlConnection.</summary>
+        public string Server { get; }
+
+        public static SqlServerStandIn Start() { return new SqlServerStandIn(); }
+
+        public SqlServerStandIn()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            Server = "127.0.0.1," + port;
+            string exe = Path.Combine(Folder, "SqlServer.exe");
+            process = Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\" " + port + " \"" + dataFolder + "\"") { UseShellExecute = false, RedirectStandardOutput = true });
+            for (int tries = 0; ; tries++)
+            {
+                try { using (new TcpClient("127.0.0.1", port)) return; }
+                catch (SocketException) when (tries < 200) { Thread.Sleep(50); }
+            }
+        }
+
+        public string ConnectionString(string database)
+        {
+            return "Data Source=" + Server + ";Initial Catalog=" + database + ";User ID=sa;Password=stand-in";
+        }
+
+        /// <summary>Runs a .sql file (a path relative to the test assembly's folder, e.g. "Data/x.sql") or T-SQL text on
+        /// a database, batch by batch: a line "GO" ends a batch.</summary>
+        public void RunScript(string sqlFileOrText, string database)
+        {
+            string sql = sqlFileOrText.EndsWith(".sql", StringComparison.OrdinalIgnoreCase)
+                ? File.ReadAllText(Path.Combine(Folder, sqlFileOrText)) : sqlFileOrText;
+            using (var connection = new SqlConnection(ConnectionString(database)))
+            {
+                connection.Open();
+                foreach (string batch in Regex.Split(sql, @"^\s*GO\s*$", RegexOptions.Multiline | RegexOptions.IgnoreCase))
+                    if (batch.Trim().Length > 0)
+                        using (var command = new SqlCommand(batch, connection)) command.ExecuteNonQuery();
+            }
+        }
+
+        public void Dispose()
+        {
+            SqlConnection.ClearAllPools();
+            if (!process.HasExited) process.Kill();
+            process.WaitForExit();
+            process.Dispose();
+            if (Directory.Exists(dataFolder)) Directory.Delete(dataFolder, true);
+        }
+    }
+}
