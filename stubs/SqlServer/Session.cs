@@ -32,6 +32,7 @@ namespace SqlServerStandIn
         {
             try
             {
+                client.NoDelay = true;
                 tds = new TdsStream(client.GetStream());
                 byte[] message;
                 byte type;
@@ -75,7 +76,7 @@ namespace SqlServerStandIn
             if (database == "") database = "master";
             db = new SqliteConnection("Data Source=" + FileOf(database));
             db.Open();
-            Execute("PRAGMA journal_mode = WAL; PRAGMA busy_timeout = 60000");
+            Execute("PRAGMA busy_timeout = 60000");
             output.EnvChange(1, database, "master");
             output.CollationChange();
             output.LoginAck();

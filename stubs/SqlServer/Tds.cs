@@ -53,8 +53,10 @@ namespace SqlServerStandIn
             {
                 int size = Math.Min(PacketSize - 8, message.Length - offset);
                 bool last = offset + size == message.Length;
-                stream.Write(new byte[] { type, (byte)(last ? 1 : 0), (byte)((size + 8) >> 8), (byte)(size + 8), 0, 0, (byte)packet++, 0 }, 0, 8);
-                stream.Write(message, offset, size);
+                var bytes = new byte[size + 8];
+                new byte[] { type, (byte)(last ? 1 : 0), (byte)((size + 8) >> 8), (byte)(size + 8), 0, 0, (byte)packet++, 0 }.CopyTo(bytes, 0);
+                Array.Copy(message, offset, bytes, 8, size);
+                stream.Write(bytes, 0, bytes.Length);
                 offset += size;
             } while (offset < message.Length);
             stream.Flush();
