@@ -21,6 +21,7 @@ namespace SqlServerStandIn
         SqliteConnection db;
         string database;
         bool nocount;
+        long catalogVersion = -1;
 
         public Session(TcpClient client, string folder)
         {
@@ -188,7 +189,7 @@ namespace SqlServerStandIn
                 int name = 2;
                 while (TSql.At(s.Tokens, name + 1) == ".") name += 2;
                 Execute("CREATE TABLE IF NOT EXISTS stand_in_objects (name TEXT PRIMARY KEY COLLATE NOCASE, definition TEXT); " +
-                        "INSERT INTO stand_in_objects VALUES (@p0, @p1)", TSql.Name(s.Tokens[name]), string.Join(" ", s.Tokens));
+                        "INSERT OR REPLACE INTO stand_in_objects VALUES (@p0, @p1)", TSql.Name(s.Tokens[name]), string.Join(" ", s.Tokens));
             }
             else if (keyword == "TRUNCATE") Run(new[] { "DELETE", "FROM" }.Concat(s.Tokens.Skip(2)).ToList(), args, done, false);
             else Run(s.Tokens, args, done, keyword == "INSERT" || keyword == "UPDATE" || keyword == "DELETE");
@@ -234,8 +235,13 @@ namespace SqlServerStandIn
                 for (int i = 0; i < reader.FieldCount; i++)
                 {
                     string declared = reader.GetDataTypeName(i), inferred = null;
-                    if (Types.Family(declared) == null && (items = items ?? TSql.SelectItems(statement) ?? new List<List<string>>()).Count == reader.FieldCount)
-                        inferred = TSql.TypeOf(items[i], columnType = columnType ?? ColumnTypes(sql));
+                    if (Types.Family(declared) == null)
+                    {
+                        // An expression's type, or where a * stands, the type of the column of that name.
+                        columnType = columnType ?? ColumnTypes(sql);
+                        items = items ?? TSql.SelectItems(statement) ?? new List<List<string>>();
+                        inferred = items.Count == reader.FieldCount ? TSql.TypeOf(items[i], columnType) : columnType(reader.GetName(i));
+                    }
                     // An expression without an alias has no column name in T-SQL.
                     string name = reader.GetName(i).Contains("(") ? "" : reader.GetName(i);
                     columns.Add(Types.Describe(name, declared, inferred, rows, i));
@@ -318,9 +324,13 @@ namespace SqlServerStandIn
         }
 
         /// <summary>Fills this connection's INFORMATION_SCHEMA.TABLES and COLUMNS, sysobjects and syscolumns from the
-        /// current database's tables and views.</summary>
+        /// current database's tables and views, again whenever its schema has changed.</summary>
         void FillCatalog()
         {
+            long version;
+            using (var cmd = new SqliteCommand("PRAGMA main.schema_version", db)) version = (long)cmd.ExecuteScalar();
+            if (version == catalogVersion) return;
+            catalogVersion = version;
             Execute("CREATE TEMP TABLE IF NOT EXISTS information_schema_tables (TABLE_CATALOG nvarchar(128), TABLE_SCHEMA nvarchar(128), " +
                     "TABLE_NAME nvarchar(128) COLLATE NOCASE, TABLE_TYPE varchar(10)); " +
                     "CREATE TEMP TABLE IF NOT EXISTS information_schema_columns (TABLE_CATALOG nvarchar(128), TABLE_SCHEMA nvarchar(128), " +

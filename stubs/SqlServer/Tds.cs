@@ -199,7 +199,8 @@ namespace SqlServerStandIn
         }
     }
 
-    /// <summary>Reads the typed values of RPC parameters (the types Mono's SqlClient sends).</summary>
+    /// <summary>Reads the typed values of RPC parameters (the types Mono's SqlClient sends for the values the code
+    /// passes: numbers, bool, DateTime, Guid, decimal, string, byte[]; a long statement text comes as NTEXT).</summary>
     static class TdsValues
     {
         static readonly DateTime Epoch = new DateTime(1900, 1, 1);
@@ -209,7 +210,7 @@ namespace SqlServerStandIn
             byte type = r.ReadByte();
             switch (type)
             {
-                case 0x26: case 0x68: case 0x6D: case 0x6E: case 0x6F: case 0x24: // INTN BITN FLTN MONEYN DATETIMN GUID
+                case 0x26: case 0x68: case 0x6D: case 0x6F: case 0x24: // INTN BITN FLTN DATETIMN GUID
                 {
                     r.ReadByte();
                     int len = r.ReadByte();
@@ -219,7 +220,6 @@ namespace SqlServerStandIn
                     {
                         case 0x68: return b[0] != 0;
                         case 0x6D: return len == 4 ? BitConverter.ToSingle(b, 0) : BitConverter.ToDouble(b, 0);
-                        case 0x6E: return (len == 4 ? BitConverter.ToInt32(b, 0) : (long)BitConverter.ToInt32(b, 0) << 32 | BitConverter.ToUInt32(b, 4)) / 10000m;
                         case 0x6F: return Epoch.AddDays(BitConverter.ToInt32(b, 0)).AddMilliseconds(Math.Round(BitConverter.ToUInt32(b, 4) / 0.3));
                         case 0x24: return new Guid(b);
                         default: return len == 1 ? b[0] : len == 2 ? BitConverter.ToInt16(b, 0) : len == 4 ? BitConverter.ToInt32(b, 0) : (object)BitConverter.ToInt64(b, 0);
@@ -232,36 +232,29 @@ namespace SqlServerStandIn
                     int len = r.ReadByte();
                     if (len == 0) return null;
                     bool negative = r.ReadByte() == 0;
-                    var mag = new int[4];
+                    var magnitude = new int[4];
                     byte[] b = r.ReadBytes(len - 1);
-                    Buffer.BlockCopy(b, 0, mag, 0, Math.Min(b.Length, 12));
-                    return new decimal(mag[0], mag[1], mag[2], negative, scale);
+                    Buffer.BlockCopy(b, 0, magnitude, 0, Math.Min(b.Length, 12));
+                    return new decimal(magnitude[0], magnitude[1], magnitude[2], negative, scale);
                 }
-                case 0xE7: case 0xEF: case 0xA7: case 0xAF: case 0xA5: case 0xAD: // (N)VARCHAR (N)CHAR VARBINARY BINARY
+                case 0xE7: case 0xA5: // NVARCHAR VARBINARY, up to 8000 bytes or PLP (max)
                 {
                     ushort max = r.ReadUInt16();
-                    bool text = type != 0xA5 && type != 0xAD;
-                    if (text) r.ReadBytes(5);
+                    if (type == 0xE7) r.ReadBytes(5);
                     byte[] b = max == 0xFFFF ? ReadPlp(r) : Nullable(r, r.ReadUInt16(), 0xFFFF);
-                    return b == null || !text ? (object)b : Decode(type, b);
+                    return b == null || type == 0xA5 ? (object)b : Encoding.Unicode.GetString(b);
                 }
-                case 0x63: case 0x23: case 0x22: // NTEXT TEXT IMAGE
+                case 0x63: // NTEXT
                 {
-                    r.ReadInt32();
-                    if (type != 0x22) r.ReadBytes(5);
+                    r.ReadInt32(); r.ReadBytes(5);
                     byte[] b = Nullable(r, r.ReadInt32(), -1);
-                    return b == null || type == 0x22 ? (object)b : Decode(type, b);
+                    return b == null ? null : Encoding.Unicode.GetString(b);
                 }
                 default: throw new NotSupportedException("The SQL Server stand-in does not read parameters of TDS type 0x" + type.ToString("X2"));
             }
         }
 
         static byte[] Nullable(BinaryReader r, int len, int nullLength) { return len == nullLength ? null : r.ReadBytes(len); }
-
-        static string Decode(byte type, byte[] b)
-        {
-            return (type == 0xE7 || type == 0xEF || type == 0x63 ? Encoding.Unicode : Encoding.GetEncoding(28591)).GetString(b);
-        }
 
         static byte[] ReadPlp(BinaryReader r)
         {
