@@ -104,8 +104,10 @@ namespace SqlServerStandIn
             while (r.BaseStream.Position < message.Length)
             {
                 string parameter = Encoding.Unicode.GetString(r.ReadBytes(r.ReadByte() * 2)).ToLowerInvariant();
-                r.ReadByte();
-                values.Add(new KeyValuePair<string, object>(parameter, TdsValues.Read(r)));
+                byte status = r.ReadByte();
+                object value = TdsValues.Read(r);
+                // A parameter whose value is C# null comes flagged "default": the procedure's default applies.
+                if ((status & 0x02) == 0) values.Add(new KeyValuePair<string, object>(parameter, value));
             }
             var args = values.Skip(name == "sp_executesql" ? 2 : 0).ToDictionary(v => v.Key, v => v.Value);
             if (name == "sp_executesql")
