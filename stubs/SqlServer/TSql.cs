@@ -19,7 +19,7 @@ namespace SqlServerStandIn
         static readonly Regex TokenPattern = new Regex(
             @"\s+|--[^\n]*|/\*.*?\*/|N?'(?:[^']|'')*'|\[(?:[^\]]|\]\])*\]|""[^""]*""|@@?\w+|\d+(?:\.\d*)?(?:[eE][-+]?\d+)?|[\w#$]+|<>|!=|<=|>=|.",
             RegexOptions.Singleline);
-        static readonly Regex DateLiteral = new Regex(@"^'\d{4}-\d\d-\d\d( \d\d:\d\d(:\d\d(\.\d+)?)?)?'$");
+        static readonly Regex DateLiteral = new Regex(@"^'\d{4}-\d\d-\d\d([ T]\d\d:\d\d(:\d\d(\.\d+)?)?)?'$");
         static readonly string[] Starters = { "SELECT", "INSERT", "UPDATE", "DELETE", "TRUNCATE", "CREATE", "DROP", "SET", "IF" };
 
         public static string Up(string token) { return token.ToUpperInvariant(); }
