@@ -93,6 +93,9 @@ namespace SL_GOConnector
                 using (SqlConnection scon = this.GetNewSqlConnection(server, database, username, password))
                 {
                     scon.Open();
+                    // A company database without the GO objects gets them first.
+                    if ((int)new SqlCommand("SELECT COUNT(*) FROM INFORMATION_SCHEMA.TABLES WHERE TABLE_NAME = 'GO_PayRunHistory'", scon).ExecuteScalar() == 0)
+                        this.RunSqlFile(null, Resources.GO_SL_SQL, database);
                     // If a fill procedure throws, the exception reaches the outer catch and every
                     // later step is skipped.
                     this.RunDataFillProcs(scon, company.TheirCompanyID);

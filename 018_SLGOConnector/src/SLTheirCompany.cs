@@ -16,6 +16,8 @@ namespace SL_GOConnector
 
         public SLTheirCompany(IGOConnector.TheirCompany comp) : base(comp.TheirCompanyID, comp.TheirCompanyName, comp.TheirMainPhoneNumber)
         {
+            this.CompanyId = this.theirCompanyID = comp.TheirCompanyID;
+            this.Database = comp is SLTheirCompany ? ((SLTheirCompany)comp).Database : "";
         }
 
         public SLTheirCompany(string database, string companyId, string theirCompanyName, string theirMainPhoneNumber)
