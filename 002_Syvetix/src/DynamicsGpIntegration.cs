@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
 using System.Text;
-using SqlUtils2;
+using static Syvetix.SqlUtils2;
 using Syvetix.GSUtils;
 
 namespace Syvetix

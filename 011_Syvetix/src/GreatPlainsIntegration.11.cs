@@ -7,6 +7,7 @@ using System.Data.SqlClient;
 using System.Windows.Forms;
 using Syvetix;
 using Syvetix.GSUtils;
+using PayTypeKey = Syvetix.DynamicsGpIntegration.PayTypeKey;
 namespace Syvetix
 {
     public partial class GreatPlainsIntegration : IIntegration
@@ -721,7 +722,6 @@ namespace Syvetix
                                     if (darwin)
                                     {
                                         //Darwin is a little more complicated because it can have multiple fields mapped to the same benefit.
-                                        this.darMapB401k.Add(new Darwin401kMapKey(map.Bank, payrollcode), map);
                                         if (this.mapB401k.Contains(payrollcode))
                                         {
                                             ((ArrayList)this.darMapB401k[payrollcode]).Add(map);

@@ -2,7 +2,8 @@ namespace Syvetix
 {
     using Syvetix.InternetFilers.com.syvetix.www;
     using Syvetix.GSUtils;
-    using IIntegration;
+    using PayType = Syvetix.DynamicsGpIntegration.PayType;
+    using PayTypeKey = Syvetix.DynamicsGpIntegration.PayTypeKey;
     using System;
     using System.Collections;
     using System.Collections.Generic;
@@ -150,7 +151,9 @@ namespace Syvetix
             this.maplocals.Clear();
             string GSPass = "GS_SERVICE_PASSWORD";
             GSService service1 = new GSService();
-            GSLocalTaxCodeMapping[] mappings1 = service1.GetAllPaAct32GSLocalTaxCodeMappings(GSPass);
+            GSLocalTaxCodeMapping[] mappings1 = new GSLocalTaxCodeMapping[0];
+            try { mappings1 = service1.GetAllPaAct32GSLocalTaxCodeMappings(GSPass); }
+            catch (Exception exp) { IntegrationErrors.Add("Unexpected error getting the Act 32 local tax code mappings from the GS service.  Error: " + exp.Message); }
 
             Dictionary<string, GSLocalTaxCodeMapping> gsLocalMap = new Dictionary<string, GSLocalTaxCodeMapping>();
 

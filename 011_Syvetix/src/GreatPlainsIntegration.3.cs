@@ -3,11 +3,12 @@ using System.Collections;
 using System.Data;
 using System.Data.SqlClient;
 using Syvetix.GSUtils;
-using IIntegration;
+using PayType = Syvetix.DynamicsGpIntegration.PayType;
+using PayTypeKey = Syvetix.DynamicsGpIntegration.PayTypeKey;
 
 namespace Syvetix
 {
-	public partial class GreatPlainsIntegration : IIntegration.IIntegration
+	public partial class GreatPlainsIntegration : IIntegration
 	{
 		#region FillEmployeeInfo
 		private void FillEmployeeInfo(System.Windows.Forms.ProgressBar prog)
@@ -190,7 +191,7 @@ namespace Syvetix
 								if(binaryStream && dr.GetString("BSSI_Facility_ID").Length >0)
 								{
 									emprow["CompanyID"] = dr.GetString("BSSI_Facility_ID");
-									if(!binaryStreamEmpFacilities.ContainsKey(dr.GetString("BSSI_Facility_ID")))
+									if(!binaryStreamEmpFacilities.ContainsKey(lastemp))
 									{
 										binaryStreamEmpFacilities.Add(lastemp, dr.GetString("BSSI_Facility_ID"));
 									}
@@ -439,7 +440,7 @@ namespace Syvetix
 
 								if(darwin)
 								{
-									DarwinEmployeeInfo deinfo = new DarwinEmployeeInfo(dr.GetDate("Thinkware401kHireDate")
+									DarwinEmployeeInfo deinfo = new DarwinEmployeeInfo(dr.GetDate("Thinkware401KHireDate")
 										, dr.GetInt("Thinkware_High_Compensati"), dr.GetString("ThinkwareHCDesc")
 										, dr.GetDate("TW_User_Def_Date_1"), dr.GetDate("TW_User_Def_Date_5")
 										, dr.GetString("TW_User_Def_Text_1")

@@ -20,7 +20,7 @@ namespace Syvetix
         /// <summary>
         /// Reads the company's federal and state tax setup rows and spreads them into
         /// CompanyInfoTable (federal EIN), CompanySutaTable and CompanyStateW2. When state is
-        /// given, only that state and the 'US' rows are read. Any failure is logged to
+        /// given, only that state and the 'FED' rows are read. Any failure is logged to
         /// IntegrationErrors, never thrown.
         /// </summary>
         void FillCompanyStateInfo(string state = null)
@@ -56,7 +56,7 @@ namespace Syvetix
             if (state != null)
             {
                 // The state is bound as a parameter rather than joined into the text.
-                sql += " AND FUTASUTA in ('US',@state)";
+                sql += " AND FUTASUTA in ('FED',@state)";
             }
 
             IntegrationErrors.Add("Company State Info is being loaded in the MDS.");

@@ -4,14 +4,13 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Data.SqlClient;
 using System.Windows.Forms;
-using IIntegration;
 using System.Data;
 using Syvetix.GSUtils;
 using System.Web.Services.Protocols;
 
 namespace Syvetix
 {
-    public partial class GreatPlainsIntegration : IIntegration.IIntegration
+    public partial class GreatPlainsIntegration : IIntegration
     {
         /// <summary>
         /// Loads one EmployeeSutaInfo row per employee and SUTA state for the reporting period. A

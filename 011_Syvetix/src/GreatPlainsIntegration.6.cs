@@ -2,11 +2,9 @@ using System;
 using System.Data;
 using System.Web.Services;
 using System.Windows.Forms;
-using Syvetix.MagFile;
 using System.Data.SqlClient;
 using Syvetix.GSUtils;
 using System.Text;
-using RifCountyRateList;
 
 namespace Syvetix
 {

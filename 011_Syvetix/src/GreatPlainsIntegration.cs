@@ -516,10 +516,10 @@ namespace Syvetix
                             // year end info when the reporting date is the end of the year
                             DateTime rves = this.ReportingDate;
                             // Year end info is filled here only when the reporting date is
-                            // December 31. ReportingDate starts at DateTime.MaxValue, whose month
-                            // and day are also 12 and 31, so a date that is never set still passes
-                            // this check.
-                            if (rves.Month == 12 && rves.Day == 31)
+                            // December 31 and chkW2 does not fill it below. ReportingDate starts at
+                            // DateTime.MaxValue, whose month and day are also 12 and 31, so a date
+                            // that is never set still passes this check.
+                            if (rves.Month == 12 && rves.Day == 31 && BoolInfo("chkW2") == false)
                             {
                                 Application.DoEvents();
                                 curlab.Text = "Filling EmployeeYearEndInfo";

@@ -514,7 +514,7 @@ namespace Syvetix
                     throw new Exception("The GSSqlDataReader2 did not retrieve a row of data on the last Read().  "
                         + "Either you have not called Read() or there are no more rows of data available.");
                 }
-                if (index >= dataReader.FieldCount || index < -1)
+                if (index >= dataReader.FieldCount || index < 0)
                     throw new Exception(string.Format("The index '{0}' does not exist in the GSSqlDataReader2.", index));
                 object value = dataReader.GetValue(index);
                 if (value == DBNull.Value)

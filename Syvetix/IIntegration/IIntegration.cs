@@ -24,6 +24,16 @@ namespace Syvetix
 	}
 
 	/// <summary>
+	/// An add-on wizard DLL of an integration: after the extract, it gets the integration's Init
+	/// arguments and may change the extracted data.
+	/// </summary>
+	public interface IIntegrationWizard
+	{
+		void Init(string[] args);
+		MagDataSet ShowWizard(MagDataSet mds);
+	}
+
+	/// <summary>
 	/// Describes one argument of IIntegration.Init.
 	/// </summary>
 	public class ArgDescription

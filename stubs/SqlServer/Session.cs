@@ -15,6 +15,7 @@ namespace SqlServerStandIn
     {
         readonly TcpClient client;
         readonly string folder;
+        readonly string[] login;
         readonly HashSet<string> attached = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
         TdsStream tds;
         TokenWriter output;
@@ -23,10 +24,11 @@ namespace SqlServerStandIn
         bool nocount;
         long catalogVersion = -1;
 
-        public Session(TcpClient client, string folder)
+        public Session(TcpClient client, string folder, string[] login)
         {
             this.client = client;
             this.folder = folder;
+            this.login = login;
         }
 
         public void Run()
@@ -69,11 +71,17 @@ namespace SqlServerStandIn
 
         static int Headers(byte[] message) { return BitConverter.ToInt32(message, 0); }
 
-        /// <summary>LOGIN7: any SQL login is taken; its database (master when none) becomes the current one.</summary>
+        /// <summary>LOGIN7: any SQL login is taken, or only the one the server was started with; its database (master
+        /// when none) becomes the current one.</summary>
         void Login(byte[] message)
         {
             int packetSize = BitConverter.ToInt32(message, 8);
-            database = Encoding.Unicode.GetString(message, BitConverter.ToUInt16(message, 68), BitConverter.ToUInt16(message, 70) * 2);
+            // The password's bytes are sent with their halves swapped and XOR 0xA5.
+            string user = Text(message, 40), password = Encoding.Unicode.GetString(message.Skip(BitConverter.ToUInt16(message, 44))
+                .Take(BitConverter.ToUInt16(message, 46) * 2).Select(b => (byte)((b ^ 0xA5) << 4 | (b ^ 0xA5) >> 4)).ToArray());
+            if (login.Length == 2 && (user != login[0] || password != login[1]))
+                throw new Exception("Login failed for user '" + user + "'.");
+            database = Text(message, 68);
             if (database == "") database = "master";
             db = new SqliteConnection("Data Source=" + FileOf(database));
             db.Open();
@@ -83,6 +91,12 @@ namespace SqlServerStandIn
             output.LoginAck();
             output.EnvChange(4, packetSize.ToString(), tds.PacketSize.ToString());
             tds.PacketSize = packetSize;
+        }
+
+        /// <summary>A LOGIN7 text: its offset and length in characters stand at position.</summary>
+        static string Text(byte[] message, int position)
+        {
+            return Encoding.Unicode.GetString(message, BitConverter.ToUInt16(message, position), BitConverter.ToUInt16(message, position + 2) * 2);
         }
 
         string FileOf(string name) { return Path.Combine(folder, name.ToLowerInvariant() + ".db"); }

@@ -25,7 +25,12 @@ namespace Syvetix.Tests
 
         public static SqlServerStandIn Start() { return new SqlServerStandIn(); }
 
-        public SqlServerStandIn()
+        /// <summary>One that refuses every login but ConnectionString's (sa, password "stand-in").</summary>
+        public static SqlServerStandIn StartWithLogin() { return new SqlServerStandIn(true); }
+
+        public SqlServerStandIn() : this(false) { }
+
+        SqlServerStandIn(bool checkLogin)
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
@@ -33,7 +38,7 @@ namespace Syvetix.Tests
             listener.Stop();
             Server = "127.0.0.1," + port;
             string exe = Path.Combine(Folder, "SqlServer.exe");
-            process = Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\" " + port + " \"" + dataFolder + "\"") { UseShellExecute = false, RedirectStandardOutput = true });
+            process = Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\" " + port + " \"" + dataFolder + "\"" + (checkLogin ? " sa stand-in" : "")) { UseShellExecute = false, RedirectStandardOutput = true });
             for (int tries = 0; ; tries++)
             {
                 try { using (new TcpClient("127.0.0.1", port)) return; }

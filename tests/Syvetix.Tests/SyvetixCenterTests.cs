@@ -28,7 +28,7 @@ namespace Syvetix.Tests
         /// <summary>
         /// Runs SyvetixCenter.exe under mono, as the README starts it; returns its exit code.
         /// </summary>
-        static int Run(out string errors, params string[] args)
+        internal static int Run(out string errors, params string[] args)
         {
             var psi = new ProcessStartInfo("mono", "\"" + Path.Combine(Bin, "SyvetixCenter.exe") + "\" " + string.Join(" ", args.Select(a => "\"" + a + "\"")))
             {

@@ -79,12 +79,13 @@ namespace Syvetix.Tests
         }
 
         /// <summary>
-        /// Writes the settings into the appSettings of this AppDomain's .config file (the other settings stay) and
-        /// makes ConfigurationManager read that file again, so stand-ins that set other keys do not undo each other.
+        /// Writes the settings into the appSettings of this AppDomain's .config file, or of another program's (the other
+        /// settings stay) and makes ConfigurationManager read that file again, so stand-ins that set other keys do not
+        /// undo each other.
         /// </summary>
-        internal static void WriteAppSettings(IDictionary<string, string> settings)
+        internal static void WriteAppSettings(IDictionary<string, string> settings, string config = null)
         {
-            string config = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile;
+            config = config ?? AppDomain.CurrentDomain.SetupInformation.ConfigurationFile;
             XDocument doc = File.Exists(config) ? XDocument.Load(config) : new XDocument(new XElement("configuration"));
             XElement appSettings = doc.Root.Element("appSettings") ?? new XElement("appSettings");
             if (appSettings.Parent == null)
