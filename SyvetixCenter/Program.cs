@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using Syvetix.Registration;
 
 namespace Syvetix.SyvetixCenter
 {
@@ -12,6 +13,7 @@ namespace Syvetix.SyvetixCenter
 	/// implement and runs the one asked for:
 	///   SyvetixCenter.exe extract &lt;integration name&gt; &lt;output.xml&gt; &lt;args...&gt;
 	///   SyvetixCenter.exe upload &lt;package ID&gt; &lt;year&gt; &lt;folder&gt;
+	///   SyvetixCenter.exe wizard &lt;package ID&gt; &lt;atlasID&gt; &lt;submission type&gt; &lt;jurisdiction&gt; &lt;type&gt; &lt;begin&gt; &lt;end&gt;
 	/// </summary>
 	public static class Program
 	{
@@ -24,10 +26,13 @@ namespace Syvetix.SyvetixCenter
 					Extract(args[1], Path.GetFullPath(args[2]), args.Skip(3).ToArray());
 				else if (args.Length == 4 && args[0] == "upload")
 					Upload(args[1], args[2], args[3]);
+				else if (args.Length == 8 && args[0] == "wizard")
+					Wizard(args[1], int.Parse(args[2]), args[3], args[4], args[5], DateTime.Parse(args[6]), DateTime.Parse(args[7]));
 				else
 				{
 					Console.Error.WriteLine("usage: SyvetixCenter.exe extract <integration name> <output.xml> <args...>");
 					Console.Error.WriteLine("       SyvetixCenter.exe upload <package ID> <year> <folder>");
+					Console.Error.WriteLine("       SyvetixCenter.exe wizard <package ID> <atlasID> <submission type> <jurisdiction> <type> <begin> <end>");
 					return 2;
 				}
 				return 0;
@@ -56,15 +61,45 @@ namespace Syvetix.SyvetixCenter
 		/// </summary>
 		static void Upload(string package, string year, string folder)
 		{
-			ICenterCore2 core = PlugIns<ICenterCore2>().FirstOrDefault(c => c.SupportsPackage(package));
-			if (core == null)
-				throw new ArgumentException("No core plug-in supports package \"" + package + "\".");
+			ICenterCore2 core = ForPackage<ICenterCore2>(package);
 			core.Init(new string[0]);
 			ArrayList files, names;
 			core.GetUploadFiles(year, out files, out names, new ProgressBar());
 			Directory.CreateDirectory(folder);
 			for (int i = 0; i < files.Count; i++)
 				File.WriteAllBytes(Path.Combine(folder, (string)names[i]), (byte[])files[i]);
+		}
+
+		/// <summary>
+		/// Shows the package's filing wizard for a new return, registered to the company the package's
+		/// core plug-in names, and saves its final XML beside the program as &lt;package ID&gt;.xml.
+		/// </summary>
+		static void Wizard(string package, int atlasID, string submissionType, string jurisdiction, string type, DateTime begin, DateTime end)
+		{
+			IFilingWizard6 wizard = ForPackage<IFilingWizard6>(package);
+			wizard.Init(new string[0]);
+			wizard.SetRegistration(new RegistrationInfo { CompanyName = ForPackage<ICenterCore2>(package).CompanyName });
+			wizard.GetWizardState();
+			wizard.InitNewReturn(atlasID, submissionType, jurisdiction, type, "", "", DateTime.MinValue, begin, end, new object[0]);
+			wizard.ShowWizard();
+			using (Stream xml = wizard.GetFinalXML())
+			{
+				if (xml == null)
+					throw new Exception("The wizard ended without a final XML.");
+				using (Stream output = File.Create(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, package + ".xml")))
+					xml.CopyTo(output);
+			}
+		}
+
+		/// <summary>
+		/// The plug-in of kind T that supports the package.
+		/// </summary>
+		static T ForPackage<T>(string package) where T : ICenterCore
+		{
+			T plugIn = PlugIns<T>().FirstOrDefault(c => c.SupportsPackage(package));
+			if (plugIn == null)
+				throw new ArgumentException("No " + typeof(T).Name + " plug-in supports package \"" + package + "\".");
+			return plugIn;
 		}
 
 		/// <summary>

@@ -18,7 +18,7 @@ namespace Syvetix.SyvetixCenter.JALRARA
 
 		private const int TKOposLocality1 = 57;
 		private const int TKOposLocality2 = 60;
-		private const int JALRARAFields = 90;
+		private const int JALRARAFields = 94;
 
 		public static string LocalityIDsFileName
 		{

@@ -14,8 +14,8 @@ namespace Syvetix.WizardControl
 
 	/// <summary>
 	/// Hosts the pages a factory hands out: a header with the page's title and description, the page,
-	/// and the buttons. Next leaves the page forwards and asks the factory for the next page; where
-	/// there is none, or on Finish or Cancel, OnWizardQuit is raised with the button.
+	/// and the buttons. Next and Finish leave the page forwards and ask the factory for the next page;
+	/// where there is none, or on Finish or Cancel, OnWizardQuit is raised with the button.
 	/// </summary>
 	public class WizardControl : UserControl
 	{
@@ -150,8 +150,8 @@ namespace Syvetix.WizardControl
 			}
 			if (button != WizardButton.Cancel && !page.WizLeavingPage(NavigationDirection.Forwards))
 				return;
-			WizardPage next = button == WizardButton.Next ? factory.GetNext(page) : null;
-			if (next == null)
+			WizardPage next = button == WizardButton.Cancel ? null : factory.GetNext(page);
+			if (next == null || button == WizardButton.Finish)
 			{
 				factory.GetState().Save();
 				if (OnWizardQuit != null)

@@ -136,9 +136,7 @@ namespace Syvetix.SyvetixCenter.JALRARA
             ws.DueDate = dueDate;
             ws.ReportingPeriodBeginDate = reportingBeginDate;
             ws.ReportingPeriodEndDate = reportingEndDate;
-            // this.CompanyName is the Control property, not the registration's company name, which
-            // InitMe puts in ws.companyName.
-            ws.CompanyName = this.CompanyName;
+            ws.CompanyName = ri.CompanyName;
             ws.reg = ri;
             ws.OtherSubmissionInfo = infos;
 
@@ -153,7 +151,7 @@ namespace Syvetix.SyvetixCenter.JALRARA
             ws.Type = type;
             ws.ReportingPeriodBeginDate = reportingBeginDate;
             ws.ReportingPeriodEndDate = reportingEndDate;
-            ws.CompanyName = this.CompanyName;
+            ws.CompanyName = ri.CompanyName;
             ws.reg = ri;
         }
 
@@ -252,7 +250,7 @@ namespace Syvetix.SyvetixCenter.JALRARA
             {
                 try
                 {
-                    InitMe();
+                    if (wf == null) InitMe();
                     this.ShowDialog();
                 }
                 catch (Exception ee)
