@@ -9,6 +9,7 @@ using Xunit;
 
 namespace Syvetix.Tests
 {
+    [Collection(CenterJALRARAWizardTests.Collection)]
     public class SyvetixCenterTests
     {
         static readonly string Bin = Path.GetDirectoryName(typeof(SyvetixCenterTests).Assembly.Location);

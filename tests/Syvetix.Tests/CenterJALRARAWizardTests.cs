@@ -1,0 +1,294 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Microsoft.Win32;
+using Syvetix.GPWizardCommon;
+using Syvetix.SyvetixCenter;
+using Syvetix.SyvetixCenter.JALRARA;
+using Syvetix.WizardControl;
+using Syvetix.WizardControl.WizardFactories;
+using Xunit;
+
+namespace Syvetix.Tests
+{
+    /// <summary>
+    /// The JALRARA installer and filing wizard, their pages pressed through WizardControl.Press while the
+    /// start's own window is up. They share the program folder's local W-2 files and the registry with
+    /// SyvetixCenterTests.
+    /// </summary>
+    [Collection(Collection)]
+    public class CenterJALRARAWizardTests
+    {
+        public const string Collection = "JALRARA files and registry";
+        const string ComponentKey = @"SOFTWARE\Syvetix\SyvetixCenter\Components\JALRARA", GSCKey = @"SOFTWARE\Syvetix\Mag.NET\RegKeys\GSC";
+        static readonly string Bin = Path.GetDirectoryName(typeof(CenterJALRARAWizardTests).Assembly.Location);
+        static readonly string[] LocalFiles = { "LocalMappingFile.dat", "LocalityIds.dat" };
+
+        static IEnumerable<Control> All(Control parent)
+        {
+            foreach (Control c in parent.Controls)
+                foreach (Control d in new[] { c }.Concat(All(c)))
+                    yield return d;
+        }
+
+        static T Find<T>(Control parent, string name = null) where T : Control
+        {
+            return All(parent).OfType<T>().First(c => name == null || c.Name == name);
+        }
+
+        /// <summary>
+        /// Runs start, which shows a wizard, and takes one step a timer tick on the page shown; returns
+        /// the names of the pages the steps were taken on.
+        /// </summary>
+        static List<string> Drive(Action start, params Action<WizardControl.WizardControl, WizardPage>[] steps)
+        {
+            var seen = new List<string>();
+            Exception error = null;
+            int ticks = 0;
+            using (var timer = new Timer { Interval = 100 })
+            {
+                timer.Tick += delegate
+                {
+                    Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => All(f).OfType<WizardControl.WizardControl>().Any());
+                    if (form == null)
+                        return;
+                    try
+                    {
+                        if (seen.Count == steps.Length || ++ticks > 100)
+                            throw new Exception("The wizard is still open on its last page.");
+                        var wizard = Find<WizardControl.WizardControl>(form);
+                        WizardPage page = Find<WizardPage>(wizard);
+                        seen.Add(page.Name);
+                        steps[seen.Count - 1](wizard, page);
+                    }
+                    catch (Exception ex)
+                    {
+                        error = error ?? ex;
+                        form.Close();
+                    }
+                };
+                timer.Start();
+                start();
+            }
+            if (error != null)
+                throw new Exception("A wizard step failed.", error);
+            return seen;
+        }
+
+        static DataTable Grid(WizardPage page)
+        {
+            return (DataTable)Find<DataGridView>(page).DataSource;
+        }
+
+        /// <summary>
+        /// Runs body and puts the registry values the installer and the wizard write back as they were.
+        /// </summary>
+        static void KeepingRegistry(Action body)
+        {
+            string[][] values = { new[] { GSCKey, "RegKey" }, new[] { ComponentKey, "CompanyName" }, new[] { ComponentKey, "ZipCode" }, new[] { ComponentKey, "SourceData" } };
+            var saved = values.Select(v => { using (var key = Registry.LocalMachine.OpenSubKey(v[0])) return key == null ? null : key.GetValue(v[1]); }).ToArray();
+            try
+            {
+                body();
+            }
+            finally
+            {
+                for (int i = 0; i < values.Length; i++)
+                    using (RegistryKey key = Registry.LocalMachine.CreateSubKey(values[i][0]))
+                        if (saved[i] == null)
+                            key.DeleteValue(values[i][1], false);
+                        else
+                            key.SetValue(values[i][1], saved[i]);
+            }
+        }
+
+        static object Value(string keyName, string value)
+        {
+            using (RegistryKey key = Registry.LocalMachine.OpenSubKey(keyName))
+                return key == null ? null : key.GetValue(value);
+        }
+
+        /// <summary>
+        /// Mono's installutil on Syvetix.dll, in this process; returns what it printed. It takes a path
+        /// that starts with a slash for an option, so it runs in the program's folder.
+        /// </summary>
+        static string InstallUtil(params Action<WizardControl.WizardControl, WizardPage>[] steps)
+        {
+            string installutil = Path.Combine(Path.GetDirectoryName(typeof(object).Assembly.Location), "installutil.exe");
+            TextWriter stdout = Console.Out, stderr = Console.Error;
+            string folder = Environment.CurrentDirectory;
+            var output = new StringWriter();
+            Console.SetOut(output);
+            Console.SetError(output);
+            Environment.CurrentDirectory = Bin;
+            try
+            {
+                Drive(() => AppDomain.CurrentDomain.ExecuteAssembly(installutil, new[] { "Syvetix.dll" }), steps);
+            }
+            finally
+            {
+                Environment.CurrentDirectory = folder;
+                Console.SetOut(stdout);
+                Console.SetError(stderr);
+            }
+            return output.ToString();
+        }
+
+        [Fact]
+        public void InstallUtilStoresTheRegistrationAfterTheAgreementAndRollsBackOnCancel()
+        {
+            KeepingRegistry(delegate
+            {
+                using (RegistryKey key = Registry.LocalMachine.CreateSubKey(ComponentKey))
+                    key.DeleteValue("CompanyName", false);
+                var pages = new List<string>();
+                string installed = InstallUtil(
+                    (wizard, page) => { pages.Add(page.Name); wizard.Press(WizardButton.Next); },
+                    (wizard, page) => { pages.Add(page.Name); Find<CheckBox>(page).Checked = true; wizard.Press(WizardButton.Next); },
+                    (wizard, page) =>
+                    {
+                        pages.Add(page.Name);
+                        Find<TextBox>(page, "tbCompanyName").Text = "Installed Co";
+                        Find<TextBox>(page, "reg1").Text = "KEY-123";
+                        wizard.Press(WizardButton.Next);
+                    });
+                Assert.Equal(new[] { "EULA", "EULA", "RegKey" }, pages);
+                Assert.Contains("OnCommitted", installed);
+                Assert.DoesNotContain("Rollback", installed);
+                Assert.Equal("Installed Co", Value(ComponentKey, "CompanyName"));
+                Assert.Equal("0", Value(ComponentKey, "ZipCode"));
+                Assert.Equal("KEY-123", Value(GSCKey, "RegKey"));
+
+                using (RegistryKey key = Registry.LocalMachine.CreateSubKey(ComponentKey))
+                    key.DeleteValue("CompanyName", false);
+                string cancelled = InstallUtil((wizard, page) => wizard.Press(WizardButton.Cancel));
+                // Mono's installutil tells of any failed Install so, and rolls back.
+                Assert.Contains("Can not create installer of type Syvetix.SyvetixCenter.JALRARA.JALRARACustomInstaller", cancelled);
+                Assert.Contains("OnAfterRollback", cancelled);
+                Assert.Null(Value(ComponentKey, "CompanyName"));
+            });
+        }
+
+        [Fact]
+        public void WizardMapsTwoLocalCodesAndWritesTheirRowsInTheFinalXml()
+        {
+            string home = Path.Combine(Path.GetTempPath(), "wizard-" + Guid.NewGuid().ToString("N"));
+            string data = Path.Combine(Bin, "Data", "JALRARA"), xml = Path.Combine(Bin, "JALRARA.xml");
+            // Saved wizard states go to XDG_DATA_HOME/Syvetix under Mono.
+            string xdg = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", home);
+            foreach (string f in LocalFiles)
+                File.Delete(Path.Combine(Bin, f));
+            try
+            {
+                KeepingRegistry(delegate
+                {
+                    using (RegistryKey key = Registry.LocalMachine.CreateSubKey(ComponentKey))
+                        key.SetValue("CompanyName", "Wizard Test Co");
+                    string company = null;
+                    int exit = 1;
+                    List<string> pages = Drive(() => exit = Program.Main(new[] { "wizard", "JALRARA", "101", "EFile", "US-NJ", "LocalW2", "2025-01-01", "2025-12-31" }),
+                        (wizard, page) =>
+                        {
+                            company = ((TKOEFileWizardState)page.State).CompanyName;
+                            Find<TextBox>(page).Text = data;
+                            wizard.Press(WizardButton.Next);
+                        },
+                        (wizard, page) =>
+                        {
+                            ComboBox companies = Find<ComboBox>(page);
+                            companies.SelectedItem = companies.Items.Cast<JALRARACompanyInfo>().First(c => c.EIN == "222222222");
+                            wizard.Press(WizardButton.Next);
+                        },
+                        (wizard, page) =>
+                        {
+                            Grid(page).Rows.Add("L1", "NEWARK", "NJ", "0714");
+                            Grid(page).Rows.Add("L2", "NYC", "NY", "");
+                            wizard.Press(WizardButton.Next);
+                        },
+                        (wizard, page) =>
+                        {
+                            Grid(page).Select("StateID = 'NJ'")[0]["LocalID"] = "NWK-1";
+                            Grid(page).Select("StateID = 'NY'")[0]["LocalID"] = "NYC-2";
+                            wizard.Press(WizardButton.Finish);
+                        });
+
+                    Assert.Equal(0, exit);
+                    Assert.Equal(new[] { "JALRARADataFiles", "MultipleCompanies", "LocalW2Mapper", "LocalW2Id" }, pages);
+                    Assert.Equal("Wizard Test Co", company);
+                    Assert.Equal(data, Value(ComponentKey, "SourceData"));
+                });
+                Assert.Equal(new[] { "L1\tNEWARK\tNJ\t0714", "L2\tNYC\tNY\t" }, File.ReadAllLines(Path.Combine(Bin, "LocalMappingFile.dat")));
+                Assert.Equal(new[] { "NJ\tNEWARK\tNWK-1", "NY\tNYC\tNYC-2" }, File.ReadAllLines(Path.Combine(Bin, "LocalityIds.dat")));
+                var ds = new DataSet();
+                ds.ReadXml(xml);
+                Assert.Equal("1", ds.Tables["CompanyInfo"].Select("CompanyID = '222222222'")[0]["IsSubmitter"]);
+                const string ann = "CompanyID = '111111111' AND EmployeeID = '123456789'";
+                Assert.Equal("0714", ds.Tables["EmployeeLocalW2Info"].Select(ann + " AND State = 'NJ' AND LocalCode = 'NEWARK'")[0]["MunicipalityCode"]);
+                Assert.Equal("200", ds.Tables["EmployeeLocalW2Info"].Select(ann + " AND State = 'NY' AND LocalCode = 'NYC'")[0]["AnnualLocalWages"]);
+                Assert.Equal("NYC-2", ds.Tables["CompanyLocalW2Info"].Select("CompanyID = '111111111' AND State = 'NY' AND LocalCode = 'NYC'")[0]["LocalW2ID"]);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("XDG_DATA_HOME", xdg);
+                foreach (string f in LocalFiles.Concat(new[] { "JALRARA.xml", "out.xml" }))
+                    File.Delete(Path.Combine(Bin, f));
+                if (Directory.Exists(home))
+                    Directory.Delete(home, true);
+            }
+        }
+
+        [Fact]
+        public void LocalW2PagesRewriteOldMarionRowsDropMarionPairsAndKeepCodesUnique()
+        {
+            File.WriteAllLines(Path.Combine(Bin, "LocalMappingFile.dat"), new[] { "M1\tMarion County\tIN\t12", "L1\tNEWARK\tNJ\t0714" });
+            File.WriteAllLines(Path.Combine(Bin, "LocalityIds.dat"), new[] { "IN\tMarion\tMC-1", "NJ\tNEWARK\tNWK-77" });
+            try
+            {
+                var state = new TKOEFileWizardState();
+                state.di.Localities.AddRange(new[] { new JALRARALocalW2Info("M1", ""), new JALRARALocalW2Info("L1", "") });
+                var factory = new DefaultWizardFactory(state);
+                factory.AddRange(new WizardPage[] { new LocalW2Mapper(), new LocalW2Id() });
+                var control = new WizardControl.WizardControl { Dock = DockStyle.Fill };
+                control.Init(factory);
+                string[] mapped = null, ids = null;
+                bool repeatAccepted = true;
+                using (var form = new Form())
+                {
+                    form.Controls.Add(control);
+                    control.OnWizardQuit += delegate { form.Close(); };
+                    Drive(() => form.ShowDialog(),
+                        (wizard, page) =>
+                        {
+                            mapped = Grid(page).Rows.Cast<DataRow>().Select(r => string.Join(" ", r.ItemArray)).ToArray();
+                            DataGridView grid = Find<DataGridView>(page);
+                            grid.CurrentCell = grid.Rows[1].Cells[0];
+                            grid.BeginEdit(true);
+                            grid.EditingControl.Text = "M1";
+                            repeatAccepted = grid.EndEdit();
+                            grid.CancelEdit();
+                            wizard.Press(WizardButton.Next);
+                        },
+                        (wizard, page) =>
+                        {
+                            ids = Grid(page).Rows.Cast<DataRow>().Select(r => string.Join(" ", r.ItemArray)).ToArray();
+                            wizard.Press(WizardButton.Next);
+                        });
+                }
+                Assert.Equal(new[] { "M1 INDCON IN 49", "L1 NEWARK NJ 0714" }, mapped);
+                Assert.False(repeatAccepted);
+                Assert.Equal(new[] { "M1\tINDCON\tIN\t49", "L1\tNEWARK\tNJ\t0714" }, File.ReadAllLines(Path.Combine(Bin, "LocalMappingFile.dat")));
+                Assert.Equal(new[] { "NJ NEWARK NWK-77", "IN INDCON " }, ids);
+                Assert.Equal(new[] { "NJ\tNEWARK\tNWK-77", "IN\tINDCON\t" }, File.ReadAllLines(Path.Combine(Bin, "LocalityIds.dat")));
+            }
+            finally
+            {
+                foreach (string f in LocalFiles)
+                    File.Delete(Path.Combine(Bin, f));
+            }
+        }
+    }
+}
