@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Data;
 using System.Drawing;
+using System.Linq;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
 
@@ -62,18 +63,25 @@ namespace Syvetix.Controls
 	{
 		private DataGridView grid = new DataGridView();
 		private ArrayList columns = new ArrayList();
+		private bool allowMoreRows;
 
 		public GenericMapper()
 		{
 			grid.Dock = DockStyle.Fill;
 			grid.AutoGenerateColumns = false;
+			grid.AllowUserToAddRows = false;
+			grid.CellEndEdit += delegate { AddBlankRow(); };
 			grid.EnableHeadersVisualStyles = false;
 			grid.CellDoubleClick += new DataGridViewCellEventHandler(grid_CellDoubleClick);
 			grid.CellValidating += new DataGridViewCellValidatingEventHandler(grid_CellValidating);
 			Controls.Add(grid);
 		}
 
-		public bool AllowMoreRows { get { return grid.AllowUserToAddRows; } set { grid.AllowUserToAddRows = value; } }
+		/// <summary>
+		/// New rows are typed in a blank row that the table keeps at its end: Mono's grid loses what is
+		/// typed in a new row of its own.
+		/// </summary>
+		public bool AllowMoreRows { get { return allowMoreRows; } set { allowMoreRows = value; AddBlankRow(); } }
 		public Color AlternatingBackColor { get { return grid.AlternatingRowsDefaultCellStyle.BackColor; } set { grid.AlternatingRowsDefaultCellStyle.BackColor = value; } }
 		public Color HeaderBackColor { get { return grid.ColumnHeadersDefaultCellStyle.BackColor; } set { grid.ColumnHeadersDefaultCellStyle.BackColor = value; } }
 		public Color MainBackColor { get { return grid.DefaultCellStyle.BackColor; } set { grid.DefaultCellStyle.BackColor = grid.BackgroundColor = value; } }
@@ -94,6 +102,14 @@ namespace Syvetix.Controls
 				grid.Columns.Add(col);
 			}
 			grid.DataSource = data;
+			AddBlankRow();
+		}
+
+		private void AddBlankRow()
+		{
+			DataTable data = grid.DataSource as DataTable;
+			if (allowMoreRows && data != null && (data.Rows.Count == 0 || data.Rows[data.Rows.Count - 1].ItemArray.Any(v => Convert.ToString(v) != "")))
+				data.Rows.Add(data.NewRow());
 		}
 
 		/// <summary>

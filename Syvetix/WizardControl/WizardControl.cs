@@ -99,7 +99,11 @@ namespace Syvetix.WizardControl
 				displayButtons = value;
 				navigation.Controls.Clear();
 				for (int i = value.Length - 1; i >= 0; i--)
+				{
 					navigation.Controls.Add(buttons[(int)value[i]]);
+					// Tab goes through them left to right, as shown.
+					buttons[(int)value[i]].TabIndex = i;
+				}
 			}
 		}
 		#endregion

@@ -84,11 +84,12 @@ namespace Syvetix.Tests
         }
 
         /// <summary>
-        /// Runs body and puts the registry values the installer and the wizard write back as they were.
+        /// Runs body and puts the registry values that the installer, the wizard and the core read back as they were.
         /// </summary>
-        static void KeepingRegistry(Action body)
+        internal static void KeepingRegistry(Action body)
         {
-            string[][] values = { new[] { GSCKey, "RegKey" }, new[] { ComponentKey, "CompanyName" }, new[] { ComponentKey, "ZipCode" }, new[] { ComponentKey, "SourceData" } };
+            string[][] values = new[] { new[] { GSCKey, "RegKey" } }.Concat(new[] { "CompanyName", "ZipCode", "SourceData", "JALRARAWorksites", "OracleWorksites" }
+                .Select(v => new[] { ComponentKey, v })).ToArray();
             var saved = values.Select(v => { using (var key = Registry.LocalMachine.OpenSubKey(v[0])) return key == null ? null : key.GetValue(v[1]); }).ToArray();
             try
             {
@@ -278,10 +279,10 @@ namespace Syvetix.Tests
                             wizard.Press(WizardButton.Next);
                         });
                 }
-                Assert.Equal(new[] { "M1 INDCON IN 49", "L1 NEWARK NJ 0714" }, mapped);
+                Assert.Equal(new[] { "M1 INDCON IN 49", "L1 NEWARK NJ 0714", "   " }, mapped);
                 Assert.False(repeatAccepted);
                 Assert.Equal(new[] { "M1\tINDCON\tIN\t49", "L1\tNEWARK\tNJ\t0714" }, File.ReadAllLines(Path.Combine(Bin, "LocalMappingFile.dat")));
-                Assert.Equal(new[] { "NJ NEWARK NWK-77", "IN INDCON " }, ids);
+                Assert.Equal(new[] { "NJ NEWARK NWK-77", "IN INDCON ", "  " }, ids);
                 Assert.Equal(new[] { "NJ\tNEWARK\tNWK-77", "IN\tINDCON\t" }, File.ReadAllLines(Path.Combine(Bin, "LocalityIds.dat")));
             }
             finally

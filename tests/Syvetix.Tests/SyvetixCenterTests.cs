@@ -131,24 +131,23 @@ namespace Syvetix.Tests
             File.WriteAllText(Path.Combine(history, "return.log"), "history log");
             File.WriteAllText(Path.Combine(history, "return.bak"), "not uploaded");
             const string keyName = @"SOFTWARE\Syvetix\SyvetixCenter\Components\JALRARA";
-            string[] values = { "CompanyName", "SourceData", "JALRARAWorksites", "OracleWorksites" };
-            using (RegistryKey key = Registry.LocalMachine.CreateSubKey(keyName))
-            {
-                key.SetValue("CompanyName", "Upload Test/Co");
-                key.SetValue("SourceData", source);
-                key.SetValue("JALRARAWorksites", worksites);
-                key.SetValue("OracleWorksites", Path.Combine(source, "none.tab"));
-            }
             try
             {
-                string errors;
-                Assert.Equal(0, Run(out errors, "upload", "JALRARA", "2026", output));
+                CenterJALRARAWizardTests.KeepingRegistry(delegate
+                {
+                    using (RegistryKey key = Registry.LocalMachine.CreateSubKey(keyName))
+                    {
+                        key.SetValue("CompanyName", "Upload Test/Co");
+                        key.SetValue("SourceData", source);
+                        key.SetValue("JALRARAWorksites", worksites);
+                        key.SetValue("OracleWorksites", Path.Combine(source, "none.tab"));
+                    }
+                    string errors;
+                    Assert.Equal(0, Run(out errors, "upload", "JALRARA", "2026", output));
+                });
             }
             finally
             {
-                using (RegistryKey key = Registry.LocalMachine.CreateSubKey(keyName))
-                    foreach (string value in values)
-                        key.DeleteValue(value, false);
                 Directory.Delete(Path.Combine(Bin, "GSDATA"), true);
             }
 
