@@ -14,8 +14,8 @@ namespace Syvetix.WizardControl
 
 	/// <summary>
 	/// Hosts the pages a factory hands out: a header with the page's title and description, the page,
-	/// and the buttons. Next leaves the page forwards and asks the factory for the next page; where
-	/// there is none, or on Finish or Cancel, OnWizardQuit is raised with the button.
+	/// and the buttons. Next and Finish leave the page forwards and ask the factory for the next page;
+	/// where there is none, or on Finish or Cancel, OnWizardQuit is raised with the button.
 	/// </summary>
 	public class WizardControl : UserControl
 	{
@@ -99,7 +99,11 @@ namespace Syvetix.WizardControl
 				displayButtons = value;
 				navigation.Controls.Clear();
 				for (int i = value.Length - 1; i >= 0; i--)
+				{
 					navigation.Controls.Add(buttons[(int)value[i]]);
+					// Tab goes through them left to right, as shown.
+					buttons[(int)value[i]].TabIndex = i;
+				}
 			}
 		}
 		#endregion
@@ -150,8 +154,8 @@ namespace Syvetix.WizardControl
 			}
 			if (button != WizardButton.Cancel && !page.WizLeavingPage(NavigationDirection.Forwards))
 				return;
-			WizardPage next = button == WizardButton.Next ? factory.GetNext(page) : null;
-			if (next == null)
+			WizardPage next = button == WizardButton.Cancel ? null : factory.GetNext(page);
+			if (next == null || button == WizardButton.Finish)
 			{
 				factory.GetState().Save();
 				if (OnWizardQuit != null)
