@@ -65,9 +65,8 @@ namespace Syvetix.EFP
                     }
                 }
             }
-            // When the snapshot has no rows the cache is empty and nothing is yielded; with rows
-            // present, a key not in the cache makes the indexer throw KeyNotFoundException.
-            if (this._vendor1099BCache.Count > 0)
+            // A key not in the cache (no rows for it) yields nothing.
+            if (this._vendor1099BCache.Count > 0 && this._vendor1099BCache.ContainsKey(areaKey))
             {
                 // Yields the cached dictionary objects themselves, so a caller that changes one
                 // changes it for every later lookup.
@@ -127,8 +126,8 @@ namespace Syvetix.EFP
                     }
                 }
             }
-            // No rows yields nothing; a missing key with rows present throws.
-            if (this._vendorW2GCache.Count > 0)
+            // No rows yields nothing, for the snapshot or for the key.
+            if (this._vendorW2GCache.Count > 0 && this._vendorW2GCache.ContainsKey(areaKey))
             {
                 foreach (Dictionary<string, object> variable in this._vendorW2GCache[areaKey])
                 {
@@ -184,8 +183,8 @@ namespace Syvetix.EFP
                     }
                 }
             }
-            // No rows yields nothing; a missing key with rows present throws.
-            if (this._vendor1099sCache.Count > 0)
+            // No rows yields nothing, for the snapshot or for the key.
+            if (this._vendor1099sCache.Count > 0 && this._vendor1099sCache.ContainsKey(areaKey))
             {
                 foreach (Dictionary<string, object> variable in this._vendor1099sCache[areaKey])
                 {
@@ -240,8 +239,8 @@ namespace Syvetix.EFP
                     }
                 }
             }
-            // No rows yields nothing; a missing key with rows present throws.
-            if (this._vendor1098CsCache.Count > 0)
+            // No rows yields nothing, for the snapshot or for the key.
+            if (this._vendor1098CsCache.Count > 0 && this._vendor1098CsCache.ContainsKey(areaKey))
             {
                 foreach (Dictionary<string, object> variable in this._vendor1098CsCache[areaKey])
                 {
@@ -297,8 +296,8 @@ namespace Syvetix.EFP
                     }
                 }
             }
-            // No rows yields nothing; a missing key with rows present throws.
-            if (this._vendor1098EsCache.Count > 0)
+            // No rows yields nothing, for the snapshot or for the key.
+            if (this._vendor1098EsCache.Count > 0 && this._vendor1098EsCache.ContainsKey(areaKey))
             {
                 foreach (Dictionary<string, object> variable in this._vendor1098EsCache[areaKey])
                 {

@@ -62,9 +62,8 @@ namespace Syvetix.EFP
                 }
 
             }
-            // The guard only skips the lookup when the snapshot returned no rows at all. Otherwise
-            // vt is read straight from the index.
-            if (_vendor1098TsCache.Count > 0)
+            // A key not in the index (no rows for it) yields nothing.
+            if (_vendor1098TsCache.Count > 0 && _vendor1098TsCache.ContainsKey(vt))
                 foreach (Dictionary<string, object> d in _vendor1098TsCache[vt])
                     yield return d;
 
@@ -115,7 +114,7 @@ namespace Syvetix.EFP
                 }
 
             }
-            if (_vendor1042SsCache.Count > 0)
+            if (_vendor1042SsCache.Count > 0 && _vendor1042SsCache.ContainsKey(vt))
                 foreach (Dictionary<string, object> d in _vendor1042SsCache[vt])
                     yield return d;
         }

@@ -2,6 +2,7 @@
 // runs SQL batches and RPCs (sp_executesql and stored procedures) and sends their results back.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net.Sockets;
@@ -194,7 +195,34 @@ namespace SqlServerStandIn
                         "INSERT OR REPLACE INTO stand_in_objects VALUES (@p0, @p1)", TSql.Name(s.Tokens[name]), string.Join(" ", s.Tokens));
             }
             else if (keyword == "TRUNCATE") Run(new[] { "DELETE", "FROM" }.Concat(s.Tokens.Skip(2)).ToList(), args, done, false);
-            else Run(s.Tokens, args, done, keyword == "INSERT" || keyword == "UPDATE" || keyword == "DELETE");
+            else Run(s.Tokens, keyword == "INSERT" ? Converted(s.Tokens, args) : args, done, keyword == "INSERT" || keyword == "UPDATE" || keyword == "DELETE");
+        }
+
+        /// <summary>The parameters of an INSERT INTO table (columns) VALUES (...), those that put a string into a datetime or
+        /// bit column converted as T-SQL converts them: a date month first, a bit from true, false or a number.</summary>
+        Dictionary<string, object> Converted(List<string> t, Dictionary<string, object> args)
+        {
+            int open = t.IndexOf("("), values = t.FindIndex(x => TSql.Up(x) == "VALUES");
+            if (open < 1 || values < open || TSql.At(t, values + 1) != "(") return args;
+            var types = ColumnsOf(null, TSql.Name(t[open - 1])).ToDictionary(c => c.Key, c => c.Value, StringComparer.OrdinalIgnoreCase);
+            var columns = t.GetRange(open + 1, TSql.Close(t, open) - open - 1).Where(x => x != ",").Select(TSql.Name).ToList();
+            var items = new List<string> { "" };
+            for (int i = values + 2, depth = 0; i < TSql.Close(t, values + 1); i++)
+            {
+                depth += t[i] == "(" ? 1 : t[i] == ")" ? -1 : 0;
+                if (depth == 0 && t[i] == ",") items.Add("");
+                else items[items.Count - 1] += t[i];
+            }
+            var converted = new Dictionary<string, object>(args);
+            for (int i = 0; i < columns.Count && i < items.Count; i++)
+            {
+                string type, name = items[i].ToLowerInvariant(), text = converted.ContainsKey(name) ? converted[name] as string : null;
+                bool flag;
+                if (text == null || !types.TryGetValue(columns[i], out type)) continue;
+                if (Types.Family(type) == "datetime") converted[name] = DateTime.Parse(text, CultureInfo.InvariantCulture);
+                if (Types.Family(type) == "bit") converted[name] = bool.TryParse(text, out flag) ? flag : double.Parse(text, CultureInfo.InvariantCulture) != 0;
+            }
+            return converted;
         }
 
         /// <summary>A SQLite command for a statement, after the catalog views it reads are filled; every @variable it

@@ -58,17 +58,31 @@ namespace Syvetix.Tests
             return ds.Tables[table].Select(filter)[0][column].ToString();
         }
 
+        static readonly object extracting = new object();
+
+        /// <summary>
+        /// Runs the layout-6 extract with the SSA PIN AB12CD34 and returns the final XML's path; one at a time, as the
+        /// local lookups are copied into the program's folder.
+        /// </summary>
+        internal static string Extract()
+        {
+            lock (extracting)
+            {
+                // The local lookups sit in GSCCorePath, which is the program's folder by default.
+                File.Copy(Data("LocalMappingFile.dat"), Path.Combine(Bin, "LocalMappingFile.dat"), true);
+                File.Copy(Data("LocalityIds.dat"), Path.Combine(Bin, "LocalityIds.dat"), true);
+                string output = Path.Combine(NewFolder(), "out.xml");
+
+                string errors;
+                Assert.Equal(0, Run(out errors, ExtractArgs(output, "AB12CD34")));
+                return output;
+            }
+        }
+
         [Fact]
         public void ExtractWritesTheJALRARAExportsAsFinalXml()
         {
-            // The local lookups sit in GSCCorePath, which is the program's folder by default.
-            File.Copy(Data("LocalMappingFile.dat"), Path.Combine(Bin, "LocalMappingFile.dat"), true);
-            File.Copy(Data("LocalityIds.dat"), Path.Combine(Bin, "LocalityIds.dat"), true);
-            string output = Path.Combine(NewFolder(), "out.xml");
-
-            string errors;
-            Assert.Equal(0, Run(out errors, ExtractArgs(output, "AB12CD34")));
-
+            string output = Extract();
             var ds = new DataSet();
             ds.ReadXml(output);
             const string a = "CompanyID = '111111111'", ann = "CompanyID = '111111111' AND EmployeeID = '123456789'";
