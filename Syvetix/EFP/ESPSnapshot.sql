@@ -114,12 +114,15 @@ CREATE TABLE ESP_Vendor1099s (SnapshotID int, CompanyID varchar(100), VendorID v
     CapitalGainDistribution money, UnrecapturedSection1250Gain money, Section1202Gain money, CollectiblesGain money,
     NondividendDistributions money, CashLiquidationDistributions money, NonCashLiquidationDistributions money,
     ExemptInterestDividends money, SpecifiedPrivateActivityBondInterestDividends money)
--- Tables no MagDataSet table fills; a data file may still hold their sections (XmlSourceIntegration reads them).
+-- Sections of XmlToSqlSnapshot's map that the MagDataSet schema lacks; a data file may still hold them.
 CREATE TABLE ESP_Company8027Infos (SnapshotID int, CompanyID varchar(100))
+CREATE TABLE ESP_LiabilityDetails (SnapshotID int, CompanyID varchar(100))
+CREATE TABLE ESP_EncryptedFields (SnapshotID int, CompanyID varchar(100))
 CREATE TABLE ESP_Company940ScheduleRs (SnapshotID int, CompanyID varchar(100), ClientID varchar(100))
 CREATE TABLE ESP_CompanyWorkersCompensationInfos (SnapshotID int, CompanyID varchar(100), State varchar(100))
 CREATE TABLE ESP_PaymentHistories (SnapshotID int, CompanyID varchar(100), Jurisdiction varchar(100), Type varchar(100),
     PaymentDate datetime, LiabilityPaidThroughDate datetime, SubType varchar(100), PaymentAmount money)
+-- Tables that ParentDataMapping or SqlDataProvider name and no data file fills.
 CREATE TABLE ESP_CompanyCanadaInfos (SnapshotID int, CompanyID varchar(100))
 CREATE TABLE ESP_LocalOthers (SnapshotID int, CompanyID varchar(100), EmployeeID varchar(100), State varchar(100),
     LocalCode varchar(100), MunicipalityCode varchar(100), TaxType varchar(100), MonthlyOtherLocalWages money,

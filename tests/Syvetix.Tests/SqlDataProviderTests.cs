@@ -9,8 +9,9 @@ using Xunit;
 namespace Syvetix.Tests
 {
     /// <summary>
-    /// The JALRARA final XML (SyvetixCenter's extract), with GA and US liabilities, an NJ tax deposit and a 1099-B added,
-    /// loaded through XmlToSqlSnapshot into the ESP schema (ESPSnapshot.sql) on the SQL Server stand-in.
+    /// The JALRARA final XML (SyvetixCenter's extract), with GA and US liabilities, an NJ tax deposit, a 1099-B and a GA
+    /// payment history added, loaded through XmlToSqlSnapshot into the ESP schema
+    /// (EFP/ESPSnapshot.sql) on the SQL Server stand-in.
     /// </summary>
     public sealed class SnapshotFixture : IDisposable
     {
@@ -32,6 +33,11 @@ namespace Syvetix.Tests
                 data.Liabilities.Rows.Add("111111111", "US", "Withholding", "2026-04-15", null, "300");
                 data.PayrollTaxTable.Rows.Add("111111111", "NJ", "2026-05-01", "80", "75");
                 data.Vendor1099Info.Rows.Add("111111111", "V1", "B", "NJ", null, "15", "2500");
+                // A section the MagDataSet schema lacks.
+                var histories = data.Tables.Add("PaymentHistoryInfo");
+                foreach (string column in new[] { "CompanyID", "Jurisdiction", "Type", "PaymentDate", "LiabilityPaidThroughDate", "PaymentAmount" })
+                    histories.Columns.Add(column);
+                histories.Rows.Add("111111111", "US-GA", "Withholding", "2026-04-20", "2026-04-15", "500");
                 var xml = new MemoryStream();
                 data.WriteXml(xml);
                 SnapshotID = XmlToSqlSnapshot.LoadXmlToSqlSnapshot(xml.ToArray(), ConnectionString, 7, "US", "W2", "Alpha Co", "Filing");
@@ -116,6 +122,7 @@ namespace Syvetix.Tests
             Assert.Equal(430m, provider.TotalLiability(Alpha, "US-GA", "Withholding"));
             Assert.Equal(-50m, provider.TotalLiability(Alpha, "US-GA", "Withholding", "Job Tax Credit"));
             Assert.Equal(-50m, provider.TotalLiabilityBetweenDates(Alpha, "US-GA", "Withholding", null, new DateTime(2026, 5, 15), new DateTime(2026, 5, 15)));
+            Assert.Equal(500m, provider.TotalPaymentHistory(Alpha, "US-GA", "Withholding"));
 
             Assert.Empty(provider.Vendor1099Bs(Beta, null));
             Assert.Equal(2500m, provider.Total1099BColumn(Alpha, null, "PaymentAmount1"));
