@@ -20,9 +20,16 @@ namespace Syvetix.EFP
             this.CompanyID = companyID;
         }
 
+        public EFPTotal(string totalName, object value, string companyID, TotalType typeOfTotal)
+            : this(totalName, value, companyID)
+        {
+            this.TypeOfTotal = typeOfTotal;
+        }
+
         public string CompanyID { get; set; }
         public string TotalName { get; set; }
         public object Value { get; set; }
+        public TotalType TypeOfTotal { get; set; }
 
         public string UnformattedString
         {

@@ -21,7 +21,12 @@ namespace Syvetix.EFP
         Script,
         Data,
         Validation,
-        Other
+        Other,
+        Exception,
+        ParsingError,
+        Message,
+        Company,
+        DataProcessing
     }
 
     /// <summary>
