@@ -927,7 +927,7 @@ namespace Syvetix.EFP
             }
             List<string> suffixes = new List<string>()
             {
-                "PR", "Pr", "pr", "MD", "Md", "md", "III", "iii", "JR", "Jr", "jr","JR.", "Jr.", "jr.", "SR", "Sr", "sr", "SR.", "Sr.", "sr.", "DVM", "Dvm", "dvmr", "LPN", "Lpn", "lpn"
+                "PR", "Pr", "pr", "MD", "Md", "md", "III", "iii", "JR", "Jr", "jr","JR.", "Jr.", "jr.", "SR", "Sr", "sr", "SR.", "Sr.", "sr.", "DVM", "Dvm", "dvm", "LPN", "Lpn", "lpn"
             };
 
             value = value.TrimEnd();
@@ -1218,15 +1218,14 @@ namespace Syvetix.EFP
 
             public override int GetHashCode()
             {
-                // The hash comes from ToString, which formats the full DateTime including time.
-                // Two keys on the same day but at different times are Equal yet hash differently,
-                // so the date passed in should have no time part.
+                // The hash comes from ToString, which formats the date without its time, as Equals
+                // compares it.
                 return this.ToString().GetHashCode();
             }
 
             public override string ToString()
             {
-                return string.Format("LiabilityDate:{0}, Jurisdiction:{1}, Type:{2}, SubType{3}", this.LiabilityDate, this.Jurisdiction, this.Type, this.SubType);
+                return string.Format("LiabilityDate:{0}, Jurisdiction:{1}, Type:{2}, SubType{3}", this.LiabilityDate.Date, this.Jurisdiction, this.Type, this.SubType);
             }
 
         }
@@ -1273,8 +1272,8 @@ namespace Syvetix.EFP
             // type and subtype. Each key yields one row.
             Dictionary<LiabilityKey, Dictionary<string, object>> returnRows = new Dictionary<LiabilityKey, Dictionary<string, object>>();
 
-            //Loop through the liabilities
-            foreach (var data in dataProvider.Liabilities(GetString("CompanyID"), Jurisdiction, Type, SubType))
+            //Loop through copies of the liabilities (the provider's rows stay as they are)
+            foreach (var data in dataProvider.Liabilities(GetString("CompanyID"), Jurisdiction, Type, SubType).Select(r => new Dictionary<string, object>(r)))
             {
                 // Only positive liabilities take part. Zero or negative rows are dropped before
                 // keying.
@@ -1284,7 +1283,7 @@ namespace Syvetix.EFP
                 }
 
                 var liabilityDate = (DateTime)data["LiabilityDate"];
-                var jursidiction = data.GetString("Jursidiction");
+                var jursidiction = data.GetString("Jurisdiction");
                 var type = data.GetString("Type");
                 var subtype = data.GetString("SubType");
 
@@ -1306,7 +1305,7 @@ namespace Syvetix.EFP
                 returnRows.Add(key,data);
             }
 
-            var payments = dataProvider.PaymentHistories(GetString("CompanyID"), Jurisdiction, Type, SubType);
+            var payments = dataProvider.PaymentHistories(GetString("CompanyID"), Jurisdiction, Type, SubType).Select(r => new Dictionary<string, object>(r));
 
             foreach (var data in payments)
             {
@@ -1321,7 +1320,7 @@ namespace Syvetix.EFP
                 // LiabilityDate falls on that same day.
                 var liabilityDate = (DateTime)data["LiabilityPaidThroughDate"];
                 var paymentDate = (DateTime)data["PaymentDate"];
-                var jursidiction = data.GetString("Jursidiction");
+                var jursidiction = data.GetString("Jurisdiction");
                 var type = data.GetString("Type");
                 var subtype = data.GetString("SubType");
 
@@ -1398,18 +1397,16 @@ namespace Syvetix.EFP
                 // cast.
                 if (data.ContainsKey("LiabilityDate") && data.ContainsKey("LiabilityAmount") && data["LiabilityDate"] != null && data["LiabilityAmount"] != null)
                 {
-                    // Consecutive rows with the same LiabilityDate are summed into the first row
-                    // of that run. This relies on the provider returning rows ordered by date; a
-                    // date that appears again later starts a new row.
+                    // Consecutive rows with the same LiabilityDate are summed into a copy of the
+                    // first row of that run. This relies on the provider returning rows ordered by
+                    // date; a date that appears again later starts a new row.
                     if (currentDate == (DateTime)data["LiabilityDate"])
                     {
-                        // The running sum is written into the provider's own first row dictionary,
-                        // not into a copy.
                         currentData["LiabilityAmount"] = (decimal)currentData["LiabilityAmount"] + (decimal)data["LiabilityAmount"];
                     }
                     else
                     {
-                        currentData = data;
+                        currentData = new Dictionary<string, object>(data);
                         results.Add(currentData);
                     }
 
@@ -1811,9 +1808,11 @@ namespace Syvetix.EFP
             DateTime EndDate = StartDate.AddMonths(1).AddDays(-1); //Need just the month selected
 
             // There are six credit subtypes, so indexes 1 and 2 always exist in the sorted array.
+            // Credits are negative liabilities (as the GA totaler reads them), so each is negated
+            // and the largest credit sorts first.
             foreach (var key in GaCreditCodes.Keys)
             {
-                values.Add(key, dataProvider.TotalLiabilityBetweenDates(GetString("CompanyID"), jurisdiction, type, key, StartDate, EndDate));
+                values.Add(key, -dataProvider.TotalLiabilityBetweenDates(GetString("CompanyID"), jurisdiction, type, key, StartDate, EndDate));
             }
 
             // Sorting is by amount, largest first. Ties keep dictionary order, which is the
@@ -1859,9 +1858,11 @@ namespace Syvetix.EFP
             DateTime StartDate = new DateTime(_reportingDate.Year, _reportingDate.Month, 1).AddMonths(monthOffset);
             DateTime EndDate = StartDate.AddMonths(1).AddDays(-1); //Need just the month selected
 
+            // Credits are negative liabilities (as the GA totaler reads them), so each is negated
+            // and the largest credit sorts first.
             foreach (var key in GaCreditCodes.Keys)
             {
-                values.Add(key, dataProvider.TotalLiabilityBetweenDates(GetString("CompanyID"), jurisdiction, type, key, StartDate, EndDate));
+                values.Add(key, -dataProvider.TotalLiabilityBetweenDates(GetString("CompanyID"), jurisdiction, type, key, StartDate, EndDate));
             }
 
             var value = values.OrderByDescending(a => a.Value).ToArray()[Index - 1].Value;
@@ -2257,7 +2258,7 @@ namespace Syvetix.EFP
         /// <summary>
         /// Totals a numeric column on the 1099C table
         /// </summary>
-        [Syvetix.Common.XmlExecutor.AtlasType("1099-S")]
+        [Syvetix.Common.XmlExecutor.AtlasType("1099-C")]
         [Syvetix.Common.XmlExecutor.Jurisdiction("US")]
         [Syvetix.Common.XmlExecutor.Method("Returns the sum (total) of a numeric column on the 1099C table.")]
         public decimal Total1099CColumn(string value)
@@ -3089,9 +3090,8 @@ namespace Syvetix.EFP
                 var valueTag = this.LastGetValue;
 
                 // The value argument becomes the error message. LastGetValue records which tag was
-                // being read when the check failed. The Severity parameter is not applied; the
-                // error is always logged as Error.
-                Errors.Add(new EFPError(value, EFPErrorType.ParsingError, EFPErrorSeverity.Error, GetString("CompanyID"), GetEmployeeOrVendorID(), GetFriendlyEmployeeOrCompany(), valueTag, null, ErrorID));
+                // being read when the check failed. The error takes the Severity given.
+                Errors.Add(new EFPError(value, EFPErrorType.ParsingError, (EFPErrorSeverity)Severity, GetString("CompanyID"), GetEmployeeOrVendorID(), GetFriendlyEmployeeOrCompany(), valueTag, null, ErrorID));
             }
 
             return Text;

@@ -44,8 +44,8 @@ namespace Syvetix.EFP
 
         public override Rows Employees(string companyID) { return GetFederalEmployees(companyID); }
         public override Rows FederalEmployees(string companyID) { return GetFederalEmployees(companyID); }
-        public override Rows EmployeesForState(string companyID, string state) { return GetEmployeeForStateDetails(companyID, null, state); }
-        public Rows EmployeeForState(string companyID, string employeeID, string state) { return GetEmployeeForStateDetails(companyID, employeeID, state); }
+        public override Rows EmployeesForState(string companyID, string state) { return GetEmployeeForStateDetails(companyID, null, All(state)); }
+        public Rows EmployeeForState(string companyID, string employeeID, string state) { return GetEmployeeForStateDetails(companyID, employeeID, All(state)); }
 
         public override Rows EmployeesForLocal(string companyID, string state, string localCode, string municipalityCode = null)
         {
@@ -79,10 +79,10 @@ namespace Syvetix.EFP
         public override Rows Vendor1099Ints(string companyID, string state) { return Read("ESP_GetVendor1099Ints", "CompanyID", companyID, "State", state); }
         public override Rows Vendor1099Oids(string companyID, string state) { return Read("ESP_GetVendor1099Oids", "CompanyID", companyID, "State", state); }
         public override Rows Vendor1099Patrs(string companyID, string state) { return Read("ESP_GetVendor1099Patrs", "CompanyID", companyID, "State", state); }
-        public override Rows Vendor1099Bs(string companyID, string state) { return GetVendor1099Bs(companyID, state); }
+        public override Rows Vendor1099Bs(string companyID, string state) { return GetVendor1099Bs(companyID, All(state)); }
         public override Rows Vendor1099Rs(string companyID, string state) { return Read("ESP_GetVendor1099Rs", "CompanyID", companyID, "State", state); }
         public override Rows Vendor1099Ks(string companyID, string state) { return Read("ESP_GetVendor1099Ks", "CompanyID", companyID, "State", state); }
-        public override Rows VendorW2Gs(string companyID, string state) { return GetVendorW2Gs(companyID, state); }
+        public override Rows VendorW2Gs(string companyID, string state) { return GetVendorW2Gs(companyID, All(state)); }
         public override Rows Vendor1099Ss(string companyID) { return GetVendor1099s(companyID); }
         public override Rows Vendor1099Cs(string companyID) { return Read("ESP_GetVendor1099Cs", "CompanyID", companyID); }
         public override Rows Vendor1098s(string companyID) { return Read("ESP_GetVendor1098s", "CompanyID", companyID); }
@@ -95,6 +95,9 @@ namespace Syvetix.EFP
         public override Rows RecipientT5s(string companyID) { return GetRecipientT5s(companyID); }
 
         static bool IsSubmitter(Row company) { return HasInformation(company, "IsSubmitter"); }
+
+        /// <summary>An empty state means all, as null does for the cached lookups' keys.</summary>
+        static string All(string state) { return string.IsNullOrEmpty(state) ? null : state; }
 
         Rows Tax(string procedure, string companyID, string jurisdiction, string type, string subType)
         {

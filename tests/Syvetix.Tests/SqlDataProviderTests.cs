@@ -13,9 +13,10 @@ namespace Syvetix.Tests
     /// payment history added, loaded through XmlToSqlSnapshot into the ESP schema
     /// (EFP/ESPSnapshot.sql) on the SQL Server stand-in.
     /// </summary>
-    public sealed class SnapshotFixture : IDisposable
+    public class SnapshotFixture : IDisposable
     {
         readonly SqlServerStandIn server = new SqlServerStandIn();
+        readonly string extract;
         public readonly string ConnectionString;
         public readonly int SnapshotID;
 
@@ -25,28 +26,38 @@ namespace Syvetix.Tests
             {
                 ConnectionString = server.ConnectionString("ESP");
                 server.RunScript("EFP/ESPSnapshot.sql", "ESP");
-                var data = new MagDataSet();
-                data.ReadXml(SyvetixCenterTests.Extract());
-                data.Liabilities.Rows.Add("111111111", "US-GA", "Withholding", "2026-04-15", null, "500", "9000");
-                data.Liabilities.Rows.Add("111111111", "US-GA", "Withholding", "2026-05-15", "Job Tax Credit", "-50");
-                data.Liabilities.Rows.Add("111111111", "US-GA", "Withholding", "2026-06-15", "Film Credit", "-20");
-                data.Liabilities.Rows.Add("111111111", "US", "Withholding", "2026-04-15", null, "300");
-                data.PayrollTaxTable.Rows.Add("111111111", "NJ", "2026-05-01", "80", "75");
-                data.Vendor1099Info.Rows.Add("111111111", "V1", "B", "NJ", null, "15", "2500");
-                // A section the MagDataSet schema lacks.
-                var histories = data.Tables.Add("PaymentHistoryInfo");
-                foreach (string column in new[] { "CompanyID", "Jurisdiction", "Type", "PaymentDate", "LiabilityPaidThroughDate", "PaymentAmount" })
-                    histories.Columns.Add(column);
-                histories.Rows.Add("111111111", "US-GA", "Withholding", "2026-04-20", "2026-04-15", "500");
-                var xml = new MemoryStream();
-                data.WriteXml(xml);
-                SnapshotID = XmlToSqlSnapshot.LoadXmlToSqlSnapshot(xml.ToArray(), ConnectionString, 7, "US", "W2", "Alpha Co", "Filing");
+                extract = SyvetixCenterTests.Extract();
+                SnapshotID = Load(data =>
+                {
+                    data.Liabilities.Rows.Add("111111111", "US-GA", "Withholding", "2026-04-15", null, "500", "9000");
+                    data.Liabilities.Rows.Add("111111111", "US-GA", "Withholding", "2026-05-15", "Job Tax Credit", "-50");
+                    data.Liabilities.Rows.Add("111111111", "US-GA", "Withholding", "2026-06-15", "Film Credit", "-20");
+                    data.Liabilities.Rows.Add("111111111", "US", "Withholding", "2026-04-15", null, "300");
+                    data.PayrollTaxTable.Rows.Add("111111111", "NJ", "2026-05-01", "80", "75");
+                    data.Vendor1099Info.Rows.Add("111111111", "V1", "B", "NJ", null, "15", "2500");
+                    // A section the MagDataSet schema lacks.
+                    var histories = data.Tables.Add("PaymentHistoryInfo");
+                    foreach (string column in new[] { "CompanyID", "Jurisdiction", "Type", "PaymentDate", "LiabilityPaidThroughDate", "PaymentAmount" })
+                        histories.Columns.Add(column);
+                    histories.Rows.Add("111111111", "US-GA", "Withholding", "2026-04-20", "2026-04-15", "500");
+                });
             }
             catch
             {
                 server.Dispose();
                 throw;
             }
+        }
+
+        /// <summary>Loads the JALRARA XML, changed, into a new snapshot.</summary>
+        public int Load(Action<MagDataSet> change)
+        {
+            var data = new MagDataSet();
+            data.ReadXml(extract);
+            change(data);
+            var xml = new MemoryStream();
+            data.WriteXml(xml);
+            return XmlToSqlSnapshot.LoadXmlToSqlSnapshot(xml.ToArray(), ConnectionString, 7, "US", "W2", "Alpha Co", "Filing");
         }
 
         public void Dispose() { server.Dispose(); }
