@@ -28,5 +28,14 @@ namespace Syvetix.EFP
 			else
 				return 0;
 		}
+
+		/// <summary>
+		/// The value's text; null for a missing key or a null value.
+		/// </summary>
+		public static string GetString(this IDictionary<string, object> dict, string key)
+		{
+			object value;
+			return dict.TryGetValue(key, out value) && value != null ? value.ToString() : null;
+		}
 	}
 }

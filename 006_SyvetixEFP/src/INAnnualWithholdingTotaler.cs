@@ -1,8 +1,6 @@
 namespace Syvetix.EFP
 {
-	using DataProvider.Types;
 	using Syvetix.EFP.EFPCommon.EFPWebServiceSpace;
-	using Syvetix.Types.EFileCreator;
 	using System;
 	using System.Collections.Generic;
 	using System.Data;
@@ -71,7 +69,7 @@ namespace Syvetix.EFP
 	
 				// For the DMF workspace, no payments total is added and the payment check is
 				// skipped.
-				if (sourceWorkspaceType != DataProvider.Types.SourceWorkspaceType.DMF)
+				if (sourceWorkspaceType != SourceWorkspaceType.DMF)
 				{
 					var annualStatePaymentsMade = dataProvider.TotalPaymentHistory(companyId, eFiling.Jurisdiction, "Withholding", null);
 					totals.Add(new EFPTotal("Annual State & Local Payments Made", annualStatePaymentsMade, companyId, TotalType.IN_StateWithholdingTaxAndLocalTax));

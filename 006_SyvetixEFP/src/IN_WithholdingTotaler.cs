@@ -153,6 +153,7 @@ namespace Syvetix.EFP
                     string errString = String.Format("The total amount of IN Local Tax is {0} but the total amount of IN County Tax is {1}.  These numbers should be the same.  Possibly you have incorrectly mapped one or more of your local IN tax codes.",
                         totalCountyTaxWithheld.ToString("c"),
                         totalLocalTaxSum.ToString("c"));
+                    additionalErrors.Add(new EFPError(errString, EFPErrorType.Validation, EFPErrorSeverity.Warning, companyID));
                 }
 
 

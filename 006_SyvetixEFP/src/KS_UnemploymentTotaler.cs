@@ -40,7 +40,7 @@ namespace Syvetix.EFP
                 decimal penalty = dataProvider.TotalLiability(companyId, jurisdiction, "Unemployment", "Penalty");
                 decimal lateFilingFee = dataProvider.TotalLiability(companyId, jurisdiction, "Unemployment", "Late Filing Penalty");
                 decimal previousUnderpayment = dataProvider.TotalLiability(companyId, jurisdiction, "Unemployment", "Previous Underpayment");
-                decimal credit = dataProvider.TotalLiability(companyId, jurisdiction, "Unemployment", "Credit");
+                decimal credit = -dataProvider.TotalLiability(companyId, jurisdiction, "Unemployment", "Credit");
                 decimal totalAmountDue = employerTax + penalty - credit;
                 decimal totalPaymentHistory = dataProvider.TotalPaymentHistory(companyId, jurisdiction, "Unemployment");
 

@@ -63,11 +63,10 @@ namespace Syvetix.EFP
 				decimal additionalAssessmentDue = dataProvider.TotalLiability(companyID, jurisdiction, "Unemployment", "Additional Assessment");
 				decimal penaltyDue = dataProvider.TotalLiability(companyID, jurisdiction, "Unemployment", "Penalty");
 				decimal interestDue = dataProvider.TotalLiability(companyID, jurisdiction, "Unemployment", "Interest");
-				// Prior-quarter amounts come from payment history, not from liabilities.
-				decimal amountDueForPriorQuarters = dataProvider.TotalPaymentHistory(companyID, jurisdiction, "Previous Underpayment");
+				decimal amountDueForPriorQuarters = dataProvider.TotalLiability(companyID, jurisdiction, "Unemployment", "Previous Underpayment");
 				// The credit is negated to give a positive amount. A stored -25.00 becomes 25.00
 				// and is then subtracted in totalDue.
-				decimal availableCreditFromPriorQuarters = -dataProvider.TotalPaymentHistory(companyID, jurisdiction, "Credit");
+				decimal availableCreditFromPriorQuarters = -dataProvider.TotalLiability(companyID, jurisdiction, "Unemployment", "Credit");
 				// For example, with employer 300, fee 10, penalty 0, interest 0, assessment 5,
 				// prior 20 and credit 25, totalDue is 300 + 10 + 0 + 0 + 5 + 20 - 25 = 310.
 				decimal totalDue = employerDue + workforceEnhancementDue + penaltyDue + interestDue + additionalAssessmentDue + amountDueForPriorQuarters - availableCreditFromPriorQuarters;

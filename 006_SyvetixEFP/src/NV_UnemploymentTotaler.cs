@@ -129,7 +129,7 @@ namespace Syvetix.EFP
                 decimal interest = dataProvider.TotalLiability(companyId, jurisdiction, "Unemployment", "Interest");
 
                 //(24) Prior Credit: If an overpayment has been reported to the Department, and no credit has been requested, then the amount should appear hatched into the like section.
-                decimal credit = -dataProvider.TotalPaymentHistory(companyId, jurisdiction, "Credit", null);
+                decimal credit = -dataProvider.TotalLiability(companyId, jurisdiction, "Unemployment", "Credit");
 
                 //(26) Total Payment Due Should combine all the amounts as indicated by the taxpayer on either form (default)
                 decimal totalLiability = (totalUnemploymentLiability + totalCareerEnhancementLiability + totalBondLiability + totalLatePenalty + interest + totalLatePenaltyAfterTenDays) - credit;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Dynamic;
 using Syvetix.EFP.EFPCommon.EFPWebServiceSpace;
-using Syvetix.EFP.Submission; using Syvetix.EFP.Automation.Submission;
 
 namespace Syvetix.EFP
 {

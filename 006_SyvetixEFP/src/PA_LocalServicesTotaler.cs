@@ -1,8 +1,6 @@
 namespace Syvetix.EFP
 {
-	using DataProvider.Types;
 	using Syvetix.EFP.EFPCommon.EFPWebServiceSpace;//FilingInfo
-	using Syvetix.Types.EFileCreator;//SubmissionType
 	using System;
 	using System.Collections.Generic;
 	

@@ -115,9 +115,7 @@ namespace Syvetix.EFP
                 // The cast throws when CompanyID is not a string.
                 string companyId = (string)company["CompanyID"];
                 totals.Add(new EFPTotal("Total Vendors", dataProvider.TotalVendors(companyId), companyId, TotalType.TOTAL_CALCULATED_FIELD_USE_FORM));
-                // The amount is read through Total1098TColumn, even though this totaler is for
-                // 1098-E.
-                totals.Add(new EFPTotal("Box 1: Student Loan Interest", dataProvider.Total1098TColumn(companyId, "StudentLoanInterest"), companyId, TotalType.T1098_E_STUDENT_LOAN_INTEREST));
+                totals.Add(new EFPTotal("Box 1: Student Loan Interest", dataProvider.Total1098EColumn(companyId, "StudentLoanInterest"), companyId, TotalType.T1098_E_STUDENT_LOAN_INTEREST));
             }
             return totals;
         }

@@ -1,8 +1,6 @@
 using System;
-using Syvetix.EFP.EFPCommon.DataContracts;
 using Syvetix.EFP.EFPCommon.EFPWebServiceSpace;
 using Syvetix.EFP.Totalers;
-using Syvetix.EFP.Utilities;
 
 namespace Syvetix.EFP
 {

@@ -1,8 +1,6 @@
 namespace Syvetix.EFP
 {
-	using DataProvider.Types;
 	using Syvetix.EFP.EFPCommon.EFPWebServiceSpace;
-	using Syvetix.Types.EFileCreator;
 	using System;
 	using System.Collections.Generic;
 	using System.Data;
@@ -65,7 +63,7 @@ namespace Syvetix.EFP
 				totals.Add(new EFPTotal("Annual State Tax Withheld", totalStateTaxWithheld, companyId, TotalType.NetPayrollTax));
 				
 				// For the DMF workspace, no payments total is added and no payment check is made.
-				if (sourceWorkspaceType != DataProvider.Types.SourceWorkspaceType.DMF)
+				if (sourceWorkspaceType != SourceWorkspaceType.DMF)
 				{
 					var annualStatePaymentsMade = dataProvider.TotalPaymentHistory(companyId, eFiling.Jurisdiction, "Withholding", null);
 					// The total type here is the Indiana one even for other states; only the label

@@ -1,8 +1,6 @@
 namespace Syvetix.EFP
 {
-	using DataProvider.Types;
 	using Syvetix.EFP.EFPCommon.EFPWebServiceSpace;
-	using Syvetix.Types.EFileCreator;
 	using System;
 	using System.Collections.Generic;
 	using System.Data;

@@ -93,9 +93,7 @@ namespace Syvetix.EFP
 					totals.Add(new EFPTotal("Annual State Tax Withheld", annualStateTaxWithheld, coID, TotalType.AnnualTaxWithheldTotal));
 					totals.Add(new EFPTotal("Annual State Payments Made", monthlyPaymentsMade, coID, TotalType.ThirdMonthTotal));
 
-					// The annual branch checks payments against the quarterly withheld total, not
-					// annualStateTaxWithheld.
-					ValidationHelper.ValidatePaymentsEqualLiabilities(stateToSend, monthlyPaymentsMade, additionalErrors, coName);
+					ValidationHelper.ValidatePaymentsEqualLiabilities(annualStateTaxWithheld, monthlyPaymentsMade, additionalErrors, coName);
 				}
 				else
 				{

@@ -285,8 +285,11 @@ WHERE x.SnapshotID = @SnapshotID
     AND (ISNULL(@EmployeeID, '') = '' OR x.EmployeeID = @EmployeeID)
     AND (ISNULL(@State, '') = '' OR x.State = @State)
 GO
+-- A local row also carries its employee's worksite, PSD code and address under the names the PA Act 32 validators
+-- read: lWorksiteID, lhPSDCode, lhAddress1 (oWorksiteID, ohPSDCode for the other local taxes).
 CREATE PROCEDURE ESP_GetEmployeesLocalW2s @SnapshotID int, @CompanyID varchar(100) = NULL AS
-SELECT l.*, e.*, f.*, w.*, s.*, o.* FROM ESP_LocalW2s l
+SELECT l.*, e.*, f.*, w.*, s.*, o.*, e.WorksiteID AS lWorksiteID, e.ePSDCode AS lhPSDCode, e.eAddress1 AS lhAddress1
+    FROM ESP_LocalW2s l
     LEFT JOIN ESP_Employees e ON e.SnapshotID = l.SnapshotID AND e.CompanyID = l.CompanyID AND e.EmployeeID = l.EmployeeID
     LEFT JOIN ESP_FederalW2s f ON f.SnapshotID = l.SnapshotID AND f.CompanyID = l.CompanyID AND f.EmployeeID = l.EmployeeID
     LEFT JOIN ESP_StateW2s w ON w.SnapshotID = l.SnapshotID AND w.CompanyID = l.CompanyID AND w.EmployeeID = l.EmployeeID AND w.State = l.State
@@ -296,7 +299,7 @@ WHERE l.SnapshotID = @SnapshotID
     AND (ISNULL(@CompanyID, '') = '' OR l.CompanyID = @CompanyID)
 GO
 CREATE PROCEDURE ESP_GetEmployeesLocalOthers @SnapshotID int, @CompanyID varchar(100) = NULL AS
-SELECT x.*, e.*, f.* FROM ESP_LocalOthers x
+SELECT x.*, e.*, f.*, e.WorksiteID AS oWorksiteID, e.ePSDCode AS ohPSDCode FROM ESP_LocalOthers x
     LEFT JOIN ESP_Employees e ON e.SnapshotID = x.SnapshotID AND e.CompanyID = x.CompanyID AND e.EmployeeID = x.EmployeeID
     LEFT JOIN ESP_FederalW2s f ON f.SnapshotID = x.SnapshotID AND f.CompanyID = x.CompanyID AND f.EmployeeID = x.EmployeeID
 WHERE x.SnapshotID = @SnapshotID

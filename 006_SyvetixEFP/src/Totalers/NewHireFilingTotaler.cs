@@ -1,7 +1,6 @@
 using System;
 using Syvetix.EFP.EFPCommon.EFPWebServiceSpace;
 using Syvetix.EFP.Totalers;
-using Syvetix.EFP.Utilities;
 
 namespace Syvetix.EFP.Totalers
 {

@@ -56,6 +56,14 @@ namespace Syvetix.EFP.Totalers
         }
 
         /// <summary>
+        /// As the generic filing totalers, after every other totaler.
+        /// </summary>
+        public int Priority
+        {
+            get { return 5; }
+        }
+
+        /// <summary>
         /// Gets totaled value for Liabiltiies
         /// </summary>
         /// <param name="dataProvider">The data provider.</param>

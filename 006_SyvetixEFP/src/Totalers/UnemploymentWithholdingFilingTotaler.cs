@@ -1,6 +1,5 @@
 using System;
 using Syvetix.EFP.EFPCommon.EFPWebServiceSpace;
-using Syvetix.EFP.Utilities;
 
 namespace Syvetix.EFP.Totalers
 {

@@ -1,0 +1,25 @@
+using System.Xml.Serialization;
+
+namespace Syvetix.EFP.EFPCommon.EFPWebServiceSpace
+{
+    /// <summary>
+    /// A filing of the EFP web service's catalogue, as totalers and validators read it: its jurisdiction ("US",
+    /// "US-OH", "US-PA-..."), its frequency ("Monthly", "Quarterly", "Annual", ... or "Calculated", which a totaler
+    /// replaces by the frequency of the reporting dates) and its name.
+    /// </summary>
+    [XmlType(Namespace = DataProviderField.Ns)]
+    public class FilingInfo
+    {
+        public string Jurisdiction { get; set; }
+        public string DefaultFrequency { get; set; }
+        public string FriendlyName { get; set; }
+    }
+
+    /// <summary>
+    /// A payment of the EFP web service, handed to the validators with its filing.
+    /// </summary>
+    [XmlType(Namespace = DataProviderField.Ns)]
+    public class PaymentInfo
+    {
+    }
+}
