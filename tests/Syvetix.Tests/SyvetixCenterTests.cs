@@ -59,7 +59,7 @@ namespace Syvetix.Tests
             return ds.Tables[table].Select(filter)[0][column].ToString();
         }
 
-        static readonly object extracting = new object();
+        internal static readonly object extracting = new object();
 
         /// <summary>
         /// Runs the layout-6 extract with the SSA PIN AB12CD34 and returns the final XML's path; one at a time, as the
