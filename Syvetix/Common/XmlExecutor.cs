@@ -157,7 +157,7 @@ namespace Syvetix.Common
                 if (x is SpecException)
                     Errors.Add(new EFPError("Spec " + x.Message, EFPErrorType.Exception));
                 else
-                    Fail(current, EFPErrorType.Exception, x.Message);
+                    Fail(current, EFPErrorType.Exception, (x is TargetInvocationException ? x.InnerException : x).Message);
                 return false;
             }
         }
@@ -206,7 +206,7 @@ namespace Syvetix.Common
         }
 
         /// <summary>"line L, position P" of a node of the spec, and offset characters into an attribute's value.</summary>
-        protected static string Where(XObject node, int offset = 0)
+        static string Where(XObject node, int offset = 0)
         {
             var line = (IXmlLineInfo)node;
             int position = line.LinePosition + (node is XAttribute ? ((XAttribute)node).Name.LocalName.Length + 2 + offset : 0);
