@@ -181,6 +181,8 @@ namespace Syvetix.Tests
             // Saved wizard states go to XDG_DATA_HOME/Syvetix under Mono.
             string xdg = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", home);
+            // The local lookups in Bin are SyvetixCenterTests.Extract's too, which snapshot fixtures run meanwhile.
+            System.Threading.Monitor.Enter(SyvetixCenterTests.extracting);
             foreach (string f in LocalFiles)
                 File.Delete(Path.Combine(Bin, f));
             try
@@ -237,6 +239,7 @@ namespace Syvetix.Tests
                 Environment.SetEnvironmentVariable("XDG_DATA_HOME", xdg);
                 foreach (string f in LocalFiles.Concat(new[] { "JALRARA.xml", "out.xml" }))
                     File.Delete(Path.Combine(Bin, f));
+                System.Threading.Monitor.Exit(SyvetixCenterTests.extracting);
                 if (Directory.Exists(home))
                     Directory.Delete(home, true);
             }
@@ -245,6 +248,7 @@ namespace Syvetix.Tests
         [Fact]
         public void LocalW2PagesRewriteOldMarionRowsDropMarionPairsAndKeepCodesUnique()
         {
+            System.Threading.Monitor.Enter(SyvetixCenterTests.extracting);
             File.WriteAllLines(Path.Combine(Bin, "LocalMappingFile.dat"), new[] { "M1\tMarion County\tIN\t12", "L1\tNEWARK\tNJ\t0714" });
             File.WriteAllLines(Path.Combine(Bin, "LocalityIds.dat"), new[] { "IN\tMarion\tMC-1", "NJ\tNEWARK\tNWK-77" });
             try
@@ -289,6 +293,7 @@ namespace Syvetix.Tests
             {
                 foreach (string f in LocalFiles)
                     File.Delete(Path.Combine(Bin, f));
+                System.Threading.Monitor.Exit(SyvetixCenterTests.extracting);
             }
         }
     }
