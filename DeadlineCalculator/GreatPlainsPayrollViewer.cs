@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
 using System.Data.SqlTypes;
+using Syvetix.GSUtils;
 
 namespace Syvetix.EFP.DeadlineCalculator
 {
@@ -13,17 +14,18 @@ namespace Syvetix.EFP.DeadlineCalculator
     public class GreatPlainsPayrollViewer : IPayrollViewer
     {
         private static readonly TypeJur federalWithholding = new TypeJur("Withholding", "US");
+        private const string systemDatabase = "DYNAMICS";
+        private string server;
         private string database;
-        private string connectionString;
-        private string systemConnectionString;
+        private string user;
+        private string password;
 
         public GreatPlainsPayrollViewer(string server, string database, string user, string password)
         {
-            // TODO step 2: GreatPlains.GetSqlConnection(server, database, user, password) opens the same connection.
-            SyvetixCenter.GPUtils.SetConnectionInfo(server, database, user, password);
+            this.server = server;
             this.database = database;
-            connectionString = SyvetixCenter.GPUtils.SqlConnectionString;
-            systemConnectionString = SyvetixCenter.GPUtils.SqlSystemConnectionString;
+            this.user = user;
+            this.password = password;
         }
 
         public PayrollSources PayrollViewerID
@@ -34,7 +36,7 @@ namespace Syvetix.EFP.DeadlineCalculator
         public List<TypeJur> GetAllEFPTypeJurs()
         {
             List<TypeJur> tjs = new List<TypeJur>();
-            foreach (DataRow row in Run(connectionString, "select distinct [Type], Jurisdiction from EFP_LiabilitiesWithSubTypes", SqlUtils2.ExecuteToDataTable).Rows)
+            foreach (DataRow row in Run(database, "select distinct [Type], Jurisdiction from EFP_LiabilitiesWithSubTypes", SqlUtils2.ExecuteToDataTable).Rows)
                 tjs.Add(new TypeJur(((string)row[0]).Trim(), ((string)row[1]).Trim()));
             tjs.Sort();
             return tjs;
@@ -42,7 +44,7 @@ namespace Syvetix.EFP.DeadlineCalculator
 
         public LiabilityAmount GetPaymentLiability(TypeJur pk, DateTime starting, DateTime ending)
         {
-            decimal? amount = Run(connectionString, "select sum(LiabilityAmount) from EFP_LiabilitiesWithSubTypes where [Type] = @Type and Jurisdiction = @Jurisdiction and [Date] between @BeginDate and @EndDate",
+            decimal? amount = Run(database, "select sum(LiabilityAmount) from EFP_LiabilitiesWithSubTypes where [Type] = @Type and Jurisdiction = @Jurisdiction and [Date] between @BeginDate and @EndDate",
                 SqlUtils2.ExecuteScalarDecimalNullable, "@Type", pk.Type, "@Jurisdiction", pk.Jurisdiction, "@BeginDate", starting, "@EndDate", ending);
             return amount == null ? null : new LiabilityAmount(amount.Value);
         }
@@ -50,7 +52,7 @@ namespace Syvetix.EFP.DeadlineCalculator
         public List<BasicLiability> GetPaymentLiabilitiesGroupedByDate(TypeJur pk, DateTime starting, DateTime ending)
         {
             List<BasicLiability> liabilities = new List<BasicLiability>();
-            foreach (DataRow row in Run(connectionString, "select [Date], sum(LiabilityAmount), sum(SubjectWages) from EFP_LiabilitiesWithSubTypes where [Type] = @Type and Jurisdiction = @Jurisdiction and [Date] between @BeginDate and @EndDate group by [Date] order by [Date]",
+            foreach (DataRow row in Run(database, "select [Date], sum(LiabilityAmount), sum(SubjectWages) from EFP_LiabilitiesWithSubTypes where [Type] = @Type and Jurisdiction = @Jurisdiction and [Date] between @BeginDate and @EndDate group by [Date] order by [Date]",
                 SqlUtils2.ExecuteToDataTable, "@Type", pk.Type, "@Jurisdiction", pk.Jurisdiction, "@BeginDate", starting, "@EndDate", ending).Rows)
                 liabilities.Add(new BasicLiability(pk, (DateTime)row[0], (decimal)row[1], (decimal)row[2]));
             return liabilities.Count == 0 ? null : liabilities;
@@ -64,30 +66,30 @@ namespace Syvetix.EFP.DeadlineCalculator
 
         public bool HasEarningsBetween(string jurisdiction, DateTime start, DateTime end)
         {
-            return Run(connectionString, "select count(*) from EFP_LiabilitiesWithSubTypes where Jurisdiction = @Jurisdiction and [Date] between @BeginDate and @EndDate and SubjectWages > 0",
+            return Run(database, "select count(*) from EFP_LiabilitiesWithSubTypes where Jurisdiction = @Jurisdiction and [Date] between @BeginDate and @EndDate and SubjectWages > 0",
                 SqlUtils2.ExecuteScalarInt, "@Jurisdiction", jurisdiction, "@BeginDate", start, "@EndDate", end) > 0;
         }
 
         public DateTime GetDateOfFirstNewHireAfterLastReportingDate(DateTime lastReportingDate)
         {
-            return Run(connectionString, "select min(STRTDATE) from UPR00100 where STRTDATE > @Date",
+            return Run(database, "select min(STRTDATE) from UPR00100 where STRTDATE > @Date",
                 SqlUtils2.ExecuteScalarDateTimeNullable, "@Date", lastReportingDate) ?? DateTime.MaxValue;
         }
 
         public DateTime GetDateOfLastNewHireInFilingPeriod(DateTime reportingStartDate, DateTime filingDueDate)
         {
-            return Run(connectionString, "select max(STRTDATE) from UPR00100 where STRTDATE >= @BeginDate and STRTDATE < @EndDate",
+            return Run(database, "select max(STRTDATE) from UPR00100 where STRTDATE >= @BeginDate and STRTDATE < @EndDate",
                 SqlUtils2.ExecuteScalarDateTimeNullable, "@BeginDate", reportingStartDate, "@EndDate", filingDueDate) ?? DateTime.MinValue;
         }
 
         public string GetCorporateCountryOfResidency()
         {
-            return Run(systemConnectionString, "select CMPCNTRY from SY01500 where INTERID = @InterID", SqlUtils2.ExecuteScalarString, "@InterID", database)?.Trim();
+            return Run(systemDatabase, "select CMPCNTRY from SY01500 where INTERID = @InterID", SqlUtils2.ExecuteScalarString, "@InterID", database)?.Trim();
         }
 
         public string GetCorporateStateOrProvinceOfResidency()
         {
-            return Run(systemConnectionString, "select STATE from SY01500 where INTERID = @InterID", SqlUtils2.ExecuteScalarString, "@InterID", database)?.Trim();
+            return Run(systemDatabase, "select STATE from SY01500 where INTERID = @InterID", SqlUtils2.ExecuteScalarString, "@InterID", database)?.Trim();
         }
 
         /// <summary>
@@ -137,7 +139,7 @@ namespace Syvetix.EFP.DeadlineCalculator
         /// </summary>
         public DateTime GetFirstDateCompanyAccruedLiability(TypeJur pk)
         {
-            return Run(connectionString, "select min([Date]) from EFP_LiabilitiesWithSubTypes where [Type] = @Type and Jurisdiction = @Jurisdiction",
+            return Run(database, "select min([Date]) from EFP_LiabilitiesWithSubTypes where [Type] = @Type and Jurisdiction = @Jurisdiction",
                 SqlUtils2.ExecuteScalarDateTimeNullable, "@Type", pk.Type, "@Jurisdiction", pk.Jurisdiction) ?? DateTime.MinValue;
         }
 
@@ -146,17 +148,17 @@ namespace Syvetix.EFP.DeadlineCalculator
         /// </summary>
         public DateTime GetLatestDateCompanyAccruedLiability(TypeJur pk)
         {
-            return Run(connectionString, "select max([Date]) from EFP_LiabilitiesWithSubTypes where [Type] = @Type and Jurisdiction = @Jurisdiction",
+            return Run(database, "select max([Date]) from EFP_LiabilitiesWithSubTypes where [Type] = @Type and Jurisdiction = @Jurisdiction",
                 SqlUtils2.ExecuteScalarDateTimeNullable, "@Type", pk.Type, "@Jurisdiction", pk.Jurisdiction) ?? DateTime.MinValue;
         }
 
         /// <summary>
-        /// Runs sql with the given name and value pairs as parameters. Dates beyond SQL Server's datetime
-        /// range (DateTime.MinValue and MaxValue stand for "no limit") are brought to its ends.
+        /// Runs sql in the database of that name with the given name and value pairs as parameters. Dates beyond
+        /// SQL Server's datetime range (DateTime.MinValue and MaxValue stand for "no limit") are brought to its ends.
         /// </summary>
-        private static T Run<T>(string connection, string sql, Func<SqlCommand, T> read, params object[] namesAndValues)
+        private T Run<T>(string databaseName, string sql, Func<SqlCommand, T> read, params object[] namesAndValues)
         {
-            using (SqlConnection conn = new SqlConnection(connection))
+            using (SqlConnection conn = GreatPlains.GetSqlConnection(server, databaseName, user, password))
             using (SqlCommand cmd = new SqlCommand(sql, conn))
             {
                 for (int i = 0; i < namesAndValues.Length; i += 2)
@@ -166,7 +168,6 @@ namespace Syvetix.EFP.DeadlineCalculator
                         value = (DateTime)value < SqlDateTime.MinValue.Value ? SqlDateTime.MinValue.Value : (DateTime)value > SqlDateTime.MaxValue.Value ? SqlDateTime.MaxValue.Value : value;
                     cmd.Parameters.AddWithValue((string)namesAndValues[i], value);
                 }
-                conn.Open();
                 return read(cmd);
             }
         }

@@ -8,12 +8,6 @@ using Xunit;
 
 namespace Syvetix.Tests
 {
-    // TODO when the SQL stand-in (step 3) and the filing catalogue (step 10) land: the payment and filing job tests
-    // through Main.Run on a GP company database holding EFP_LiabilitiesWithSubTypes (Jurisdiction, [Type], [Date],
-    // SubType, LiabilityAmount money, SubjectWages money) with 14 months of Withholding rows for
-    // US-OH-ColumbusCollection plus US-OH over $2000 in the 12 months ending June 30 of the year before,
-    // US-OH-BlueAshCity, US-MO-KansasCity, US-MI-Detriot, US-OH-DublinCity (filed up to a given period end, with a
-    // catalogue entry) and a TJ no worker supports.
     public class DeadlineRuleTests
     {
         /// <summary>
