@@ -53,6 +53,7 @@ namespace SyvetixServices
             { "GetTransmitterControlCode", call =>
                 Table("transmittercodes.tsv").Single(r => r["FilingType"] == Arg(call, "filingType"))["TransmitterControlCode"] },
             { "GetAllDataProviderFields", call => Items(Table("dataproviderfields.tsv"), DataContracts + "DataProviderField") },
+            { "GetAllFilingInfos", call => Items(Table("filings.tsv"), DataContracts + "FilingInfo") },
             // GOWebService
             { "UploadSyncDataFile", UploadSyncDataFile },
         };

@@ -38,5 +38,15 @@ namespace Syvetix.EFP.EFPCommon {
             object[] results = this.Invoke("GetAllDataProviderFields", new object[0]);
             return ((DataProviderField[])(results[0]));
         }
+
+        /// <summary>
+        /// The filing catalogue: every filing the service knows, with its AtlasID, type, jurisdiction and frequency.
+        /// </summary>
+        [SoapDocumentMethodAttribute(Ns + "IEFPWebService/GetAllFilingInfos")]
+        [return: XmlArrayItemAttribute(Namespace=DataProviderField.Ns)]
+        public FilingInfo[] GetAllFilingInfos() {
+            object[] results = this.Invoke("GetAllFilingInfos", new object[0]);
+            return ((FilingInfo[])(results[0]));
+        }
     }
 }

@@ -3,13 +3,16 @@ using System.Xml.Serialization;
 namespace Syvetix.EFP.EFPCommon.EFPWebServiceSpace
 {
     /// <summary>
-    /// A filing of the EFP web service's catalogue, as totalers and validators read it: its jurisdiction ("US",
+    /// A filing of the EFP web service's catalogue (GetAllFilingInfos), as builds, totalers and validators read it: its
+    /// AtlasID, its type ("Withholding", "Annual Withholding", "Unemployment", "1099-MISC", ...), its jurisdiction ("US",
     /// "US-OH", "US-PA-..."), its frequency ("Monthly", "Quarterly", "Annual", ... or "Calculated", which a totaler
     /// replaces by the frequency of the reporting dates) and its name.
     /// </summary>
     [XmlType(Namespace = DataProviderField.Ns)]
     public class FilingInfo
     {
+        public int AtlasID { get; set; }
+        public string Type { get; set; }
         public string Jurisdiction { get; set; }
         public string DefaultFrequency { get; set; }
         public string FriendlyName { get; set; }
