@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
+using Syvetix.EFP.EFPCommon;
 
 namespace Syvetix.EFP.DeadlineCalculator
 {
@@ -66,13 +68,13 @@ namespace Syvetix.EFP.DeadlineCalculator
         }
 
         /// <summary>
-        /// Null when the Atlas Filing Information has no filing of that frequency for the TJ.
+        /// Null when the Atlas Filing Information (the EFP web service's filing catalogue, appSetting
+        /// EFPWebServiceUrl) has no filing of that frequency for the TJ.
         /// </summary>
         public static EFiling GetSpecificAtlasFilingInformationFor(TypeJur tj, string frequency)
         {
-            // TODO step 10: ask the EFP web service's filing catalogue (Syvetix.EFP.EFPCommon) for the filing of
-            // this TJ and frequency. Until that call exists no filing is known, so no filing worker gives a return.
-            return null;
+            return EFPWebService.Client.GetAllFilingInfos().Any(filing => filing.Type == tj.Type && filing.Jurisdiction == tj.Jurisdiction
+                && filing.DefaultFrequency == frequency) ? new EFiling() : null;
         }
 
         /// <summary>

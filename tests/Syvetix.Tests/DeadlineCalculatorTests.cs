@@ -30,11 +30,15 @@ namespace Syvetix.Tests
         public void Dispose() { Sql.Dispose(); }
     }
 
+    /// <summary>
+    /// The filing workers ask the web-services stand-in's filing catalogue, which has Dublin semi-monthly only.
+    /// </summary>
+    [Collection(SyvetixServicesStandIn.Collection)]
     public class DeadlineCalculatorTests : IClassFixture<DeadlineData>
     {
         readonly DeadlineData company;
 
-        public DeadlineCalculatorTests(DeadlineData company) { this.company = company; }
+        public DeadlineCalculatorTests(DeadlineData company, SyvetixServicesStandIn services) { this.company = company; }
 
         // Checked by hand: Columbus and Blue Ash quarterly while the year before has no liability, Columbus monthly in 2023
         // (2250 over the 12 months to June 30, 2022), the month after a quarter's end due at its end; Detroit monthly
@@ -42,7 +46,7 @@ namespace Syvetix.Tests
         [Fact]
         public void PaymentDueDates()
         {
-            string[] lines = company.Run("2022-02-01", "2023-03-31").Split('\n').Select(line => line.TrimEnd()).ToArray();
+            string[] lines = Lines(company.Run("2022-02-01", "2023-03-31"));
             Assert.Equal(4 * 14 + 1, lines.Count(line => line.Contains(", check date ")));
             foreach (string line in new[] {
                 "US-OH-ColumbusCollection Withholding, check date 2022-12-15: Quarterly, due 2023-01-31",
@@ -57,6 +61,14 @@ namespace Syvetix.Tests
                 Assert.Contains(line, lines);
         }
 
-        // TODO step 10: the filing job, Dublin's next return after a filed one, once the filing catalogue is called.
+        // The second half of January filed: the next half-month is February's first.
+        [Fact]
+        public void NextReturnAfterAFiledOne()
+        {
+            Assert.Equal(new[] { "US-OH-DublinCity Withholding, next Semi-Monthly return (Semi-Monthly): 2023-02-01 to 2023-02-15, due 2023-02-15" },
+                Lines(company.Run("2023-03-01", "2023-03-31", "US-OH-DublinCity", "2023-01-31")).Where(line => line.StartsWith("US-OH-DublinCity")));
+        }
+
+        static string[] Lines(string output) { return output.Split('\n').Select(line => line.TrimEnd()).ToArray(); }
     }
 }
