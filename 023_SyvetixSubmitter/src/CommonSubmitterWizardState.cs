@@ -1,7 +1,4 @@
 using Syvetix.StandAloneFiler;
-using Syvetix.Submitter.Setup.CM_SubmissionTypes;
-using Syvetix.Submitter.Setup.Submitter_SubmissionTypes;
-using Syvetix.Submitter.Setup.Submitter_Common;
 
 namespace Syvetix.Submitter
 {

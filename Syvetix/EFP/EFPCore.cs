@@ -122,7 +122,7 @@ namespace Syvetix.EFP
         }
 
         /// <summary>One new instance of each class of this assembly that implements T.</summary>
-        static IEnumerable<T> Create<T>()
+        internal static IEnumerable<T> Create<T>()
         {
             return typeof(EFPCore).Assembly.GetTypes().Where(t => typeof(T).IsAssignableFrom(t) && !t.IsAbstract && !t.IsInterface)
                 .Select(t => (T)Activator.CreateInstance(t, true));

@@ -15,7 +15,7 @@ namespace Syvetix.WizardControl.WizardFactories
 			this.state = state;
 		}
 
-		public WizardState GetState()
+		public virtual WizardState GetState()
 		{
 			return state;
 		}

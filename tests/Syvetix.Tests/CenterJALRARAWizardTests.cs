@@ -17,62 +17,73 @@ namespace Syvetix.Tests
     /// <summary>
     /// The JALRARA installer and filing wizard, their pages pressed through WizardControl.Press while the
     /// start's own window is up. They share the program folder's local W-2 files and the registry with
-    /// SyvetixCenterTests.
+    /// SyvetixCenterTests, and the web services with the stand-alone filer the wizard hands its XML to.
     /// </summary>
     [Collection(Collection)]
-    public class CenterJALRARAWizardTests
+    public class CenterJALRARAWizardTests : IClassFixture<SqlServerStandIn>
     {
-        public const string Collection = "JALRARA files and registry";
+        public const string Collection = SyvetixServicesStandIn.Collection;
         const string ComponentKey = @"SOFTWARE\Syvetix\SyvetixCenter\Components\JALRARA", GSCKey = @"SOFTWARE\Syvetix\Mag.NET\RegKeys\GSC";
         static readonly string Bin = Path.GetDirectoryName(typeof(CenterJALRARAWizardTests).Assembly.Location);
         static readonly string[] LocalFiles = { "LocalMappingFile.dat", "LocalityIds.dat" };
+        readonly SqlServerStandIn sql;
 
-        static IEnumerable<Control> All(Control parent)
+        public CenterJALRARAWizardTests(SqlServerStandIn sql)
+        {
+            this.sql = sql;
+        }
+
+        internal static IEnumerable<Control> All(Control parent)
         {
             foreach (Control c in parent.Controls)
                 foreach (Control d in new[] { c }.Concat(All(c)))
                     yield return d;
         }
 
-        static T Find<T>(Control parent, string name = null) where T : Control
+        internal static T Find<T>(Control parent, string name = null) where T : Control
         {
             return All(parent).OfType<T>().First(c => name == null || c.Name == name);
         }
 
         /// <summary>
-        /// Runs start, which shows a wizard, and takes one step a timer tick on the page shown; returns
-        /// the names of the pages the steps were taken on.
+        /// Runs start, which shows a wizard, and takes one step a timer tick on the page shown by the
+        /// last wizard opened; returns the names of the pages the steps were taken on.
         /// </summary>
-        static List<string> Drive(Action start, params Action<WizardControl.WizardControl, WizardPage>[] steps)
+        internal static List<string> Drive(Action start, params Action<WizardControl.WizardControl, WizardPage>[] steps)
         {
             var seen = new List<string>();
             Exception error = null;
             int ticks = 0;
-            using (var timer = new Timer { Interval = 100 })
+            var timers = new List<Timer>();
+            EventHandler tick = null;
+            // Mono fires no timer again while its Tick runs, and a step may open a modal window: each step gets a new one.
+            Action next = () => { timers.Add(new Timer { Interval = 100 }); timers.Last().Tick += tick; timers.Last().Start(); };
+            tick = (sender, e) =>
             {
-                timer.Tick += delegate
+                Form form = Application.OpenForms.Cast<Form>().LastOrDefault(f => All(f).OfType<WizardControl.WizardControl>().Any());
+                if (form == null)
+                    return;
+                try
                 {
-                    Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => All(f).OfType<WizardControl.WizardControl>().Any());
-                    if (form == null)
-                        return;
-                    try
-                    {
-                        if (seen.Count == steps.Length || ++ticks > 100)
-                            throw new Exception("The wizard is still open on its last page.");
-                        var wizard = Find<WizardControl.WizardControl>(form);
-                        WizardPage page = Find<WizardPage>(wizard);
-                        seen.Add(page.Name);
-                        steps[seen.Count - 1](wizard, page);
-                    }
-                    catch (Exception ex)
-                    {
-                        error = error ?? ex;
-                        form.Close();
-                    }
-                };
-                timer.Start();
-                start();
-            }
+                    if (seen.Count == steps.Length || ++ticks > 100)
+                        throw new Exception("The wizard is still open on its last page.");
+                    var wizard = Find<WizardControl.WizardControl>(form);
+                    WizardPage page = Find<WizardPage>(wizard);
+                    seen.Add(page.GetType().Name);
+                    ((Timer)sender).Stop();
+                    next();
+                    steps[seen.Count - 1](wizard, page);
+                }
+                catch (Exception ex)
+                {
+                    error = error ?? ex;
+                    foreach (Form open in Application.OpenForms.Cast<Form>().Reverse().ToList())
+                        open.Close();
+                }
+            };
+            next();
+            start();
+            timers.ForEach(t => t.Dispose());
             if (error != null)
                 throw new Exception("A wizard step failed.", error);
             return seen;
@@ -174,7 +185,7 @@ namespace Syvetix.Tests
         }
 
         [Fact]
-        public void WizardMapsTwoLocalCodesAndWritesTheirRowsInTheFinalXml()
+        public void WizardMapsTwoLocalCodesWritesTheirRowsInTheFinalXmlAndHandsItToTheFiler()
         {
             string home = Path.Combine(Path.GetTempPath(), "wizard-" + Guid.NewGuid().ToString("N"));
             string data = Path.Combine(Bin, "Data", "JALRARA"), xml = Path.Combine(Bin, "JALRARA.xml");
@@ -185,15 +196,17 @@ namespace Syvetix.Tests
             System.Threading.Monitor.Enter(SyvetixCenterTests.extracting);
             foreach (string f in LocalFiles)
                 File.Delete(Path.Combine(Bin, f));
+            SyvetixServicesStandIn.WriteAppSettings(new Dictionary<string, string> { { "ESPConnectionString", sql.ConnectionString("ESP") } });
             try
             {
                 KeepingRegistry(delegate
                 {
                     using (RegistryKey key = Registry.LocalMachine.CreateSubKey(ComponentKey))
                         key.SetValue("CompanyName", "Wizard Test Co");
-                    string company = null;
+                    string company = null, message = null;
+                    StandAloneFiler.FilingInfo filing = null;
                     int exit = 1;
-                    List<string> pages = Drive(() => exit = Program.Main(new[] { "wizard", "JALRARA", "101", "EFile", "US-NJ", "LocalW2", "2025-01-01", "2025-12-31" }),
+                    List<string> pages = Drive(() => exit = Program.Main(new[] { "wizard", "JALRARA", "101", "Filing", "US-NJ", "LocalW2", "2025-01-01", "2025-12-31" }),
                         (wizard, page) =>
                         {
                             company = ((TKOEFileWizardState)page.State).CompanyName;
@@ -217,10 +230,19 @@ namespace Syvetix.Tests
                             Grid(page).Select("StateID = 'NJ'")[0]["LocalID"] = "NWK-1";
                             Grid(page).Select("StateID = 'NY'")[0]["LocalID"] = "NYC-2";
                             wizard.Press(WizardButton.Finish);
+                        },
+                        (wizard, page) =>
+                        {
+                            filing = ((StandAloneFiler.SubmitterWizardState)page.State).FilingInfo;
+                            message = Find<ListView>(page, "messages").Items[0].SubItems[3].Text;
+                            wizard.Press(WizardButton.Cancel);
                         });
 
                     Assert.Equal(0, exit);
-                    Assert.Equal(new[] { "JALRARADataFiles", "MultipleCompanies", "LocalW2Mapper", "LocalW2Id" }, pages);
+                    Assert.Equal(new[] { "JALRARADataFiles", "MultipleCompanies", "LocalW2Mapper", "LocalW2Id", "ViewFilingInfo" }, pages);
+                    Assert.Equal(Path.Combine(Bin, "GSDATA", "Wizard Test Co", "US-NJ LocalW2 2025-12-31"), filing.OutputDirectory);
+                    Assert.Equal(Path.Combine(Bin, "out.xml"), filing.InputXML);
+                    Assert.Equal("The filing catalogue has no filing with AtlasID 101.", message);
                     Assert.Equal("Wizard Test Co", company);
                     Assert.Equal(data, Value(ComponentKey, "SourceData"));
                 });
@@ -240,8 +262,9 @@ namespace Syvetix.Tests
                 foreach (string f in LocalFiles.Concat(new[] { "JALRARA.xml", "out.xml" }))
                     File.Delete(Path.Combine(Bin, f));
                 System.Threading.Monitor.Exit(SyvetixCenterTests.extracting);
-                if (Directory.Exists(home))
-                    Directory.Delete(home, true);
+                foreach (string folder in new[] { home, Path.Combine(Bin, "GSDATA") })
+                    if (Directory.Exists(folder))
+                        Directory.Delete(folder, true);
             }
         }
 

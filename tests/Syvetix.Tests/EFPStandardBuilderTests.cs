@@ -10,6 +10,7 @@ using Syvetix.EFP;
 using Syvetix.EFP.EFPCommon.EFPWebServiceSpace;
 using Syvetix.EFP.Editor;
 using Syvetix.StandAloneFiler;
+using FilingInfo = Syvetix.EFP.EFPCommon.EFPWebServiceSpace.FilingInfo;
 using Xunit;
 
 namespace Syvetix.Tests

@@ -1,12 +1,8 @@
 using System;
-using Syvetix.Filing;
 using Syvetix.WizardControl;
 using Syvetix.StandAloneFiler;
-using Syvetix.Data;
 using Syvetix.Submitter.CommonPages;
 using Syvetix.Utils;
-using Syvetix.Objects;
-using Syvetix.FilingLogic.EP;
 using System.Xml.XPath;
 using Syvetix;
 using Syvetix.Forms;

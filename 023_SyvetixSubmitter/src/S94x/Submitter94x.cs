@@ -4,9 +4,6 @@ using Syvetix.Submitter;
 using Syvetix.Submitter.CommonPages;
 using Syvetix.StandAloneFiler;
 using System.IO;
-using Syvetix.Utility;
-using Syvetix.EFileSite.Bridge;
-using Syvetix.Client.Bridge;
 using Syvetix.Submitter.S94x.Pages;
 using Syvetix.Registration;
 
@@ -50,7 +47,7 @@ namespace Syvetix.Submitter.S94x
                 case "VerifyContactInfo":
                     // An output file already on disk picks GenericSubmit; File.Exists also returns
                     // false for a null or empty path.
-                    if (File.Exists(state.FilingInfo.OutputFile))
+                    if (File.Exists(state.FilingInfo.OutputFileName))
                         return new GenericSubmit();
                     else
                         return new Submit();

@@ -11,7 +11,8 @@ namespace Syvetix.SyvetixCenter.JALRARA
 	/// <summary>
 	/// The JALRARA filing wizard's pages, in order: the data files; the submitter company when the
 	/// files hold more than one; the companies' 941 inputs for a 941; the local W-2 mapping and IDs
-	/// for a local W-2. Leaving the last page imports the data files into the final XML.
+	/// for a local W-2. Leaving the last page imports the data files into the final XML and hands it to the
+	/// stand-alone filer, whose output folder is the return's history folder, GSDATA\&lt;company&gt;\&lt;return&gt;.
 	/// </summary>
 	public class TKOEFileWizardFactory : WizardFactory
 	{
@@ -49,6 +50,9 @@ namespace Syvetix.SyvetixCenter.JALRARA
 				if (Shows(pages[i]))
 					return pages[i];
 			Import();
+			filer.Run(File.ReadAllBytes(state.XMLfilename), state.XMLfilename, state.AtlasID, state.SubmissionType, state.Jurisdiction, state.Type,
+				state.ReportingPeriodBeginDate, state.ReportingPeriodEndDate, Path.Combine(GeneralProperties.GSCCorePath, "GSDATA", FileUtils.GetFileSafeName(state.CompanyName),
+				FileUtils.GetFileSafeName(state.Jurisdiction + " " + state.Type + " " + state.ReportingPeriodEndDate.ToString("yyyy-MM-dd"))), state.reg);
 			return null;
 		}
 

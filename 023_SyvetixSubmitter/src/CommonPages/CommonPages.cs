@@ -1,0 +1,157 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Windows.Forms;
+using System.Xml.Serialization;
+using Syvetix.GSUtils;
+using Syvetix.InternetFilers.com.syvetix.www;
+using Syvetix.StandAloneFiler;
+using Syvetix.WizardControl;
+
+namespace Syvetix.Submitter.CommonPages
+{
+    /// <summary>
+    /// The person to contact about the return (FilingInfo.ContactInfo), shown to be checked and changed.
+    /// </summary>
+    public class VerifyContactInfo : WizardPage
+    {
+        private TextBox[] boxes = new TextBox[4];
+
+        public VerifyContactInfo()
+        {
+            WizTitle = "Contact Information";
+            WizDescription = "Please verify the person to contact about this return.";
+            string[] names = { "Name", "Phone", "PhoneExt", "Email" }, labels = { "Name:", "Phone:", "Extension:", "Email:" };
+            for (int i = 0; i < boxes.Length; i++)
+            {
+                Controls.Add(new Label { Text = labels[i], Location = new Point(28, 22 + 30 * i), AutoSize = true });
+                Controls.Add(boxes[i] = new TextBox { Name = names[i], Location = new Point(120, 19 + 30 * i), Width = 260 });
+            }
+        }
+
+        public override void WizSetupPage(NavigationDirection nd)
+        {
+            ContactInfo contact = ((SubmitterWizardState)State).FilingInfo.ContactInfo;
+            boxes[0].Text = contact.Name;
+            boxes[1].Text = contact.Phone;
+            boxes[2].Text = contact.PhoneExt;
+            boxes[3].Text = contact.Email;
+        }
+
+        public override bool WizLeavingPage(NavigationDirection nd)
+        {
+            ContactInfo contact = ((SubmitterWizardState)State).FilingInfo.ContactInfo;
+            contact.Name = boxes[0].Text;
+            contact.Phone = boxes[1].Text;
+            contact.PhoneExt = boxes[2].Text;
+            contact.Email = boxes[3].Text;
+            return true;
+        }
+    }
+
+    /// <summary>
+    /// How to file the return by the manual option oneself: the e-file to send and the totals to check it by.
+    /// </summary>
+    public class Instructions : WizardPage
+    {
+        public Instructions(EFileOption option, FilingInfo info)
+        {
+            WizTitle = "Filing Instructions";
+            WizDescription = option.Description;
+            Controls.Add(new Label { Name = "instructions", Dock = DockStyle.Fill, Padding = new Padding(20), Text = string.Format(
+                "You file this return yourself. Send the agency its electronic file, as the agency asks for it (uploaded to its web site or on media):\n\n{0}\n\n" +
+                "Check the file against its totals in {1} and keep a copy with your records.", info.OutputFileName ?? "(no file was built)", info.GetTotalsFile()) });
+        }
+    }
+
+    /// <summary>
+    /// Sends the return to Syvetix for filing (GSService.StoreEFileSubmissionEncrypted2) when the page is reached: a return
+    /// without an e-file is sent as its totals (Totals.html), and the submitter's state goes with it as XML (GSFFile: the
+    /// filing, its contact and, for a 94x, the name control). OnSubmissionComplete then tells whether it was sent.
+    /// </summary>
+    public class Submit : WizardPage
+    {
+        private Label result = new Label { Name = "result", Dock = DockStyle.Fill, Padding = new Padding(20) };
+
+        public Submit()
+        {
+            WizTitle = "Submit";
+            WizDescription = "Your return is sent to " + GeneralProperties.GlobalThemeInfo.CompanyName + " for filing.";
+            Controls.Add(result);
+        }
+
+        protected virtual string ReturnFile(SubmitterWizardState ws)
+        {
+            return ws.TotalsHtmlFilePath;
+        }
+
+        public override void WizPerformPageAction(NavigationDirection nd)
+        {
+            if (nd == NavigationDirection.BackWards)
+                return;
+            var ws = (SubmitterWizardState)State;
+            try
+            {
+                var gsf = new MemoryStream();
+                new XmlSerializer(ws.GetType()).Serialize(gsf, ws);
+                var info = new EFileInfo { ReturnFile = Crypto.CompressToBytes(File.ReadAllBytes(ReturnFile(ws))), GSFFile = Crypto.CompressToBytes(gsf.ToArray()),
+                    TaxType = ws.CrmTaxType, SubType = ws.CrmSubType, CompanyName = ws.RegistrationInfo.CompanyName };
+                new GSService().StoreEFileSubmissionEncrypted2(SubmitterWizardState.WebKey, info, info.CompanyName);
+                result.Text = "Your return was sent to " + GeneralProperties.GlobalThemeInfo.CompanyName + " on " + DateTime.Now + ".";
+            }
+            catch (Exception x)
+            {
+                Logger.WriteToLog(x, "Error sending the return");
+                result.Text = "Your return could not be sent: " + x.Message;
+                ws.OnSubmissionComplete(false);
+                return;
+            }
+            ws.OnSubmissionComplete(true);
+        }
+    }
+
+    /// <summary>
+    /// Submit for a return whose e-file was built: the e-file is sent.
+    /// </summary>
+    public class GenericSubmit : Submit
+    {
+        protected override string ReturnFile(SubmitterWizardState ws)
+        {
+            return ws.FilePath;
+        }
+    }
+
+    /// <summary>
+    /// The last submission of the return that reached Syvetix (GSService.GetLastEFileSubmission) and its e-file ID.
+    /// </summary>
+    public class Status : WizardPage
+    {
+        private Label status = new Label { Name = "status", Dock = DockStyle.Fill, Padding = new Padding(20) };
+
+        public Status()
+        {
+            WizTitle = "Status";
+            WizDescription = "The last submission of your return.";
+            Controls.Add(status);
+        }
+
+        public override void WizSetupPage(NavigationDirection nd)
+        {
+            var ws = (SubmitterWizardState)State;
+            string provider = GeneralProperties.GlobalThemeInfo.CompanyName;
+            try
+            {
+                DateTime last = new GSService().GetLastEFileSubmission(SubmitterWizardState.WebKey,
+                    new EFileInfo { TaxType = ws.CrmTaxType, SubType = ws.CrmSubType, CompanyName = ws.RegistrationInfo.CompanyName });
+                status.Text = last.Year == DateTime.MaxValue.Year ? "No submission of this return has reached " + provider + "." : "Your return reached " + provider + " on " + last + ".";
+            }
+            catch (Exception x)
+            {
+                Logger.WriteToLog(x, "Error reading the last submission");
+                status.Text = "The last submission could not be read: " + x.Message;
+            }
+            if (ws.FilingInfo.EFileID != null)
+                status.Text += "\n\nE-file ID: " + ws.FilingInfo.EFileID;
+        }
+    }
+}
