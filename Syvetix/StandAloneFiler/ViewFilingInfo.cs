@@ -50,10 +50,10 @@ namespace Syvetix.StandAloneFiler
 				return;
 			var rows = XElement.Load(htmlFile).Descendants("tr").ToList();
 			foreach (XElement heading in rows[0].Elements())
-				list.Columns.Add(heading.Value, 150);
-			list.Columns[list.Columns.Count - 1].Width = -2;
+				list.Columns.Add(heading.Value);
 			foreach (XElement row in rows.Skip(1))
 				list.Items.Add(new ListViewItem(row.Elements().Select(cell => cell.Value).ToArray()));
+			list.AutoResizeColumns(list.Items.Count == 0 ? ColumnHeaderAutoResizeStyle.HeaderSize : ColumnHeaderAutoResizeStyle.ColumnContent);
 		}
 	}
 }
