@@ -6,7 +6,9 @@ using Syvetix.Submitter.S94x;
 using Syvetix.Submitter.S94x.Pages;
 using Syvetix.WizardControl;
 using Xunit;
+using Fire = Syvetix.Submitter.FireSubmitter;
 using Pages = Syvetix.Submitter.CommonPages;
+using Status = Syvetix.Submitter.FedW2Auto.Status;
 
 namespace Syvetix.Tests
 {
@@ -28,7 +30,7 @@ namespace Syvetix.Tests
             var submitted = new FilingInfo { FromHistory = true, EFileID = "WF123" };
             Assert.IsType<Pages.Status>(Router<Submitter94x>(submitted).GetNext("ViewFilingInfo"));
             Assert.IsType<Status>(Router<FedW2AutoSubmitter>(submitted).GetNext("ViewFilingInfo"));
-            Assert.IsType<Pages.Status>(Router<Ten99Submitter>(submitted).GetNext("ViewFilingInfo"));
+            Assert.IsType<Fire.Status>(Router<Ten99Submitter>(submitted).GetNext("ViewFilingInfo"));
 
             var sent = new FilingInfo { FromHistory = true };
             Assert.IsType<NCC>(Router<Submitter94x>(sent).GetNext("ViewFilingInfo"));
@@ -52,7 +54,7 @@ namespace Syvetix.Tests
         }
 
         [Fact]
-        public void ManualOptionsGoToTheirInstructions()
+        public void ManualOptionsGoToTheirInstructionsAndThe1099AutomaticOptionToTheFireUpload()
         {
             EFileOption auto = new EFileOption { Description = "Federal W-2 (SSA EFW2)" }, manual = new EFileOption { Description = "Federal W-2 (SSA EFW2), filed manually", Format = "MANUAL" };
             var info = new FilingInfo { OutputDirectory = "out", EFileOptions = new[] { manual, auto }, SelectedEFileOption = auto };
@@ -64,7 +66,7 @@ namespace Syvetix.Tests
             var ten99 = Router<Ten99Submitter>(new FilingInfo { OutputDirectory = "out", SelectedEFileOption = manual });
             Assert.IsType<Pages.Instructions>(ten99.GetNext("Ten99SubmissionOptions"));
             manual.Format = "AUTO";
-            Assert.Null(ten99.GetNext("Ten99SubmissionOptions"));
+            Assert.IsType<Fire.Submit>(ten99.GetNext("Ten99SubmissionOptions"));
         }
     }
 }

@@ -4,6 +4,7 @@ using System.IO;
 using System.Windows.Forms;
 using System.Xml.Serialization;
 using Syvetix.GSUtils;
+using Syvetix.InternetFilers;
 using Syvetix.InternetFilers.com.syvetix.www;
 using Syvetix.StandAloneFiler;
 using Syvetix.WizardControl;
@@ -92,10 +93,9 @@ namespace Syvetix.Submitter.CommonPages
             var ws = (SubmitterWizardState)State;
             try
             {
-                var gsf = new MemoryStream();
-                new XmlSerializer(ws.GetType()).Serialize(gsf, ws);
-                var info = new EFileInfo { ReturnFile = Crypto.CompressToBytes(File.ReadAllBytes(ReturnFile(ws))), GSFFile = Crypto.CompressToBytes(gsf.ToArray()),
-                    TaxType = ws.CrmTaxType, SubType = ws.CrmSubType, CompanyName = ws.RegistrationInfo.CompanyName };
+                EFileInfo info = Submission(ws, ReturnFile(ws));
+                info.ReturnFile = Crypto.CompressToBytes(info.ReturnFile);
+                info.GSFFile = Crypto.CompressToBytes(info.GSFFile);
                 new GSService().StoreEFileSubmissionEncrypted2(SubmitterWizardState.WebKey, info, info.CompanyName);
                 result.Text = "Your return was sent to " + GeneralProperties.GlobalThemeInfo.CompanyName + " on " + DateTime.Now + ".";
             }
@@ -107,6 +107,17 @@ namespace Syvetix.Submitter.CommonPages
                 return;
             }
             ws.OnSubmissionComplete(true);
+        }
+
+        /// <summary>
+        /// The submission of the return as Syvetix keeps it, not compressed: the file, and the submitter's state as XML.
+        /// </summary>
+        internal static EFileInfo Submission(SubmitterWizardState ws, string returnFile)
+        {
+            var gsf = new MemoryStream();
+            new XmlSerializer(ws.GetType()).Serialize(gsf, ws);
+            return new EFileInfo { ReturnFile = File.ReadAllBytes(returnFile), GSFFile = gsf.ToArray(), TaxType = ws.CrmTaxType, SubType = ws.CrmSubType,
+                CompanyName = ws.RegistrationInfo.CompanyName };
         }
     }
 
@@ -152,6 +163,85 @@ namespace Syvetix.Submitter.CommonPages
             }
             if (ws.FilingInfo.EFileID != null)
                 status.Text += "\n\nE-file ID: " + ws.FilingInfo.EFileID;
+        }
+    }
+
+    /// <summary>
+    /// Uploads the e-file to the agency's web site with an internet filer (013) when Upload is pressed, or only tries it
+    /// (test). An upload the agency gave an ID (InternetFiler.EFileID) is the filing's submission: the ID becomes its
+    /// EFileID, which its history keeps, and, unless it was a test, the upload is logged with Syvetix
+    /// (InternetFiler.LogSubmission).
+    /// </summary>
+    public abstract class InternetSubmit : WizardPage
+    {
+        private CheckBox test = new CheckBox { Name = "test", Text = "Test only: nothing is filed", Location = new Point(28, 16), AutoSize = true };
+        private Button upload = new Button { Name = "upload", Text = "Upload", Location = new Point(28, 46) };
+        private Label result = new Label { Name = "result", Location = new Point(28, 84), Size = new Size(440, 120) };
+
+        protected InternetSubmit(string description, string idName)
+        {
+            WizTitle = "Submit";
+            WizDescription = description;
+            Controls.AddRange(new Control[] { test, upload, result });
+            upload.Click += delegate
+            {
+                var ws = (SubmitterWizardState)State;
+                try
+                {
+                    InternetFiler filer = CreateFiler(ws.FilingInfo.RepDate);
+                    filer.UploadFile(ws.FilePath, test.Checked);
+                    result.Text = filer.EFileID == null ? "The test upload passed." : "Your file was uploaded. Its " + idName + " is " + filer.EFileID + ".";
+                    if (filer.EFileID == null)
+                        return;
+                    ws.FilingInfo.EFileID = filer.EFileID;
+                    ws.OnSubmissionComplete(true);
+                    if (!test.Checked)
+                        filer.LogSubmission(Submit.Submission(ws, ws.FilePath), ws.RegistrationInfo.CompanyName);
+                }
+                catch (Exception x)
+                {
+                    Logger.WriteToLog(x, "Error uploading the e-file");
+                    result.Text = x.Message;
+                    ws.OnSubmissionComplete(false);
+                }
+            };
+        }
+
+        protected abstract InternetFiler CreateFiler(DateTime reportingDate);
+    }
+
+    /// <summary>
+    /// The agency's status of the filing's upload (its EFileID), from its web site through an internet filer (013).
+    /// </summary>
+    public abstract class InternetStatus : WizardPage
+    {
+        private Label status = new Label { Name = "status", Dock = DockStyle.Fill, Padding = new Padding(20) };
+        private string idName;
+
+        protected InternetStatus(string description, string idName)
+        {
+            WizTitle = "Status";
+            WizDescription = description;
+            this.idName = idName;
+            Controls.Add(status);
+        }
+
+        protected abstract InternetFiler CreateFiler(DateTime reportingDate);
+
+        public override void WizSetupPage(NavigationDirection nd)
+        {
+            var ws = (SubmitterWizardState)State;
+            string error = null, text = null;
+            try
+            {
+                text = CreateFiler(ws.FilingInfo.RepDate).GetStatus(ws.FilingInfo.EFileID, ws.FilingInfo.RepDate, out error);
+            }
+            catch (Exception x)
+            {
+                Logger.WriteToLog(x, "Error reading the e-file's status");
+                error = x.Message;
+            }
+            status.Text = idName + ": " + ws.FilingInfo.EFileID + "\n\n" + (text ?? error ?? "The site gave no status.");
         }
     }
 }

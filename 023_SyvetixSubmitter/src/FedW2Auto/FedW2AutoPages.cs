@@ -1,7 +1,8 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
-using Syvetix.GSUtils;
+using Syvetix.InternetFilers;
+using Syvetix.Submitter.CommonPages;
 using Syvetix.WizardControl;
 
 namespace Syvetix.Submitter.FedW2Auto
@@ -35,86 +36,34 @@ namespace Syvetix.Submitter.FedW2Auto
     }
 
     /// <summary>
-    /// Uploads the W-2 e-file to SSA Business Services Online, or only tries it (test). The upload's WFID is the filing's
-    /// EFileID, which its history keeps.
+    /// Uploads the W-2 e-file to SSA Business Services Online (BSOInternetFiler.UploadFile), or only tries it (test: nothing
+    /// is uploaded). The upload's WFID is the filing's EFileID, which its history keeps.
     /// </summary>
-    public class Submit : WizardPage
+    public class Submit : InternetSubmit
     {
-        private CheckBox test = new CheckBox { Name = "test", Text = "Test only: nothing is filed", Location = new Point(28, 16), AutoSize = true };
-        private Button upload = new Button { Name = "upload", Text = "Upload", Location = new Point(28, 46) };
-        private Label result = new Label { Name = "result", Location = new Point(28, 84), Size = new Size(440, 120) };
-
-        public Submit()
+        public Submit() : base("Your W-2 file is uploaded to SSA Business Services Online.", "WFID")
         {
-            WizTitle = "Submit";
-            WizDescription = "Your W-2 file is uploaded to SSA Business Services Online.";
-            Controls.AddRange(new Control[] { test, upload, result });
-            upload.Click += delegate
-            {
-                var ws = (FedW2AutoState)State;
-                try
-                {
-                    string wfid = Upload(ws.FilePath, test.Checked, ws.FilingInfo.RepDate);
-                    result.Text = test.Checked ? "The test upload passed." : "Your file was uploaded. Its WFID is " + wfid + ".";
-                    if (test.Checked)
-                        return;
-                    ws.FilingInfo.EFileID = wfid;
-                    ws.OnSubmissionComplete(true);
-                }
-                catch (Exception x)
-                {
-                    Logger.WriteToLog(x, "Error uploading the W-2 file");
-                    result.Text = x.Message;
-                    ws.OnSubmissionComplete(false);
-                }
-            };
         }
 
-        /// <summary>
-        /// The upload at SSA Business Services Online (BSOInternetFiler.UploadFile); gives the WFID, or null for a test.
-        /// </summary>
-        private string Upload(string file, bool test, DateTime reportingDate)
+        protected override InternetFiler CreateFiler(DateTime reportingDate)
         {
-            throw new NotSupportedException("Uploads to SSA Business Services Online are not available.");
+            return new BSOInternetFiler(reportingDate);
         }
     }
 
     /// <summary>
-    /// The processing status at SSA Business Services Online of the filing's upload (its WFID, the EFileID).
+    /// The processing status at SSA Business Services Online of the filing's upload (its WFID, the EFileID), from
+    /// BSOInternetFiler.GetStatus.
     /// </summary>
-    public class Status : WizardPage
+    public class Status : InternetStatus
     {
-        private Label status = new Label { Name = "status", Dock = DockStyle.Fill, Padding = new Padding(20) };
-
-        public Status()
+        public Status() : base("The processing status of your W-2 file at SSA.", "WFID")
         {
-            WizTitle = "Status";
-            WizDescription = "The processing status of your W-2 file at SSA.";
-            Controls.Add(status);
         }
 
-        public override void WizSetupPage(NavigationDirection nd)
+        protected override InternetFiler CreateFiler(DateTime reportingDate)
         {
-            var ws = (FedW2AutoState)State;
-            string error = null, text = null;
-            try
-            {
-                text = GetStatus(ws.FilingInfo.EFileID, ws.FilingInfo.RepDate, out error);
-            }
-            catch (Exception x)
-            {
-                Logger.WriteToLog(x, "Error reading the W-2 file's status");
-                error = x.Message;
-            }
-            status.Text = "WFID: " + ws.FilingInfo.EFileID + "\n\n" + (text ?? error);
-        }
-
-        /// <summary>
-        /// The status at SSA Business Services Online (BSOInternetFiler.GetStatus).
-        /// </summary>
-        private string GetStatus(string wfid, DateTime reportingDate, out string error)
-        {
-            throw new NotSupportedException("The status at SSA Business Services Online is not available.");
+            return new BSOInternetFiler(reportingDate);
         }
     }
 }

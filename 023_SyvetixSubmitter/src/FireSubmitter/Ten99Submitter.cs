@@ -6,7 +6,8 @@ namespace Syvetix.Submitter.FireSubmitter
 {
     /// <summary>
     /// Page router for 1099 returns (tax type "1099"), filed at IRS FIRE: the submission method and TCC
-    /// (Ten99SubmissionOptions), then the instructions for a manual filing.
+    /// (Ten99SubmissionOptions), then the instructions for a manual filing or the upload to FIRE (Submit); a filing
+    /// from history with a FIRE file name goes to its FIRE status.
     /// </summary>
     public class Ten99Submitter : ISubmitter
     {
@@ -29,7 +30,7 @@ namespace Syvetix.Submitter.FireSubmitter
                     // The page leaves "MANUAL" or "AUTO" in the option's Format.
                     if (state.FilingInfo.SelectedEFileOption.Format == "MANUAL")
                         return new Instructions(state.FilingInfo.SelectedEFileOption, state.FilingInfo);
-                    break;
+                    return new Submit();
             }
             return null;
         }
