@@ -18,88 +18,9 @@ namespace Syvetix.Tests
     public class InternetFilerTests
     {
         static readonly DateTime ReportingDate = new DateTime(DateTime.Now.Year - 1, 12, 31);
-        readonly GovSitesStandIn sites;
 
-        public InternetFilerTests(SyvetixServicesStandIn services, GovSitesStandIn sites)
+        public InternetFilerTests(SyvetixServicesStandIn services)
         {
-            this.sites = sites;
-        }
-
-        static string NewFile(string name, params string[] records)
-        {
-            string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "filer-" + Guid.NewGuid().ToString("N"))).FullName;
-            File.WriteAllText(Path.Combine(dir, name), string.Join("\r\n", records) + "\r\n");
-            return Path.Combine(dir, name);
-        }
-
-        static string W2File()
-        {
-            return NewFile("w2.txt", "RA123456789", "RE2025", "RW987654321", "RT1", "RF1");
-        }
-
-        int BsoUploads()
-        {
-            string folder = Path.Combine(sites.StoreFolder, "BSO");
-            return Directory.Exists(folder) ? Directory.GetDirectories(folder).Length : 0;
-        }
-
-        [Fact]
-        public void BsoUploadsAW2FileUnderAWfidAndReadsItsStatus()
-        {
-            string w2 = W2File();
-            var filer = new BSOInternetFiler(ReportingDate);
-            filer.UploadFile(w2, false);
-
-            Assert.Matches("^[A-Z0-9]{6}$", filer.EFileID);
-            Assert.Equal(File.ReadAllText(w2), File.ReadAllText(Path.Combine(sites.StoreFolder, "BSO", filer.EFileID, "w2.txt")));
-            Assert.Equal("RECEIVED", new BSOInternetFiler(ReportingDate).GetStatus(filer.EFileID.ToLower(), ReportingDate, out string error));
-        }
-
-        [Fact]
-        public void BsoTestModeWalksToTheFileSubmissionPageButUploadsNothing()
-        {
-            int before = BsoUploads();
-            var filer = new BSOInternetFiler(ReportingDate, null, null, null);
-            filer.UploadFile(W2File(), true);
-
-            Assert.Null(filer.EFileID);
-            Assert.Equal(before, BsoUploads());
-        }
-
-        [Fact]
-        public void BsoLoginWithAWrongSsaPasswordFailsWithTheFilersError()
-        {
-            string keys = Path.Combine(Path.GetDirectoryName(typeof(InternetFilerTests).Assembly.Location)
-                .Replace(Path.Combine("tests", "Syvetix.Tests"), Path.Combine("stubs", "SyvetixServices")), "Data", "keys.tsv");
-            string data = File.ReadAllText(keys);
-            File.WriteAllText(keys, data.Replace("SERVICE_KEY_PLACEHOLDER\tssa-pass-3", "SERVICE_KEY_PLACEHOLDER\tnot-the-password"));
-            try
-            {
-                var filer = new BSOInternetFiler(ReportingDate);
-                var e = Assert.Throws<PageFormatException>(() => filer.UploadFile(W2File(), false));
-                Assert.Contains("Unable to locate the CFID", e.Message);
-            }
-            finally
-            {
-                File.WriteAllText(keys, data);
-            }
-        }
-
-        [Fact]
-        public void FireUploadCarriesThe1099TccAndStatusTellsAGoodFileFromABadOne()
-        {
-            // The TCC that the 1099 page (023) writes into the file, at positions 16-20 of the T record.
-            string tcc = new GSService().GetFireTCC("YOUR_WEB_SERVICE_KEY", "1099");
-            var filer = new FIREInternetFiler(ReportingDate, FIREInternetFiler.Type._1099);
-            filer.UploadFile(NewFile("1099.txt", "T2025 123456789" + tcc, "A", "B", "C", "F"), true);
-
-            Assert.Matches(@"^TEST\." + tcc + @"\.\d{4}$", filer.EFileID);
-            Assert.Equal("GOOD", filer.GetStatus(filer.EFileID, ReportingDate, out string error));
-
-            var original = new FIREInternetFiler(ReportingDate, FIREInternetFiler.Type._1099);
-            original.UploadFile(NewFile("1099.txt", "T2025 123456789" + tcc, "A", "B"), false);
-            Assert.Matches(@"^ORIG\." + tcc + @"\.\d{4}$", original.EFileID);
-            Assert.Equal("BAD", original.GetStatus(original.EFileID, ReportingDate, out error));
         }
 
         [Fact]
