@@ -188,15 +188,17 @@ namespace Syvetix.Submitter.CommonPages
                 var ws = (SubmitterWizardState)State;
                 try
                 {
-                    InternetFiler filer = CreateFiler(ws.FilingInfo.RepDate);
-                    filer.UploadFile(ws.FilePath, test.Checked);
-                    result.Text = filer.EFileID == null ? "The test upload passed." : "Your file was uploaded. Its " + idName + " is " + filer.EFileID + ".";
-                    if (filer.EFileID == null)
-                        return;
-                    ws.FilingInfo.EFileID = filer.EFileID;
-                    ws.OnSubmissionComplete(true);
-                    if (!test.Checked)
-                        filer.LogSubmission(Submit.Submission(ws, ws.FilePath), ws.RegistrationInfo.CompanyName);
+                    using (InternetFiler filer = CreateFiler(ws.FilingInfo.RepDate))
+                    {
+                        filer.UploadFile(ws.FilePath, test.Checked);
+                        result.Text = filer.EFileID == null ? "The test upload passed." : "Your file was uploaded. Its " + idName + " is " + filer.EFileID + ".";
+                        if (filer.EFileID == null)
+                            return;
+                        ws.FilingInfo.EFileID = filer.EFileID;
+                        ws.OnSubmissionComplete(true);
+                        if (!test.Checked)
+                            filer.LogSubmission(Submit.Submission(ws, ws.FilePath), ws.RegistrationInfo.CompanyName);
+                    }
                 }
                 catch (Exception x)
                 {
@@ -234,7 +236,8 @@ namespace Syvetix.Submitter.CommonPages
             string error = null, text = null;
             try
             {
-                text = CreateFiler(ws.FilingInfo.RepDate).GetStatus(ws.FilingInfo.EFileID, ws.FilingInfo.RepDate, out error);
+                using (InternetFiler filer = CreateFiler(ws.FilingInfo.RepDate))
+                    text = filer.GetStatus(ws.FilingInfo.EFileID, ws.FilingInfo.RepDate, out error);
             }
             catch (Exception x)
             {
