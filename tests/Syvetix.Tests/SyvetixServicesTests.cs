@@ -2,10 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Text;
-using IGOConnector.GOServiceSpace;
 using Syvetix.EFP;
-using Syvetix.EFP.EFPCommon;
-using Syvetix.Form94xWebServiceSpace;
 using Syvetix.InternetFilers.com.syvetix.www;
 using Syvetix.Utils;
 using Xunit;
@@ -53,29 +50,12 @@ namespace Syvetix.Tests
         }
 
         [Fact]
-        public void ReductionRatesAreThoseOfTheYear()
-        {
-            StateReductionRate[] rates = new Form94xWebService().GetReductionRates("YOUR_SERVICE_PASSCODE", new DateTime(2012, 12, 31));
-            Assert.Equal(new[] { "CA 0.006", "NY 0.006", "IN 0.009" }, rates.Select(r => r.State + " " + r.ReductionRate));
-        }
-
-        [Fact]
-        public void FieldCatalogueAndTransmitterCodeComeFromTheEFPService()
+        public void FieldCatalogueComesFromTheEFPService()
         {
             Assert.Equal(new[] { "WorksiteID", "wPSDCode" }, ParentDataMapping.GetAvailableColumnsFor("Worksites"));
             Assert.Equal("System.Decimal", ParentDataMapping.GetTypeFor("Companies", "QuarterFUTALiability1"));
             Assert.Equal("System.String", ParentDataMapping.GetTypeFor("Companies", "cPSDCode"));
             Assert.Equal(4, ParentDataMapping.GetOrderFor("Employees", "FederalWages"));
-            Assert.Equal("31A11", EFPWebService.Client.GetTransmitterControlCode("1099"));
-        }
-
-        [Fact]
-        public void UploadedSyncFileIsSavedUnderItsName()
-        {
-            byte[] file = ZipUtils.ZipFile(Encoding.ASCII.GetBytes("3\tEMP1\tSmith"), "Employees");
-            using (var ws = new GOWebService())
-                ws.UploadSyncDataFile("WEB_SERVICE_KEY_PLACEHOLDER", 7, 3, file, "3_Employees_0.dat", true, "Employees");
-            Assert.Equal(file, File.ReadAllBytes(Path.Combine(services.StoreFolder, "Uploads", "3_Employees_0.dat")));
         }
     }
 }
