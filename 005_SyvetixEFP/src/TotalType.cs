@@ -314,9 +314,6 @@ namespace Syvetix.EFP
         Net_Income = 266,
         Withholding_By_Other_Agents = 267,
         Total_Withholding_Credit = 268,
-        /// <summary>
-        /// The trailing comma after the last member is allowed in C# and adds no member.
-        /// </summary>
         Amount_Repaid = 269,
         AVSRate = 270,
         AnnualTaxWithheldTotal = 271,

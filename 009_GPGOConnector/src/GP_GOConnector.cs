@@ -6,7 +6,6 @@ using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Text;
-using System.Text.RegularExpressions;
 using System.Threading;
 using System.Windows.Forms;
 using Syvetix;
@@ -124,7 +123,7 @@ namespace GP_GOConnector
                     con.Open();
                 // A company database without the GO objects gets them first.
                 if ((int)new SqlCommand("SELECT COUNT(*) FROM INFORMATION_SCHEMA.TABLES WHERE TABLE_NAME = 'GO_Extras'", con).ExecuteScalar() == 0)
-                    RunSqlFile(con, Properties.Resources.GO_SyncSql);
+                    SqlUtils.ExecuteScript(Properties.Resources.GO_SyncSql, con);
 
                 var sc = new SqlCommand();
                 sc.Connection = con;
@@ -368,16 +367,6 @@ namespace GP_GOConnector
         b2so.Transmitted = true;
     }
 
-
-    /// <summary>
-    /// Runs a script batch by batch: a line "GO" ends a batch. The first batch that fails stops it.
-    /// </summary>
-    private static void RunSqlFile(SqlConnection con, string sql)
-    {
-        foreach (var batch in Regex.Split(sql, @"^\s*GO\s*$", RegexOptions.Multiline | RegexOptions.IgnoreCase))
-            if (batch.Trim().Length > 0)
-                new SqlCommand(batch, con) { CommandTimeout = 3600 }.ExecuteNonQuery();
-    }
 
     private SqlConnection GetNewSqlConnection(string Server, string Database, string Username, string Password)
     {

@@ -152,8 +152,14 @@ namespace Syvetix
             string GSPass = "GS_SERVICE_PASSWORD";
             GSService service1 = new GSService();
             GSLocalTaxCodeMapping[] mappings1 = new GSLocalTaxCodeMapping[0];
-            try { mappings1 = service1.GetAllPaAct32GSLocalTaxCodeMappings(GSPass); }
-            catch (Exception exp) { IntegrationErrors.Add("Unexpected error getting the Act 32 local tax code mappings from the GS service.  Error: " + exp.Message); }
+            try
+            {
+                mappings1 = service1.GetAllPaAct32GSLocalTaxCodeMappings(GSPass);
+            }
+            catch (Exception exp)
+            {
+                IntegrationErrors.Add("Unexpected error getting the Act 32 local tax code mappings from the GS service.  Error: " + exp.Message);
+            }
 
             Dictionary<string, GSLocalTaxCodeMapping> gsLocalMap = new Dictionary<string, GSLocalTaxCodeMapping>();
 

@@ -22,11 +22,12 @@ namespace Syvetix
                 cmd.Parameters.AddWithValue("@CompanyID", gpCompanyId);
                 using (GSSqlDataReader dr = (GSSqlDataReader)cmd.ExecuteReader())
                 {
-                    if (!dr.Read())
-                        throw new Exception("No Dynamics GP version is recorded for company " + gpCompanyId + ".");
-                    Major = dr.GetInt("versionMajor");
-                    Minor = dr.GetInt("versionMinor");
-                    Build = dr.GetInt("versionBuild");
+                    if (dr.Read())
+                    {
+                        Major = dr.GetInt("versionMajor");
+                        Minor = dr.GetInt("versionMinor");
+                        Build = dr.GetInt("versionBuild");
+                    }
                 }
             }
 

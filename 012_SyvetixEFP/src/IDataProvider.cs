@@ -31,7 +31,7 @@ namespace Syvetix.EFP
 
     /// <summary>
     /// One filing's data, as the e-file creators (EFileCreator), totalers and validators read it: rows of column name
-    /// and value. A null (or empty) companyID, state, local code or other filter means all of them. A total sums a
+    /// and value. A null companyID, or a null or empty state, local code or other filter, means all of them. A total sums a
     /// column's numbers; a count counts the rows where a column holds information (a bool that is true, a number
     /// above zero, a string with a value).
     /// </summary>

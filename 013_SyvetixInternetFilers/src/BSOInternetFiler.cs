@@ -121,7 +121,7 @@ namespace Syvetix.InternetFilers
 
         /// <summary>
         /// Logs in if needed, uploads the file (unless test) and logs out; any exception stops the
-        /// timer and is rethrown.
+        /// timer (when there are progress bars) and is rethrown.
         /// </summary>
         public override void UploadFile(string filename, bool test)
         {

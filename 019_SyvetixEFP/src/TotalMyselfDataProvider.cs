@@ -229,13 +229,13 @@ namespace Syvetix.EFP
         }
 
         /// <summary>True when the row's column holds information: a bool that is true, a number above zero, a string
-        /// with a value or a date.</summary>
+        /// with a value.</summary>
         protected static bool HasInformation(Row row, string column)
         {
             object value = Value(row, column);
             if (value is bool)
                 return (bool)value;
-            if (value is string || value is DateTime)
+            if (value is string)
                 return value.ToString().Trim().Length > 0;
             return Number(row, column) > 0;
         }
@@ -265,7 +265,7 @@ namespace Syvetix.EFP
 
         static Rows PaAct32(Rows rows, string localCode)
         {
-            return string.IsNullOrEmpty(localCode) ? rows.Where(r => !LoopingMethodHelper.PaAct32ExemptLocals.Contains(Convert.ToString(Value(r, "LocalCode")))) : rows;
+            return LoopingMethodHelper.Act32(rows, localCode, null, null);
         }
     }
 }

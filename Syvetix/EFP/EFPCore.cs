@@ -13,7 +13,7 @@ namespace Syvetix.EFP
     /// The build of a filing: chooses its totaler and runs its validators, from every IEFPTotaler and IEFPValidator of
     /// this assembly (internal ones included) whose three Supports* accept the filing.
     /// </summary>
-    public static partial class EFPCore
+    public static class EFPCore
     {
         /// <summary>
         /// What a build gives: the e-file (IsPrimary) and its friendly copy, the errors and warnings of the

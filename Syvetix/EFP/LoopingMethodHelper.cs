@@ -35,7 +35,7 @@ namespace Syvetix.EFP
             return Act32(dataProvider.EmployeesForLocal(companyID, "PA", LocalCode, MunicipalityCode), LocalCode, "WorksiteID", WorksiteID);
         }
 
-        /// <summary>As ForEachLocalCombinedPaAct32Employee, with the worksite of the local row itself (lWorksiteID).</summary>
+        /// <summary>As ForEachLocalCombinedPaAct32Employee, with the worksite the local row carries (lWorksiteID, the employee's WorksiteID).</summary>
         public static Rows ForEachLocalCombinedPaAct32Employee2(IDataProvider dataProvider, string companyID, string LocalCode, string MunicipalityCode, string WorksiteID)
         {
             return Act32(dataProvider.EmployeesForLocal(companyID, "PA", LocalCode, MunicipalityCode), LocalCode, "lWorksiteID", WorksiteID);
@@ -47,7 +47,7 @@ namespace Syvetix.EFP
             return Act32(dataProvider.EmployeesForLocalOther(companyID, "PA", LocalCode, MunicipalityCode, TaxType), LocalCode, "WorksiteID", WorksiteID);
         }
 
-        /// <summary>As ForEachLocalOtherCombinedPaAct32Employee, with the worksite of the local-other row itself (oWorksiteID).</summary>
+        /// <summary>As ForEachLocalOtherCombinedPaAct32Employee, with the worksite the local-other row carries (oWorksiteID, the employee's WorksiteID).</summary>
         public static Rows ForEachLocalOtherCombinedPaAct32Employee2(IDataProvider dataProvider, string companyID, string LocalCode, string MunicipalityCode, string TaxType, string WorksiteID)
         {
             return Act32(dataProvider.EmployeesForLocalOther(companyID, "PA", LocalCode, MunicipalityCode, TaxType), LocalCode, "oWorksiteID", WorksiteID);
@@ -62,7 +62,7 @@ namespace Syvetix.EFP
             foreach (Row state in dataProvider.EmployeesForState(companyID, "NY"))
             {
                 var row = new Row(state);
-                foreach (Row local in dataProvider.EmployeeForLocal(companyID, Text(state, "EmployeeID"), "NY", null, null))
+                foreach (Row local in dataProvider.EmployeeForLocal(companyID, state.GetString("EmployeeID"), "NY", null, null))
                     foreach (var column in local.Where(c => c.Value is decimal && c.Key.Contains("Local")))
                         row[column.Key] = (row.ContainsKey(column.Key) ? (decimal)row[column.Key] : 0m) + (decimal)column.Value;
                 yield return row;
@@ -80,14 +80,14 @@ namespace Syvetix.EFP
             var states = dataProvider.EmployeesForState(companyID, State).ToList();
             foreach (Row state in states)
             {
-                var locals = dataProvider.EmployeeForLocal(companyID, Text(state, "EmployeeID"), Text(state, "State"), LocalCode, null).ToList();
+                var locals = dataProvider.EmployeeForLocal(companyID, state.GetString("EmployeeID"), state.GetString("State"), LocalCode, null).ToList();
                 if (locals.Count == 0 && string.IsNullOrEmpty(LocalCode))
                     yield return new Row(state);
                 foreach (Row local in locals)
                     yield return local.Aggregate(new Row(state), (row, column) => { row[column.Key] = column.Value; return row; });
             }
             foreach (Row local in dataProvider.EmployeesForLocal(companyID, State, LocalCode))
-                if (!states.Any(s => Text(s, "EmployeeID") == Text(local, "EmployeeID") && Text(s, "State") == Text(local, "State")))
+                if (!states.Any(s => s.GetString("EmployeeID") == local.GetString("EmployeeID") && s.GetString("State") == local.GetString("State")))
                     yield return new Row(local);
         }
 
@@ -98,8 +98,8 @@ namespace Syvetix.EFP
         public static Rows ForEachSpecialCincinnatiAnnualWithholdingWithLocalInfo(IDataProvider dataProvider, string companyID)
         {
             return new[] { "OH", "KY" }.SelectMany(s => ForEachSpecialStateAnnualWithholdingWithLocalInfo(dataProvider, companyID, s, null))
-                .Where(r => !string.IsNullOrEmpty(Text(r, "LocalCode")))
-                .Select(r => { r["SpecialCode"] = Text(r, "State") + Text(r, "LocalCode"); return r; });
+                .Where(r => !string.IsNullOrEmpty(r.GetString("LocalCode")))
+                .Select(r => { r["SpecialCode"] = r.GetString("State") + r.GetString("LocalCode"); return r; });
         }
 
         public static Rows ForEach1099Misc(IDataProvider dataProvider, string companyID, string State) { return dataProvider.Vendor1099Miscs(companyID, State); }
@@ -143,26 +143,21 @@ namespace Syvetix.EFP
             return Worksites(dataProvider, companyID, ForEachLocalOtherCombinedPaAct32Employee(dataProvider, companyID, localCode, null, taxType, null), column1, column2, "WorksiteID");
         }
 
-        static Rows Act32(Rows rows, string localCode, string worksiteColumn, string worksiteID)
+        internal static Rows Act32(Rows rows, string localCode, string worksiteColumn, string worksiteID)
         {
-            return rows.Where(r => (!string.IsNullOrEmpty(localCode) || !PaAct32ExemptLocals.Contains(Text(r, "LocalCode")))
-                && (string.IsNullOrEmpty(worksiteID) || Text(r, worksiteColumn) == worksiteID));
+            return rows.Where(r => (!string.IsNullOrEmpty(localCode) || !PaAct32ExemptLocals.Contains(r.GetString("LocalCode")))
+                && (string.IsNullOrEmpty(worksiteID) || r.GetString(worksiteColumn) == worksiteID));
         }
 
         static Rows Worksites(IDataProvider dataProvider, string companyID, Rows employees, string column1, string column2, string worksiteColumn)
         {
-            var worksites = new HashSet<string>(employees.Where(e => Positive(e, column1) || Positive(e, column2)).Select(e => Text(e, worksiteColumn)));
-            return dataProvider.Worksites(companyID).Where(w => worksites.Contains(Text(w, "WorksiteID")));
+            var worksites = new HashSet<string>(employees.Where(e => Positive(e, column1) || Positive(e, column2)).Select(e => e.GetString(worksiteColumn)));
+            return dataProvider.Worksites(companyID).Where(w => worksites.Contains(w.GetString("WorksiteID")));
         }
 
         static bool Positive(Row row, string column)
         {
             return column != null && row.ContainsKey(column) && Convert.ToDecimal(row[column] ?? 0m, CultureInfo.InvariantCulture) > 0;
-        }
-
-        static string Text(Row row, string column)
-        {
-            return row.ContainsKey(column) ? Convert.ToString(row[column], CultureInfo.InvariantCulture) : null;
         }
     }
 }

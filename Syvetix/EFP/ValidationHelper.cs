@@ -9,7 +9,7 @@ namespace Syvetix.EFP
         /// </summary>
         public static void ValidatePaymentsEqualLiabilities(decimal liabilities, decimal payments, List<EFPError> errors, string companyName)
         {
-            if (liabilities != payments && errors != null)
+            if (liabilities != payments)
                 errors.Add(new EFPError(string.Format("The payments ({0:N2}) do not equal the liabilities ({1:N2}).", payments, liabilities),
                     EFPErrorType.Validation, EFPErrorSeverity.Warning, null, null, companyName));
         }

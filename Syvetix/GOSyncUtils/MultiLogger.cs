@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using Syvetix.GSUtils;
 
 namespace GOSyncUtils
@@ -10,8 +9,6 @@ namespace GOSyncUtils
     /// </summary>
     public static class MultiLogger
     {
-        private static readonly object sync = new object();
-
         public static void WriteToLog(string logName, string message)
         {
             WriteToLog(logName, message, null);
@@ -19,16 +16,7 @@ namespace GOSyncUtils
 
         public static void WriteToLog(string logName, string message, Exception ex)
         {
-            lock (sync)
-            {
-                try
-                {
-                    File.AppendAllText(GeneralProperties.GSCCorePath + logName + ".log", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + " "
-                        + (ex == null ? message : message + Environment.NewLine + ex) + Environment.NewLine);
-                }
-                catch (IOException) { }
-                catch (UnauthorizedAccessException) { }
-            }
+            Logger.Append(GeneralProperties.GSCCorePath + logName + ".log", ex == null ? message : message + Environment.NewLine + ex);
         }
     }
 }

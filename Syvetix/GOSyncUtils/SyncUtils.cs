@@ -4,9 +4,9 @@ using System.Data;
 using System.Data.SqlClient;
 using System.IO;
 using System.Text;
-using ICSharpCode.SharpZipLib.Zip;
 using IGOConnector.GOServiceSpace;
 using Syvetix.GSUtils;
+using Syvetix.Utils;
 
 namespace GOSyncUtils
 {
@@ -45,12 +45,7 @@ namespace GOSyncUtils
                     }
                 }
                 string fileName = Path.Combine(Environment.CurrentDirectory, String.Format("{0}_{1}_{2}.dat", syncID, destination, segment));
-                byte[] data = Encoding.UTF8.GetBytes(rows.ToString());
-                using (var zipStream = new ZipOutputStream(File.Create(fileName)))
-                {
-                    zipStream.PutNextEntry(new ZipEntry(destination) { DateTime = DateTime.UtcNow, Size = data.Length });
-                    zipStream.Write(data, 0, data.Length);
-                }
+                File.WriteAllBytes(fileName, ZipUtils.ZipFile(Encoding.UTF8.GetBytes(rows.ToString()), destination));
                 if (filesToCleanUp != null)
                     filesToCleanUp.Add(fileName);
                 return fileName;

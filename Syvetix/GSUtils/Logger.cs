@@ -24,11 +24,19 @@ namespace Syvetix.GSUtils
 		public static void WriteToLog(string message)
 		{
 			StartLoggingIfNot("Syvetix.log");
+			Append(logFile, message);
+		}
+
+		/// <summary>
+		/// Appends one time-stamped line to the file; a file that can't be written loses the line.
+		/// </summary>
+		internal static void Append(string file, string message)
+		{
 			lock (sync)
 			{
 				try
 				{
-					File.AppendAllText(logFile, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + " " + message + Environment.NewLine);
+					File.AppendAllText(file, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + " " + message + Environment.NewLine);
 				}
 				catch (IOException) { }
 				catch (UnauthorizedAccessException) { }

@@ -2,6 +2,7 @@ using System;
 using System.Data;
 using System.Data.SqlClient;
 using System.Globalization;
+using System.Text.RegularExpressions;
 
 namespace Syvetix.GSUtils
 {
@@ -34,6 +35,17 @@ namespace Syvetix.GSUtils
 		{
 			using (SqlCommand cmd = new SqlCommand(sql, con))
 				return cmd.ExecuteScalar();
+		}
+
+		/// <summary>
+		/// Runs a script batch by batch: a line "GO" ends a batch. The first batch that fails stops it.
+		/// </summary>
+		public static void ExecuteScript(string sql, SqlConnection con)
+		{
+			foreach (string batch in Regex.Split(sql, @"^\s*GO\s*$", RegexOptions.Multiline | RegexOptions.IgnoreCase))
+				if (batch.Trim().Length > 0)
+					using (SqlCommand cmd = new SqlCommand(batch, con) { CommandTimeout = 3600 })
+						cmd.ExecuteNonQuery();
 		}
 
 		/// <summary>

@@ -186,16 +186,5 @@ namespace Syvetix.WizardControl
 			WizTitle = page.WizTitle;
 			WizDescription = page.WizDescription;
 		}
-
-		protected override void OnHelpRequested(HelpEventArgs hevent)
-		{
-			if (!HelpAvailable || page == null)
-			{
-				base.OnHelpRequested(hevent);
-				return;
-			}
-			Help.ShowHelp(this, HelpPath, HelpNavigator.Topic, page.WizGetHelp());
-			hevent.Handled = true;
-		}
 	}
 }

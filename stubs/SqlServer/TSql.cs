@@ -85,7 +85,7 @@ namespace SqlServerStandIn
                 if (w == "VALUES") values = true;
                 if (!Starters.Contains(w)) continue;
                 string before = Up(t[j - 1]);
-                if (w == "SELECT" && (before == "UNION" || before == "ALL" || before == "EXCEPT" || before == "INTERSECT")) continue;
+                if (w == "SELECT" && (before == "UNION" || before == "ALL")) continue;
                 if (w == "SELECT" && first == "INSERT" && !values && !select) { select = true; continue; }
                 if (w == "SET" && first == "UPDATE" && !set) { set = true; continue; }
                 return j;
@@ -128,8 +128,6 @@ namespace SqlServerStandIn
                     i = Close(t, i + 1);
                     if (Up(At(t, i + 1)) == "PRIMARY") i += 2;
                 }
-                else if (w == "CLUSTERED" || w == "NONCLUSTERED") { }
-                else if (w == "MAX" && At(o, o.Count - 1) == "(" && next == ")") o.Add("-1");
                 else if (DateLiteral.IsMatch(t[i])) o.Add("'" + Types.Canonical(DateTime.Parse(t[i].Trim('\''), CultureInfo.InvariantCulture)) + "'");
                 else o.Add(t[i]);
             }

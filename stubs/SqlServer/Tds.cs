@@ -138,9 +138,7 @@ namespace SqlServerStandIn
                     case "bigint": w.Write((byte)0x26); w.Write((byte)8); break;
                     case "decimal": w.Write((byte)0x6A); w.Write((byte)17); w.Write((byte)38); w.Write((byte)c.Scale); break;
                     case "float": w.Write((byte)0x6D); w.Write((byte)8); break;
-                    case "real": w.Write((byte)0x6D); w.Write((byte)4); break;
                     case "datetime": w.Write((byte)0x6F); w.Write((byte)8); break;
-                    case "uniqueidentifier": w.Write((byte)0x24); w.Write((byte)16); break;
                     case "varbinary": w.Write((byte)0xA5); w.Write((ushort)0xFFFF); break;
                     default: w.Write((byte)0xE7); w.Write((ushort)0xFFFF); w.Write(Collation); break;
                 }
@@ -174,8 +172,6 @@ namespace SqlServerStandIn
                     case "int": w.Write((byte)4); w.Write((int)v); break;
                     case "bigint": w.Write((byte)8); w.Write((long)v); break;
                     case "float": w.Write((byte)8); w.Write((double)v); break;
-                    case "real": w.Write((byte)4); w.Write((float)v); break;
-                    case "uniqueidentifier": w.Write((byte)16); w.Write(((Guid)v).ToByteArray()); break;
                     case "datetime":
                         var d = (DateTime)v;
                         w.Write((byte)8); w.Write((d.Date - Epoch).Days);
@@ -200,7 +196,7 @@ namespace SqlServerStandIn
     }
 
     /// <summary>Reads the typed values of RPC parameters (the types Mono's SqlClient sends for the values the code
-    /// passes: numbers, bool, DateTime, Guid, decimal, string, byte[]; a long statement text comes as NTEXT).</summary>
+    /// passes: numbers, bool, DateTime, decimal, string, byte[]; a long statement text comes as NTEXT).</summary>
     static class TdsValues
     {
         static readonly DateTime Epoch = new DateTime(1900, 1, 1);
@@ -210,7 +206,7 @@ namespace SqlServerStandIn
             byte type = r.ReadByte();
             switch (type)
             {
-                case 0x26: case 0x68: case 0x6D: case 0x6F: case 0x24: // INTN BITN FLTN DATETIMN GUID
+                case 0x26: case 0x68: case 0x6D: case 0x6F: // INTN BITN FLTN DATETIMN
                 {
                     r.ReadByte();
                     int len = r.ReadByte();
@@ -221,7 +217,6 @@ namespace SqlServerStandIn
                         case 0x68: return b[0] != 0;
                         case 0x6D: return len == 4 ? BitConverter.ToSingle(b, 0) : BitConverter.ToDouble(b, 0);
                         case 0x6F: return Epoch.AddDays(BitConverter.ToInt32(b, 0)).AddMilliseconds(Math.Round(BitConverter.ToUInt32(b, 4) / 0.3));
-                        case 0x24: return new Guid(b);
                         default: return len == 1 ? b[0] : len == 2 ? BitConverter.ToInt16(b, 0) : len == 4 ? BitConverter.ToInt32(b, 0) : (object)BitConverter.ToInt64(b, 0);
                     }
                 }

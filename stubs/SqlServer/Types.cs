@@ -13,12 +13,12 @@ namespace SqlServerStandIn
         static readonly CultureInfo Invariant = CultureInfo.InvariantCulture;
 
         /// <summary>Families from the highest to the lowest data type precedence of T-SQL.</summary>
-        static readonly string[] Precedence = { "datetime", "float", "real", "decimal", "bigint", "int", "smallint", "tinyint", "bit", "uniqueidentifier", "nvarchar", "varbinary" };
+        static readonly string[] Precedence = { "datetime", "float", "decimal", "bigint", "int", "smallint", "tinyint", "bit", "nvarchar", "varbinary" };
 
         static readonly Dictionary<string, Type> Clr = new Dictionary<string, Type>
         {
             { "bit", typeof(bool) }, { "tinyint", typeof(byte) }, { "smallint", typeof(short) }, { "int", typeof(int) },
-            { "bigint", typeof(long) }, { "float", typeof(double) }, { "real", typeof(float) },
+            { "bigint", typeof(long) }, { "float", typeof(double) },
         };
 
         /// <summary>The family a T-SQL type name belongs to ("money" and "numeric(9,2)" are decimal), or null for none.</summary>
@@ -28,11 +28,11 @@ namespace SqlServerStandIn
             switch (name)
             {
                 case "": return null;
-                case "bit": case "tinyint": case "smallint": case "int": case "bigint": case "float": case "real": case "uniqueidentifier": return name;
+                case "bit": case "tinyint": case "smallint": case "int": case "bigint": case "float": return name;
                 case "integer": return "int";
-                case "decimal": case "numeric": case "money": case "smallmoney": return "decimal";
-                case "datetime": case "smalldatetime": case "date": case "datetime2": return "datetime";
-                case "varbinary": case "binary": case "image": return "varbinary";
+                case "decimal": case "numeric": case "money": return "decimal";
+                case "datetime": case "smalldatetime": return "datetime";
+                case "varbinary": return "varbinary";
                 default: return "nvarchar";
             }
         }
@@ -50,8 +50,8 @@ namespace SqlServerStandIn
         {
             switch (Family(type))
             {
-                case "decimal": case "float": case "real": return "REAL";
-                case "datetime": case "nvarchar": case "uniqueidentifier": return "TEXT";
+                case "decimal": case "float": return "REAL";
+                case "datetime": case "nvarchar": return "TEXT";
                 case "varbinary": return "BLOB";
                 default: return "INTEGER";
             }
@@ -90,7 +90,6 @@ namespace SqlServerStandIn
                 case "nvarchar": return value is DateTime d ? Canonical(d) : value is byte[] b ? Encoding.UTF8.GetString(b) : System.Convert.ToString(value, Invariant);
                 case "varbinary": return value as byte[] ?? Encoding.UTF8.GetBytes(value.ToString());
                 case "datetime": return value is DateTime ? value : DateTime.Parse(value.ToString(), Invariant);
-                case "uniqueidentifier": return value is Guid ? value : new Guid(value.ToString());
                 case "decimal": return System.Convert.ToDecimal(value, Invariant);
                 default: return System.Convert.ChangeType(value, Clr[family], Invariant);
             }
@@ -107,7 +106,6 @@ namespace SqlServerStandIn
                 case bool b: return b ? 1L : 0L;
                 case decimal m: return (double)m;
                 case float f: return (double)f;
-                case Guid g: return g.ToString().ToUpperInvariant();
                 case byte _: case short _: case int _: return System.Convert.ToInt64(value);
                 default: return value;
             }
@@ -120,7 +118,7 @@ namespace SqlServerStandIn
             switch (Family(type))
             {
                 case "bit": case "tinyint": case "smallint": case "int": case "bigint": return System.Convert.ToInt64(value, Invariant);
-                case "decimal": case "float": case "real": return System.Convert.ToDouble(value, Invariant);
+                case "decimal": case "float": return System.Convert.ToDouble(value, Invariant);
                 case "datetime": return System.Convert.ToDateTime(value, Invariant);
                 case "nvarchar": return value is DateTime d ? Canonical(d) : System.Convert.ToString(value, Invariant);
                 default: return value;

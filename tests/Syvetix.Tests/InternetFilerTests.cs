@@ -4,7 +4,6 @@ using System.Configuration;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using Syvetix.InternetFilers;
 using Syvetix.InternetFilers.com.syvetix.www;
@@ -93,10 +92,7 @@ namespace Syvetix.Tests
             public ScriptedSite(Func<string, string> page)
             {
                 this.page = page;
-                var probe = new TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-                probe.Stop();
+                int port = SyvetixServicesStandIn.FreePort();
                 listener.Prefixes.Add($"http://127.0.0.1:{port}/");
                 listener.Start();
                 listener.BeginGetContext(Serve, null);

@@ -2,17 +2,16 @@ using System;
 using System.Data.SqlClient;
 using System.Diagnostics;
 using System.IO;
-using System.Net;
 using System.Net.Sockets;
-using System.Text.RegularExpressions;
 using System.Threading;
+using Syvetix.GSUtils;
 
 namespace Syvetix.Tests
 {
     /// <summary>
     /// Runs the SQL Server stand-in (stubs/SqlServer) for tests: on a free port with a fresh data folder, stopped (the
     /// process it started, by its id) when disposed. Use it as a class fixture (IClassFixture&lt;SqlServerStandIn&gt;)
-    /// or through Start(); a database is created by the first connection to it.
+    /// or with new; a database is created by the first connection to it.
     /// </summary>
     public sealed class SqlServerStandIn : IDisposable
     {
@@ -23,8 +22,6 @@ namespace Syvetix.Tests
         /// <summary>"127.0.0.1,port": the server name for a connection string or GreatPlains.GetSqlConnection.</summary>
         public string Server { get; }
 
-        public static SqlServerStandIn Start() { return new SqlServerStandIn(); }
-
         /// <summary>One that refuses every login but ConnectionString's (sa, password "stand-in").</summary>
         public static SqlServerStandIn StartWithLogin() { return new SqlServerStandIn(true); }
 
@@ -32,10 +29,7 @@ namespace Syvetix.Tests
 
         SqlServerStandIn(bool checkLogin)
         {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
+            int port = SyvetixServicesStandIn.FreePort();
             Server = "127.0.0.1," + port;
             string exe = Path.Combine(Folder, "SqlServer.exe");
             process = Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\" " + port + " \"" + dataFolder + "\"" + (checkLogin ? " sa stand-in" : "")) { UseShellExecute = false, RedirectStandardOutput = true });
@@ -60,9 +54,7 @@ namespace Syvetix.Tests
             using (var connection = new SqlConnection(ConnectionString(database)))
             {
                 connection.Open();
-                foreach (string batch in Regex.Split(sql, @"^\s*GO\s*$", RegexOptions.Multiline | RegexOptions.IgnoreCase))
-                    if (batch.Trim().Length > 0)
-                        using (var command = new SqlCommand(batch, connection)) command.ExecuteNonQuery();
+                SqlUtils.ExecuteScript(sql, connection);
             }
         }
 

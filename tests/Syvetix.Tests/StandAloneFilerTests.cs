@@ -196,7 +196,8 @@ namespace Syvetix.Tests
         {
             string keys = Path.Combine(Path.GetDirectoryName(typeof(StandAloneFilerTests).Assembly.Location)
                 .Replace(Path.Combine("tests", "Syvetix.Tests"), Path.Combine("stubs", "SyvetixServices")), "Data", "keys.tsv");
-            string data = File.ReadAllText(keys), shown = null;
+            // From the source beside the build's copy, so a run stopped before finally leaves no wrong password behind.
+            string data = File.ReadAllText(keys.Replace(Path.Combine("bin", "Debug", "net48", "Data"), "Data")), shown = null;
             File.WriteAllText(keys, data.Replace("SERVICE_KEY_PLACEHOLDER\tssa-pass-3", "SERVICE_KEY_PLACEHOLDER\tnot-the-password"));
             try
             {

@@ -55,6 +55,18 @@ namespace Syvetix.Tests
         }
 
         /// <summary>
+        /// A port of 127.0.0.1 that nothing listens on now.
+        /// </summary>
+        internal static int FreePort()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return port;
+        }
+
+        /// <summary>
         /// Starts <c>mono stubs/&lt;name&gt;/.../&lt;name&gt;.exe &lt;port&gt; &lt;storeFolder&gt;</c> on a free port of 127.0.0.1
         /// with a new empty store folder, waits until it listens (its first line of output) and gives its process id.
         /// </summary>
@@ -62,10 +74,7 @@ namespace Syvetix.Tests
         {
             string testFolder = Path.GetDirectoryName(typeof(SyvetixServicesStandIn).Assembly.Location);
             string exe = Path.Combine(testFolder.Replace(Path.Combine("tests", "Syvetix.Tests"), Path.Combine("stubs", name)), name + ".exe");
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
+            port = FreePort();
             storeFolder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), name.ToLower() + "-" + Guid.NewGuid().ToString("N"))).FullName;
 
             var process = Process.Start(new ProcessStartInfo("mono", $"\"{exe}\" {port} \"{storeFolder}\"")

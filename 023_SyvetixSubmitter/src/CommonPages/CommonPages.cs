@@ -88,8 +88,6 @@ namespace Syvetix.Submitter.CommonPages
 
         public override void WizPerformPageAction(NavigationDirection nd)
         {
-            if (nd == NavigationDirection.BackWards)
-                return;
             var ws = (SubmitterWizardState)State;
             try
             {

@@ -15,8 +15,8 @@ namespace Syvetix.SyvetixCenter.JALRARA
 	[Serializable]
 	public class TKOEFileWizardState : WizardState
 	{
-		public string companyName;
 		public string CompanyName;
+		public string companyName { get { return CompanyName; } set { CompanyName = value; } }
 		public RegistrationInfo reg;
 		public int AtlasID;
 		public bool NewWizard;

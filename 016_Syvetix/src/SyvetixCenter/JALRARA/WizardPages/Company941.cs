@@ -44,9 +44,9 @@ namespace Syvetix.SyvetixCenter.JALRARA.WizardPages
 			{
 				JALRARACompanyInfo ci = (JALRARACompanyInfo)state.di.Companies[i];
 				ci.MonthlyDepositor941 = (bool)table.Rows[i][1];
-				ci.QtrDeposits941 = (decimal)table.Rows[i][2];
-				ci.QtrEICpayments941 = (decimal)table.Rows[i][3];
-				ci.QtrSStips941 = (decimal)table.Rows[i][4];
+				ci.QtrDeposits941 = (table.Rows[i][2] as decimal?) ?? 0;
+				ci.QtrEICpayments941 = (table.Rows[i][3] as decimal?) ?? 0;
+				ci.QtrSStips941 = (table.Rows[i][4] as decimal?) ?? 0;
 			}
 			return base.WizLeavingPage(nd);
 		}

@@ -43,7 +43,7 @@ namespace Syvetix.SyvetixCenter.JALRARA.WizardPages
 
         public override bool WizLeavingPage(NavigationDirection nd)
         {
-            // Saved on every exit, including Back.
+            // Saved on every exit forwards; Back does not notify this page.
             state.Submitter = (JALRARACompanyInfo)cmbCompanies.SelectedItem;
 
             return base.WizLeavingPage(nd);
