@@ -93,6 +93,15 @@ namespace Syvetix.Tests
             Assert.Single(uploads["43_BenefitDetailBase_0.dat"]);
             Assert.Equal("43\t1\tE1\t041000124\t555666777", Assert.Single(uploads["43_EmployeeDirectDepositHistory_0.dat"]));
             Assert.Equal("43\tE1\tOH\t1", Assert.Single(uploads["43_StateExemptions_0.dat"]));
+
+            // OTHER, synced next from the same database, sends only its own pay run and lines; ACME again only its own.
+            Assert.Equal(0, Sync("Dynamics SL", "45", "OTHER", "SLAPP"));
+            uploads = Uploads("45");
+            Assert.Equal("9001", Assert.Single(uploads["45_PayRecordsBase_0.dat"]).Split('\t')[4]);
+            Assert.Contains("\tE9\t9001\t", Assert.Single(uploads["45_EarningsDetailBase_0.dat"]));
+            Assert.Empty(uploads["45_TaxDetailBase_0.dat"]);
+            Assert.Equal(0, Sync("Dynamics SL", "46", "ACME", "SLAPP"));
+            Assert.Equal(new[] { "1001", "1002" }, Uploads("46")["46_PayRecordsBase_0.dat"].Select(row => row.Split('\t')[4]));
         }
 
         [Fact]

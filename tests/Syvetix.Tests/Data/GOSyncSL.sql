@@ -1,5 +1,5 @@
 -- A Dynamics SL database's tables, as far as the GO objects read them (test data for GOSyncTests): company ACME, whose
--- data is synced, and company OTHER, whose checks and transactions must stay out.
+-- data is synced first, and company OTHER, whose checks and transactions must stay out of ACME's sync.
 CREATE TABLE Employee (EmpId char(10), Name char(60), SSN char(9), CpnyID char(10), Status char(1), Addr1 char(60), City char(30),
     State char(3), Zip char(10), EmailAddr char(80))
 CREATE TABLE Benefit (BenId char(10), Descr char(30))
