@@ -8,6 +8,7 @@ using Microsoft.Win32;
 using Syvetix.GPWizardCommon;
 using Syvetix.SyvetixCenter;
 using Syvetix.SyvetixCenter.JALRARA;
+using Syvetix.Utils;
 using Syvetix.WizardControl;
 using Syvetix.WizardControl.WizardFactories;
 using Xunit;
@@ -26,6 +27,7 @@ namespace Syvetix.Tests
         const string ComponentKey = @"SOFTWARE\Syvetix\SyvetixCenter\Components\JALRARA", GSCKey = @"SOFTWARE\Syvetix\Mag.NET\RegKeys\GSC";
         static readonly string Bin = Path.GetDirectoryName(typeof(CenterJALRARAWizardTests).Assembly.Location);
         static readonly string[] LocalFiles = { "LocalMappingFile.dat", "LocalityIds.dat" };
+        static readonly string Data = Path.Combine(Bin, "Data", "JALRARA");
         readonly SqlServerStandIn sql;
 
         public CenterJALRARAWizardTests(SqlServerStandIn sql)
@@ -184,11 +186,14 @@ namespace Syvetix.Tests
             });
         }
 
-        [Fact]
-        public void WizardMapsTwoLocalCodesWritesTheirRowsInTheFinalXmlAndHandsItToTheFiler()
+        /// <summary>
+        /// Shows the wizard for a new return of Wizard Test/Co ending 2025-12-31, as the start does with the arguments
+        /// "wizard JALRARA " + filing, with no answers of an earlier run and no local W-2 files, and takes the steps on its
+        /// pages; check runs on the pages seen while the registry and the files the run wrote in Bin are still there.
+        /// </summary>
+        void Wizard(string filing, Action<List<string>> check, params Action<WizardControl.WizardControl, WizardPage>[] steps)
         {
             string home = Path.Combine(Path.GetTempPath(), "wizard-" + Guid.NewGuid().ToString("N"));
-            string data = Path.Combine(Bin, "Data", "JALRARA"), xml = Path.Combine(Bin, "JALRARA.xml");
             // Saved wizard states go to XDG_DATA_HOME/Syvetix under Mono.
             string xdg = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", home);
@@ -202,59 +207,12 @@ namespace Syvetix.Tests
                 KeepingRegistry(delegate
                 {
                     using (RegistryKey key = Registry.LocalMachine.CreateSubKey(ComponentKey))
-                        key.SetValue("CompanyName", "Wizard Test Co");
-                    string company = null, message = null;
-                    StandAloneFiler.FilingInfo filing = null;
+                        key.SetValue("CompanyName", "Wizard Test/Co");
                     int exit = 1;
-                    List<string> pages = Drive(() => exit = Program.Main(new[] { "wizard", "JALRARA", "101", "Filing", "US-NJ", "LocalW2", "2025-01-01", "2025-12-31" }),
-                        (wizard, page) =>
-                        {
-                            company = ((TKOEFileWizardState)page.State).CompanyName;
-                            Find<TextBox>(page).Text = data;
-                            wizard.Press(WizardButton.Next);
-                        },
-                        (wizard, page) =>
-                        {
-                            ComboBox companies = Find<ComboBox>(page);
-                            companies.SelectedItem = companies.Items.Cast<JALRARACompanyInfo>().First(c => c.EIN == "222222222");
-                            wizard.Press(WizardButton.Next);
-                        },
-                        (wizard, page) =>
-                        {
-                            Grid(page).Rows.Add("L1", "NEWARK", "NJ", "0714");
-                            Grid(page).Rows.Add("L2", "NYC", "NY", "");
-                            wizard.Press(WizardButton.Next);
-                        },
-                        (wizard, page) =>
-                        {
-                            Grid(page).Select("StateID = 'NJ'")[0]["LocalID"] = "NWK-1";
-                            Grid(page).Select("StateID = 'NY'")[0]["LocalID"] = "NYC-2";
-                            wizard.Press(WizardButton.Finish);
-                        },
-                        (wizard, page) =>
-                        {
-                            filing = ((StandAloneFiler.SubmitterWizardState)page.State).FilingInfo;
-                            message = Find<ListView>(page, "messages").Items[0].SubItems[3].Text;
-                            wizard.Press(WizardButton.Cancel);
-                        });
-
+                    List<string> pages = Drive(() => exit = Program.Main(("wizard JALRARA " + filing + " 2025-12-31").Split(' ')), steps);
                     Assert.Equal(0, exit);
-                    Assert.Equal(new[] { "JALRARADataFiles", "MultipleCompanies", "LocalW2Mapper", "LocalW2Id", "ViewFilingInfo" }, pages);
-                    Assert.Equal(Path.Combine(Bin, "GSDATA", "Wizard Test Co", "US-NJ LocalW2 2025-12-31"), filing.OutputDirectory);
-                    Assert.Equal(Path.Combine(Bin, "out.xml"), filing.InputXML);
-                    Assert.Equal("The filing catalogue has no filing with AtlasID 101.", message);
-                    Assert.Equal("Wizard Test Co", company);
-                    Assert.Equal(data, Value(ComponentKey, "SourceData"));
+                    check(pages);
                 });
-                Assert.Equal(new[] { "L1\tNEWARK\tNJ\t0714", "L2\tNYC\tNY\t" }, File.ReadAllLines(Path.Combine(Bin, "LocalMappingFile.dat")));
-                Assert.Equal(new[] { "NJ\tNEWARK\tNWK-1", "NY\tNYC\tNYC-2" }, File.ReadAllLines(Path.Combine(Bin, "LocalityIds.dat")));
-                var ds = new DataSet();
-                ds.ReadXml(xml);
-                Assert.Equal("1", ds.Tables["CompanyInfo"].Select("CompanyID = '222222222'")[0]["IsSubmitter"]);
-                const string ann = "CompanyID = '111111111' AND EmployeeID = '123456789'";
-                Assert.Equal("0714", ds.Tables["EmployeeLocalW2Info"].Select(ann + " AND State = 'NJ' AND LocalCode = 'NEWARK'")[0]["MunicipalityCode"]);
-                Assert.Equal("200", ds.Tables["EmployeeLocalW2Info"].Select(ann + " AND State = 'NY' AND LocalCode = 'NYC'")[0]["AnnualLocalWages"]);
-                Assert.Equal("NYC-2", ds.Tables["CompanyLocalW2Info"].Select("CompanyID = '111111111' AND State = 'NY' AND LocalCode = 'NYC'")[0]["LocalW2ID"]);
             }
             finally
             {
@@ -266,6 +224,132 @@ namespace Syvetix.Tests
                     if (Directory.Exists(folder))
                         Directory.Delete(folder, true);
             }
+        }
+
+        /// <summary>
+        /// The data-files page given the JALRARA test data's folder, the worksite files and the 1099 file.
+        /// </summary>
+        static Action<WizardControl.WizardControl, WizardPage> DataFiles(string jalraraWorksites, string oracleWorksites, string ten99 = "")
+        {
+            return (wizard, page) =>
+            {
+                Find<TextBox>(page, "txtFolder").Text = Data;
+                Find<TextBox>(page, "txtJALRARAWorksites").Text = jalraraWorksites;
+                Find<TextBox>(page, "txtOracleWorksites").Text = oracleWorksites;
+                Find<TextBox>(page, "txt1099").Text = ten99;
+                wizard.Press(WizardButton.Next);
+            };
+        }
+
+        static void Next(WizardControl.WizardControl wizard, WizardPage page)
+        {
+            wizard.Press(WizardButton.Next);
+        }
+
+        static DataSet FinalXml()
+        {
+            var ds = new DataSet();
+            ds.ReadXml(Path.Combine(Bin, "out.xml"));
+            return ds;
+        }
+
+        [Fact]
+        public void WizardMapsTwoLocalCodesWritesTheirRowsInTheFinalXmlAndHandsItToTheFiler()
+        {
+            string company = null, message = null, output = SyvetixCenterTests.NewFolder();
+            StandAloneFiler.FilingInfo filing = null;
+            Wizard("101 Filing US-NJ LocalW2 2025-01-01", pages =>
+            {
+                Assert.Equal(new[] { "JALRARADataFiles", "MultipleCompanies", "LocalW2Mapper", "LocalW2Id", "ViewFilingInfo" }, pages);
+                Assert.Equal(Path.Combine(Bin, "GSDATA", "Wizard Test_Co", "US-NJ LocalW2 2025-12-31"), filing.OutputDirectory);
+                Assert.Equal(Path.Combine(Bin, "out.xml"), filing.InputXML);
+                Assert.Equal("The filing catalogue has no filing with AtlasID 101.", message);
+                Assert.Equal("Wizard Test/Co", company);
+                Assert.Equal(Data, Value(ComponentKey, "SourceData"));
+                // Worksite fields left empty are kept empty, and the core's upload runs on them.
+                Assert.Equal("", Value(ComponentKey, "JALRARAWorksites"));
+                Assert.Equal("", Value(ComponentKey, "OracleWorksites"));
+                string errors;
+                Assert.Equal(0, SyvetixCenterTests.Run(out errors, "upload", "JALRARA", "2025", output));
+                Assert.Equal(new[] { "L1\tNEWARK\tNJ\t0714", "L2\tNYC\tNY\t" }, File.ReadAllLines(Path.Combine(Bin, "LocalMappingFile.dat")));
+                Assert.Equal(new[] { "NJ\tNEWARK\tNWK-1", "NY\tNYC\tNYC-2" }, File.ReadAllLines(Path.Combine(Bin, "LocalityIds.dat")));
+                var ds = new DataSet();
+                ds.ReadXml(Path.Combine(Bin, "JALRARA.xml"));
+                Assert.Equal("1", ds.Tables["CompanyInfo"].Select("CompanyID = '222222222'")[0]["IsSubmitter"]);
+                const string ann = "CompanyID = '111111111' AND EmployeeID = '123456789'";
+                Assert.Equal("0714", ds.Tables["EmployeeLocalW2Info"].Select(ann + " AND State = 'NJ' AND LocalCode = 'NEWARK'")[0]["MunicipalityCode"]);
+                Assert.Equal("200", ds.Tables["EmployeeLocalW2Info"].Select(ann + " AND State = 'NY' AND LocalCode = 'NYC'")[0]["AnnualLocalWages"]);
+                Assert.Equal("NYC-2", ds.Tables["CompanyLocalW2Info"].Select("CompanyID = '111111111' AND State = 'NY' AND LocalCode = 'NYC'")[0]["LocalW2ID"]);
+            },
+                (wizard, page) =>
+                {
+                    company = ((TKOEFileWizardState)page.State).CompanyName;
+                    DataFiles("", "")(wizard, page);
+                },
+                (wizard, page) =>
+                {
+                    ComboBox companies = Find<ComboBox>(page);
+                    companies.SelectedItem = companies.Items.Cast<JALRARACompanyInfo>().First(c => c.EIN == "222222222");
+                    wizard.Press(WizardButton.Next);
+                },
+                (wizard, page) =>
+                {
+                    Grid(page).Rows.Add("L1", "NEWARK", "NJ", "0714");
+                    Grid(page).Rows.Add("L2", "NYC", "NY", "");
+                    wizard.Press(WizardButton.Next);
+                },
+                (wizard, page) =>
+                {
+                    Grid(page).Select("StateID = 'NJ'")[0]["LocalID"] = "NWK-1";
+                    Grid(page).Select("StateID = 'NY'")[0]["LocalID"] = "NYC-2";
+                    wizard.Press(WizardButton.Finish);
+                },
+                (wizard, page) =>
+                {
+                    filing = ((StandAloneFiler.SubmitterWizardState)page.State).FilingInfo;
+                    message = Find<ListView>(page, "messages").Items[0].SubItems[3].Text;
+                    wizard.Press(WizardButton.Cancel);
+                });
+        }
+
+        /// <summary>
+        /// The upload after a wizard Suta return: the return's history files (.log, .dat, .xml), the exports (.txt, .orc)
+        /// of the data folder and the two worksite files the data-files page kept, each compressed under its upload name.
+        /// </summary>
+        [Fact]
+        public void UploadAfterAWizardSutaReturnSendsItsHistoryTheExportsAndTheWorksiteFilesCompressed()
+        {
+            string oracle = Path.Combine(SyvetixCenterTests.NewFolder(), "oracle.tab"), output = SyvetixCenterTests.NewFolder();
+            File.WriteAllText(oracle, "WorksiteID\twCity\nO1\tAkron\n");
+            Wizard("4 Filing US-NJ Suta 2025-10-01", pages =>
+            {
+                Assert.Equal(new[] { "JALRARADataFiles", "MultipleCompanies", "ViewFilingInfo" }, pages);
+                DataSet ds = FinalXml();
+                Assert.Equal("Newark", ds.Tables["CompanyWorksiteInfo"].Select("CompanyID = '111111111' AND WorksiteID = 'W1 JALRARA'")[0]["wCity"]);
+                Assert.Equal("W1 JALRARA", ds.Tables["EmployeeSutaInfo"].Select("CompanyID = '111111111' AND EmployeeID = '123456789'")[0]["SutaWorksiteID"]);
+                string errors;
+                Assert.Equal(0, SyvetixCenterTests.Run(out errors, "upload", "JALRARA", "2025", output));
+            }, DataFiles(Path.Combine(Data, "worksites.txt"), oracle), Next, (wizard, page) => wizard.Press(WizardButton.Cancel));
+
+            const string history = "US-NJ Suta 2025-12-31.";
+            Assert.Equal(new[] { "1099", "941", "alpha", "beta", "special", "worksites" }.Select(n => "Data." + n + ".txt")
+                .Concat(new[] { history + "AtlasEFiling.xml", history + "BuildResult.xml", "oracle.tab", "worksites.txt" }),
+                Directory.GetFiles(output).Select(Path.GetFileName).OrderBy(n => n, StringComparer.Ordinal));
+            Assert.Equal(File.ReadAllBytes(oracle), ZipUtils.UnzipFile(File.ReadAllBytes(Path.Combine(output, "oracle.tab"))));
+        }
+
+        [Fact]
+        public void Wizard1099ReturnTakesTheVendorsOfThe1099FileIntoTheEFile()
+        {
+            Wizard("3 Filing US 1099 2025-01-01", pages =>
+            {
+                Assert.Equal(new[] { "JALRARADataFiles", "MultipleCompanies", "ViewFilingInfo" }, pages);
+                string[] payees = File.ReadAllLines(Path.Combine(Bin, "GSDATA", "Wizard Test_Co", "US 1099 2025-12-31", "IRSTAX.txt"))
+                    .Where(line => line.StartsWith("B")).ToArray();
+                Assert.Equal(2, payees.Length);
+                Assert.Contains("RENT CORP", payees[0].ToUpper());
+                Assert.Contains("CONSULT LLC", payees[1].ToUpper());
+            }, DataFiles("", "", Path.Combine(Data, "1099.txt")), Next, (wizard, page) => wizard.Press(WizardButton.Cancel));
         }
 
         [Fact]

@@ -3,8 +3,6 @@ using System.Data;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using Microsoft.Win32;
-using Syvetix.Utils;
 using Xunit;
 
 namespace Syvetix.Tests
@@ -19,7 +17,7 @@ namespace Syvetix.Tests
             return Path.Combine(Bin, "Data", "JALRARA", name);
         }
 
-        static string NewFolder()
+        internal static string NewFolder()
         {
             string dir = Path.Combine(Path.GetTempPath(), "center-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
@@ -128,47 +126,6 @@ namespace Syvetix.Tests
             Assert.Equal(1, Run(out errors, "extract", "JALRARA Integration", Path.Combine(NewFolder(), "out.xml"), first,
                 "true", "true", "true", "false", "2", "2026", "AB12CD34", "", "", "submitter"));
             Assert.Contains(error, errors);
-        }
-
-        [Fact]
-        public void UploadWritesEachFileCompressedUnderItsUploadName()
-        {
-            string source = NewFolder(), output = NewFolder();
-            File.WriteAllText(Path.Combine(source, "pay.txt"), "export");
-            File.WriteAllText(Path.Combine(source, "pay.orc"), "oracle");
-            File.WriteAllText(Path.Combine(source, "notes.csv"), "not uploaded");
-            string worksites = Path.Combine(source, "sites.tab");
-            File.WriteAllText(worksites, "worksites");
-            // The history folder is GSCCorePath/GSDATA/<company name made safe for a file name>.
-            string history = Path.Combine(Bin, "GSDATA", "Upload Test_Co", "2025");
-            Directory.CreateDirectory(history);
-            File.WriteAllText(Path.Combine(history, "return.log"), "history log");
-            File.WriteAllText(Path.Combine(history, "return.bak"), "not uploaded");
-            const string keyName = @"SOFTWARE\Syvetix\SyvetixCenter\Components\JALRARA";
-            try
-            {
-                CenterJALRARAWizardTests.KeepingRegistry(delegate
-                {
-                    using (RegistryKey key = Registry.LocalMachine.CreateSubKey(keyName))
-                    {
-                        key.SetValue("CompanyName", "Upload Test/Co");
-                        key.SetValue("SourceData", source);
-                        key.SetValue("JALRARAWorksites", worksites);
-                        key.SetValue("OracleWorksites", Path.Combine(source, "none.tab"));
-                    }
-                    string errors;
-                    Assert.Equal(0, Run(out errors, "upload", "JALRARA", "2026", output));
-                });
-            }
-            finally
-            {
-                Directory.Delete(Path.Combine(Bin, "GSDATA"), true);
-            }
-
-            Assert.Equal(new[] { "2025.return.log", "Data.pay.orc", "Data.pay.txt", "sites.tab" },
-                Directory.GetFiles(output).Select(Path.GetFileName).OrderBy(n => n, StringComparer.Ordinal));
-            Assert.Equal("history log", System.Text.Encoding.UTF8.GetString(ZipUtils.UnzipFile(File.ReadAllBytes(Path.Combine(output, "2025.return.log")))));
-            Assert.Equal("oracle", System.Text.Encoding.UTF8.GetString(ZipUtils.UnzipFile(File.ReadAllBytes(Path.Combine(output, "Data.pay.orc")))));
         }
     }
 }

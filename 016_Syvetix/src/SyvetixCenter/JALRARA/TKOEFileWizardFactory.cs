@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Syvetix.GPWizardCommon;
 using Syvetix.GSUtils;
 using Syvetix.SyvetixCenter.JALRARA.WizardPages;
@@ -73,22 +74,30 @@ namespace Syvetix.SyvetixCenter.JALRARA
 
 		/// <summary>
 		/// Imports the data files for the chosen report (JALRARAIntegration argument layout 6, with
-		/// the 941 inputs written beside the local W-2 files) and writes the MagDataSet to XMLfilename.
+		/// the 941 inputs written beside the local W-2 files, the 1099 file for a 1099 and the worksite files given; a
+		/// Suta return takes the worksites, which the import reads with the BLS flag) and writes the MagDataSet to XMLfilename.
 		/// </summary>
 		private void Import()
 		{
 			string info941 = GeneralProperties.GSCCorePath + "Company941Info.dat";
 			if (state.Report941)
 				state.di.WriteCompany941Data(info941);
-			string[] files = state.DataFiles();
+			string[] files = state.DataFiles(), files1099 = Given(state.Report1099 ? state.DataFile1099 : null),
+				jalraraWorksites = Given(state.JALRARAWorksites), oracleWorksites = Given(state.OracleWorksites);
 			List<string> args = new List<string> { "6", state.ReportFedW2.ToString(), state.Report1099.ToString(), state.ReportStateW2.ToString(),
-				state.ReportLocalW2.ToString(), state.ReportSuta.ToString(), state.Report941.ToString(), "False", state.ReportNewHire.ToString(),
+				state.ReportLocalW2.ToString(), state.ReportSuta.ToString(), state.Report941.ToString(), state.ReportSuta.ToString(), state.ReportNewHire.ToString(),
 				state.ReportingPeriodEndDate.ToString(), state.ReportingPeriodBeginDate.ToString(), state.ReportingPeriodEndDate.ToString(), "",
-				state.Submitter.EIN, state.Submitter.Name, "", info941, "", files.Length.ToString(), "0", "0", "0" };
-			args.AddRange(files);
+				state.Submitter.EIN, state.Submitter.Name, "", info941, "", files.Length.ToString(), files1099.Length.ToString(),
+				jalraraWorksites.Length.ToString(), oracleWorksites.Length.ToString() };
+			args.AddRange(files.Concat(files1099).Concat(jalraraWorksites).Concat(oracleWorksites));
 			JALRARAIntegration import = new JALRARAIntegration();
 			import.Init(args.ToArray());
 			import.Extract(null, null, null).WriteXml(state.XMLfilename);
+		}
+
+		private static string[] Given(string file)
+		{
+			return string.IsNullOrEmpty(file) ? new string[0] : new[] { file };
 		}
 	}
 }

@@ -10,7 +10,7 @@ namespace Syvetix.SyvetixCenter.JALRARA
 	/// <summary>
 	/// What the JALRARA filing wizard's pages share: the registration and the return the host
 	/// asked for, the reports it takes, the JALRARA data read from the exports in SourceData, the
-	/// submitter company, and the file the final XML is written to.
+	/// worksite and 1099 files (empty when none), the submitter company, and the file the final XML is written to.
 	/// </summary>
 	[Serializable]
 	public class TKOEFileWizardState : WizardState
@@ -28,6 +28,7 @@ namespace Syvetix.SyvetixCenter.JALRARA
 			ReportQuarterlyLocalW2, ReportSSNV, ReportStateW2, ReportSuta;
 		public bool AnnualFiling, QuarterlyFiling, DateRangeFiling;
 		public string SourceData;
+		public string JALRARAWorksites, OracleWorksites, DataFile1099;
 		public JALRARADataInfo di = new JALRARADataInfo();
 		public JALRARACompanyInfo Submitter;
 		public string XMLfilename = GeneralProperties.GSCCorePath + "out.xml";
