@@ -246,13 +246,6 @@ namespace Syvetix.Tests
             wizard.Press(WizardButton.Next);
         }
 
-        static DataSet FinalXml()
-        {
-            var ds = new DataSet();
-            ds.ReadXml(Path.Combine(Bin, "out.xml"));
-            return ds;
-        }
-
         [Fact]
         public void WizardMapsTwoLocalCodesWritesTheirRowsInTheFinalXmlAndHandsItToTheFiler()
         {
@@ -324,7 +317,8 @@ namespace Syvetix.Tests
             Wizard("4 Filing US-NJ Suta 2025-10-01", pages =>
             {
                 Assert.Equal(new[] { "JALRARADataFiles", "MultipleCompanies", "ViewFilingInfo" }, pages);
-                DataSet ds = FinalXml();
+                var ds = new DataSet();
+                ds.ReadXml(Path.Combine(Bin, "out.xml"));
                 Assert.Equal("Newark", ds.Tables["CompanyWorksiteInfo"].Select("CompanyID = '111111111' AND WorksiteID = 'W1 JALRARA'")[0]["wCity"]);
                 Assert.Equal("W1 JALRARA", ds.Tables["EmployeeSutaInfo"].Select("CompanyID = '111111111' AND EmployeeID = '123456789'")[0]["SutaWorksiteID"]);
                 string errors;
