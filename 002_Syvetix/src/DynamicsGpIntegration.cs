@@ -102,7 +102,7 @@ namespace Syvetix
 			// 28 to 31 days. Jan 1 to Jan 31 gives 30 days and is monthly. Jan 1 to Mar 31 gives
 			// 89 days and is treated as quarterly. This flag is passed on as the isMonthly
 			// argument of the wage and totals fills.
-			bool isBiMonthly = daysInFiling.Days > 27 && daysInFiling.Days < 32 && reportingPeriodBeginDate.Day == 1 && reportingPeriodEndDate.Day > 27;
+			bool isBiMonthly = daysInFiling.Days > 26 && daysInFiling.Days < 32 && reportingPeriodBeginDate.Day == 1 && reportingPeriodEndDate.Day > 27;
 
 			bool needsCompanyWorksiteInfo = false;
 			bool needsLiabilitiesAndPayments = true;
@@ -448,7 +448,7 @@ namespace Syvetix
 		private void FillEmployeeInfo(bool needsExtendedEmployeeInfo, bool needsW4Info, bool needsWorksiteInfo, bool isPaAct32)
 		{
 			string employeeExtendedStateInformationField = null;
-			bool needsToGetLocation = false;
+			bool needsToGetLocation = needsExtendedEmployeeInfo;
 
 			if (payTypes == null && needsExtendedEmployeeInfo) FillPayTypeInfo();
 
@@ -470,10 +470,10 @@ namespace Syvetix
 			basicCommand += " , EMPLOYMENTTYPE,";
 			basicCommand += " SPOUSESSN, HRSTATUS,";
 			basicCommand += " VETERAN, VIETNAMVETERAN, DISABLEDVETERAN, UNIONEMPLOYEE,";
-			basicCommand += " SMOKER_I, CITIZEN, VERIFIED, RSNEMPIN,";
+			basicCommand += " SMOKER_I, CITIZEN, VERIFIED, RSNEMPIN";
 			if (needsW4Info)
 			{
-				basicCommand += " W4.EXMFRFED, W4.FDFLGSTS, W4.FEDEXMPT, W4.ADFDWHDG, W4.ESTFEDWH,W4.QualifiedHire";
+				basicCommand += ", W4.EXMFRFED, W4.FDFLGSTS, W4.FEDEXMPT, W4.ADFDWHDG, W4.ESTFEDWH,W4.QualifiedHire";
 			}
 			basicCommand += " FROM UPR00100 EMP LEFT JOIN UPR00102 AD ON AD.EMPLOYID = EMP.EMPLOYID AND AD.ADRSCODE = EMP.ADRSCODE LEFT JOIN SY01200 EX ON EX.Master_ID = EMP.EMPLOYID AND Master_Type = 'EMP'";
 			if (needsW4Info)
@@ -857,10 +857,9 @@ namespace Syvetix
 								switch (key.State)
 								{
 									case "WY":
-										// The employee must have been loaded by FillEmployeeInfo.
-										// Otherwise this lookup throws, and the outer catch ends
-										// the whole read.
-										row["WCClassCode"] = workersCompClassCodes[otherKey];
+										// An employee not loaded by FillEmployeeInfo gets no
+										// class code.
+										if (workersCompClassCodes.ContainsKey(otherKey)) row["WCClassCode"] = workersCompClassCodes[otherKey];
 										break;
 									case "FL": //for education activity
 										DataRow otherRow = mds.EmployeeStateOtherInfo.NewRow();
@@ -1117,6 +1116,7 @@ namespace Syvetix
 							{
 								if (isNewRow)
 								{
+									companyEmployeeStateWithholdingRows.Add(key, row);
 									mds.EmployeeStateW2.Rows.Add(row);
 								}
 							}
