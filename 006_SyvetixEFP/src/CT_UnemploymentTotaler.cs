@@ -57,12 +57,11 @@ namespace Syvetix.EFP
                 var employerSutaTax = dataProvider.TotalLiability(companyId, jurisdiction, "Unemployment", "Employer");
                 var penaltyAmount = dataProvider.TotalLiability(companyId, jurisdiction, "Unemployment", "Penalty");
                 var interestAmount = dataProvider.TotalLiability(companyId, jurisdiction, "Unemployment", "Interest");
-                // The late filing penalty is read separately from the general penalty and is not
-                // part of amountDue.
+                // The late filing penalty is read separately from the general penalty and is
+                // added to amountDue when positive.
                 var lateFilingFee = dataProvider.TotalLiability(companyId, jurisdiction, "Unemployment", "Late Filing Penalty");
-                // Tax plus penalty plus interest only; with 500, 20 and 10 this is 530, whatever
-                // the late fee is.
-                var amountDue = employerSutaTax + penaltyAmount + interestAmount;
+                // Tax plus penalty plus interest, plus the late fee when it is positive.
+                var amountDue = employerSutaTax + penaltyAmount + interestAmount + (lateFilingFee > 0 ? lateFilingFee : 0);
                 var totalPaymentHistory = dataProvider.TotalPaymentHistory(companyId, jurisdiction, "Unemployment");
 
                 totals.Add(new EFPTotal("Total Employees", dataProvider.CountEmployeesForStateColumn(companyId, state, "QuarterlySutaWages"), companyId, TotalType.Count));
@@ -82,7 +81,7 @@ namespace Syvetix.EFP
                 totals.Add(new EFPTotal("Interest", interestAmount, companyId, TotalType.DecimalDefaultTotaling));
                 totals.Add(new EFPTotal("Penalty", penaltyAmount, companyId, TotalType.DecimalDefaultTotaling));
                 totals.Add(new EFPTotal("Total Amount Due", amountDue, companyId, TotalType.DecimalDefaultTotaling));
-                // Payments are compared with amountDue, which excludes the late filing fee.
+                // Payments are compared with amountDue, which includes a positive late filing fee.
                 ValidationHelper.ValidatePaymentsEqualLiabilities(amountDue, totalPaymentHistory, additionalErrors, companyName);
             }
 
