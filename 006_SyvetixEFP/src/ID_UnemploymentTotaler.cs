@@ -39,8 +39,8 @@ namespace Syvetix.EFP
                 decimal employerTax = dataProvider.TotalLiability(companyId, jurisdiction, "Unemployment", "Employer");
                 decimal penalty = dataProvider.TotalLiability(companyId, jurisdiction, "Unemployment", "Penalty");
                 decimal credit = -dataProvider.TotalLiability(companyId, jurisdiction, "Unemployment", "Credit");
-                dataProvider.TotalLiability(companyId, jurisdiction, "Unemployment", "Previous Underpayment");
-                decimal totalOwed = employerTax + penalty;
+                decimal previousUnderpayment = dataProvider.TotalLiability(companyId, jurisdiction, "Unemployment", "Previous Underpayment");
+                decimal totalOwed = employerTax + penalty + previousUnderpayment;
                 decimal totalAmountDue = totalOwed - credit;
                 decimal totalPaymentHistory = dataProvider.TotalPaymentHistory(companyId, jurisdiction, "Unemployment");
 
