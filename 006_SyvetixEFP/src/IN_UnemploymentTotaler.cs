@@ -40,7 +40,7 @@ namespace Syvetix.EFP
                 decimal penalty = dataProvider.TotalLiability(companyId, jurisdiction, "Unemployment", "Penalty");
                 decimal previousUnderpayment = dataProvider.TotalLiability(companyId, jurisdiction, "Unemployment", "Previous Underpayment");
                 decimal interest = dataProvider.TotalLiability(companyId, jurisdiction, "Unemployment", "Interest");
-                decimal totalAmountDue = employerTax + penalty + interest;
+                decimal totalAmountDue = employerTax + penalty + previousUnderpayment + interest;
                 decimal totalPaymentHistory = dataProvider.TotalPaymentHistory(companyId, jurisdiction, "Unemployment");
 
                 totals.Add(new EFPTotal("Total Employees", dataProvider.CountEmployeesForStateColumn(companyId, state, "QuarterlySutaWages"), companyId, TotalType.AVSRate));
