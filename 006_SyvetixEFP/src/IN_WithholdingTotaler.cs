@@ -94,8 +94,8 @@ namespace Syvetix.EFP
                     if (eEmployee.ContainsKey("MunicipalityCode")) thisLocation.MunicipalityCode = (string)eEmployee["MunicipalityCode"];
                     if (eEmployee.ContainsKey("LocalityName")) thisLocation.LocalityName = (string)eEmployee["LocalityName"];
                     // Only county-level codes, those starting with "US-IN-" and ending with
-                    // "County", take part in the per-county breakdown.
-                    if (!string.IsNullOrEmpty(thisLocation.LocalCode) && thisLocation.LocalCode.StartsWith("US-IN-") && thisLocation.LocalCode.EndsWith("County"))
+                    // "County" and carrying a locality name, take part in the per-county breakdown.
+                    if (!string.IsNullOrEmpty(thisLocation.LocalCode) && thisLocation.LocalCode.StartsWith("US-IN-") && thisLocation.LocalCode.EndsWith("County") && thisLocation.LocalityName != null)
                     {
                         // Contains compares all three fields, so repeated employee rows for the
                         // same location are kept only once.
