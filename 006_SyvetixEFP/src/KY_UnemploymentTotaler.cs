@@ -41,7 +41,7 @@ namespace Syvetix.EFP
                 decimal penalty = dataProvider.TotalLiability(companyId, jurisdiction, "Unemployment", "Penalty");
                 decimal surcharge = dataProvider.TotalLiability(companyId, jurisdiction, "Unemployment", "Service Capacity Upgrade Fund");
                 decimal credit = -dataProvider.TotalLiability(companyId, jurisdiction, "Unemployment", "Credit");
-                decimal totalAmountDue = employerTax + penalty + interest - credit;
+                decimal totalAmountDue = employerTax + surcharge + penalty + interest - credit;
                 decimal totalPaymentHistory = dataProvider.TotalPaymentHistory(companyId, jurisdiction, "Unemployment");
 
                 totals.Add(new EFPTotal("Total Employees", dataProvider.CountEmployeesForStateColumn(companyId, state, "QuarterlySutaWages"), companyId, TotalType.AVSRate));
