@@ -46,9 +46,9 @@ namespace Syvetix.EFP
 			foreach (Dictionary<string, object> row in dataProvider.CompaniesForLocal(stateAbbr, null))
 			{
 				var companyId = (string)row["CompanyID"];
-				// This quarterly count uses no jurisdiction or tax filter, unlike the wage and tax
-				// figures, so it counts employees across all PA locals.
-				var totalEmployees = dataProvider.CountEmployeesForLocalOtherColumn(companyId, stateAbbr, null, null, null, "QuarterlyOtherLocalWages");
+				// This quarterly count uses the same jurisdiction and tax filter as the wage and tax
+				// figures.
+				var totalEmployees = dataProvider.CountEmployeesForLocalOtherColumn(companyId, stateAbbr, eFiling.Jurisdiction, null, "Local Services", "QuarterlyOtherLocalWages");
 				var quarterlyWages = dataProvider.TotalEmployeesForLocalOtherColumn(companyId, stateAbbr, eFiling.Jurisdiction, null, "Local Services", "QuarterlyOtherLocalWages");
 				var quarterlyTaxWithheld = dataProvider.TotalEmployeesForLocalOtherColumn(companyId, stateAbbr, eFiling.Jurisdiction, null, "Local Services", "QuarterlyOtherLocalTaxWithheld");
 				// Monthly filers replace the count and switch to the monthly columns. The
