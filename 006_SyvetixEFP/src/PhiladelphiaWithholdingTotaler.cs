@@ -63,9 +63,9 @@ namespace Syvetix.EFP
 				if (!companies.Contains(companyId))
 				{
 					companies.Add(companyId);
-					// The employee count takes no local filter, so it covers every local in the
-					// state and not only the two Philadelphia codes used below.
-					var totalEmployees = dataProvider.CountEmployeesForLocalColumn(companyId, stateAbbr, null, null, "QuarterlyLocalWages");
+					// The employee count is limited to the Philadelphia local, covering both local
+					// codes used below.
+					var totalEmployees = dataProvider.CountEmployeesForLocalColumn(companyId, stateAbbr, "US-PA-Philadelphia", null, "QuarterlyLocalWages");
 					// Resident and non-resident amounts come from the same local jurisdiction,
 					// told apart only by these two local codes, which are matched exactly as
 					// written.
