@@ -63,9 +63,9 @@ namespace Syvetix.EFP
 				if (!companies.Contains(companyId))
 				{
 					companies.Add(companyId);
-					// Payments are summed with no jurisdiction filter, so every withholding
-					// payment of the company is compared against this local's tax.
-					var localPaymentsMade = dataProvider.TotalPaymentHistory(companyId, null, "Withholding", null);
+					// Payments are summed for this jurisdiction only and compared against this
+					// local's tax.
+					var localPaymentsMade = dataProvider.TotalPaymentHistory(companyId, jurisdiction, "Withholding", null);
 					decimal localTaxWithheld;
 	
 					// Any frequency other than "Monthly", including null, is treated as quarterly.
@@ -77,12 +77,11 @@ namespace Syvetix.EFP
 						
 						if (stateAbbr == "PA")
 						{
-							// For PA the monthly figures are replaced by the PA queries with no
-							// jurisdiction filter, so they cover all PA locals. The quarterly PA
-							// branch below keeps the jurisdiction.
-							totalEmployees = dataProvider.CountEmployeesForLocalPAColumn(companyId, stateAbbr, null, null, "MonthlyLocalWages");
-							monthlyLocalWages = dataProvider.TotalEmployeesForLocalPAColumn(companyId, stateAbbr, null, null, "MonthlyLocalWages");
-							monthlyLocalTaxWithheld = dataProvider.TotalEmployeesForLocalPAColumn(companyId, stateAbbr, null, null, "MonthlyLocalTaxWithheld");
+							// For PA the monthly figures are replaced by the PA queries filtered to
+							// this jurisdiction, as in the quarterly PA branch below.
+							totalEmployees = dataProvider.CountEmployeesForLocalPAColumn(companyId, stateAbbr, jurisdiction, null, "MonthlyLocalWages");
+							monthlyLocalWages = dataProvider.TotalEmployeesForLocalPAColumn(companyId, stateAbbr, jurisdiction, null, "MonthlyLocalWages");
+							monthlyLocalTaxWithheld = dataProvider.TotalEmployeesForLocalPAColumn(companyId, stateAbbr, jurisdiction, null, "MonthlyLocalTaxWithheld");
 						}
 	
 						totals.Add(new EFPTotal("Total Employees", totalEmployees, companyId, TotalType.TotalEmployees));
