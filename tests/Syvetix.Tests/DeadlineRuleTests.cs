@@ -109,7 +109,7 @@ namespace Syvetix.Tests
         [InlineData(typeof(OHColumbusLocalWithholdingPaymentWorker), "US-OH-ColumbusCollection", "Semi-Monthly", "2024-06-14", "2024-06-01", "2024-06-15", "2024-06-24")]
         [InlineData(typeof(OHColumbusLocalWithholdingPaymentWorker), "US-OH-ColumbusCollection", "Semi-Monthly", "2022-12-23", "2022-12-16", "2022-12-31", "2023-01-03")]
         [InlineData(typeof(MOKansasCityLocalWithholdingPaymentWorker), "US-MO-KansasCity", "Quarter-Monthly", "2024-02-07", "2024-02-01", "2024-02-07", "2024-02-10")]
-        [InlineData(typeof(MOKansasCityLocalWithholdingPaymentWorker), "US-MO-KansasCity", "Quarter-Monthly", "2024-02-08", "2024-02-08", "2024-02-15", "2024-02-11")]
+        [InlineData(typeof(MOKansasCityLocalWithholdingPaymentWorker), "US-MO-KansasCity", "Quarter-Monthly", "2024-02-08", "2024-02-08", "2024-02-15", "2024-02-18")]
         [InlineData(typeof(MOKansasCityLocalWithholdingPaymentWorker), "US-MO-KansasCity", "Quarter-Monthly", "2024-02-22", "2024-02-16", "2024-02-22", "2024-02-25")]
         [InlineData(typeof(MOKansasCityLocalWithholdingPaymentWorker), "US-MO-KansasCity", "Quarter-Monthly", "2024-02-29", "2024-02-23", "2024-02-29", "2024-03-03")]
         public void DueDatesAndReportingPeriods(Type worker, string jurisdiction, string frequency, string checkDate, string periodStart, string periodEnd, string dueDate)

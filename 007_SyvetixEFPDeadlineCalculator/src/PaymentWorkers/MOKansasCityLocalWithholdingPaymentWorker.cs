@@ -84,10 +84,10 @@ namespace Syvetix.EFP.DeadlineCalculator.PaymentWorkers
                         // the 28th or the 29th.
                         liability.ReportingPeriodEndDate = new DateTime(liability.TransactionDate.Year, liability.TransactionDate.Month, DateTime.DaysInMonth(liability.TransactionDate.Year, liability.TransactionDate.Month));
                     }
-                    // This is counted from TransactionDate, not from ReportingPeriodEndDate. A
-                    // transaction on the 10th is due on the 13th, and the date rolls into the next
+                    // This is counted from ReportingPeriodEndDate, not from TransactionDate. A
+                    // transaction on the 10th is due on the 18th, and the date rolls into the next
                     // month near month end.
-                    liability.DueDate = liability.TransactionDate.AddDays(3);
+                    liability.DueDate = liability.ReportingPeriodEndDate.AddDays(3);
                     liability.ExplanationDueDate = "Kansas City quarter-montly withholding payments are due 3 days after the end of the period.";
                     return true;
 
