@@ -63,6 +63,7 @@ namespace GP_GOConnector
 
     private static int availableThreads = 4;
     private static string webKey = "WEB_SERVICE_KEY_PLACEHOLDER";
+    private volatile bool fillFailed;
 
     public GPConnector()
     {
@@ -186,6 +187,7 @@ namespace GP_GOConnector
 
             // Each work item is a one-entry dictionary that maps the insert SQL to the connection
             // values. FillBulkInsertTable reads only the first key and the first value.
+            fillFailed = false;
             foreach (var insert in createStatements)
             {
                 var pms = new Dictionary<string, string[]>();
@@ -200,6 +202,8 @@ namespace GP_GOConnector
             {
             }
             gtp.Dispose();
+            if (fillFailed)
+                throw new Exception("One or more bulk to sync tables could not be filled.");
             gtp = new GOThreadPool(5);
 
             //get the counts & put in queued work items
@@ -351,9 +355,9 @@ namespace GP_GOConnector
         catch (Exception ex)
         {
             Logger.WriteToLog(String.Format("Exception sending a bulk to sync file for table {0}", b2so.SyncObj.Origin), ex);
+            return;
         }
-        // The local file is deleted whether or not the upload succeeded. A failed segment can't be
-        // resent from disk.
+        // The local file is deleted only after the upload succeeded.
         try
         {
             File.Delete(b2so.FileLocation);
@@ -362,8 +366,7 @@ namespace GP_GOConnector
         {
             MultiLogger.WriteToLog("ABRIDGED_LOG", "Exception deleting a partial file.  Its encrypted and zipped so I'm just gonna log it and move on", ex);
         }
-        // Transmitted is set even when the upload threw, so it means the object was processed, not
-        // that the upload succeeded.
+        // Transmitted is set here only after the upload succeeded.
         b2so.Transmitted = true;
     }
 
@@ -641,6 +644,7 @@ namespace GP_GOConnector
         catch (Exception ex)
         {
             Logger.WriteToLog(String.Format("Exception filling bulkToSyncTable.  Insert SQL: {0}", sql), ex);
+            fillFailed = true;
         }
     }
 
