@@ -206,13 +206,9 @@ namespace Syvetix
 							 statehis.QuarterlyWages = 0;
 						 }
 
-						 if (!sutawagebase.ContainsKey(StateState))
+						 // States with no SUTA wage base get no SUTA row.
+						 if (sutawagebase.ContainsKey(StateState))
 						 {
-							 // States with no SUTA wage base get no SUTA row. The continue also
-							 // skips the tip, state W2 and hours steps for this state, so its
-							 // EmployeeStateW2 row is never added.
-							 continue;
-						 }
 
 						 decimal wagebase = (decimal)sutawagebase[StateState];
 
@@ -240,6 +236,7 @@ namespace Syvetix
 						 newrow["WorkedOn12th2"] = false;
 						 newrow["WorkedOn12th3"] = false;
 						 mds.EmployeeSutaInfo.AddRow(newrow);
+						 }
 					 }
 					 catch (Exception e)
 					 {
