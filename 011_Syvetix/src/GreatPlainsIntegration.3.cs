@@ -425,7 +425,7 @@ namespace Syvetix
 										using (SqlConnection psdConnection = GSUtils.GreatPlains.GetSqlConnection(sqlserver, companyID, userid, password))
 										{
 											employeePsdCodeColumn = Act32Utils.GetValueFromAct32Hash("EEPSDField", psdConnection);
-											if (employeePsdCodeColumn.Contains("."))
+											if (employeePsdCodeColumn != null && employeePsdCodeColumn.Contains("."))
 											{
 												employeePsdCodeColumn = employeePsdCodeColumn.Split('.')[1];
 											}									
