@@ -26,8 +26,8 @@ namespace Syvetix
         void FillCompanyStateInfo(string state = null)
         {
             // Rebuilt on every call, so wage bases from an earlier load never carry over. Because
-            // a Hashtable rejects a duplicate key, a second row for the same state makes Add
-            // throw, and the outer catch then ends the whole load.
+            // entries are set by key, a second row for the same state replaces the earlier wage
+            // base instead of ending the load.
             sutawagebase = new Hashtable();
 
             string sql = "SELECT FUTASUTA, EPRIDNBR, ESTIDNBR, TXENTYCD,";
@@ -125,7 +125,7 @@ namespace Syvetix
                                 // empty after this call.
                                 if (BoolInfo("NonProfit"))
                                 {
-                                    sutawagebase.Add(reader.GetString("FUTASUTA"), reader.GetDecimal("FUSUWLMT"));
+                                    sutawagebase[reader.GetString("FUTASUTA")] = reader.GetDecimal("FUSUWLMT");
                                 }
                                 // The TX county code is looked up by the row's final CompanyID, so
                                 // the facility override above has to come first.
