@@ -46,7 +46,7 @@ namespace Syvetix
                 str += ", ROUND(YEARWAGS, 2) AS YEARWAGES, ROUND(YTDTXWGS, 2) AS YEARTAXABLE";
                 str += ", WKSWRKD / 100 AS WEEKSWORKED, HOURSWKD / 100 AS HOURSWORKED, FUSUTXRT AS SUTARATE";
                 str += " FROM B3980108 WHERE ENDDATE = " + SqlUtils.SqlPrep(ReportingDate) + " AND STRTDATE = " + SqlUtils.SqlPrep(startdate);
-                if (state != null) str = str + " AND SUTASTATE = @state";
+                if (state != null) str = str + " AND SUTASTAT = @state";
             }
             IntegrationErrors.Add("Employee Suta Information is being loaded in the MDS.");
             try
