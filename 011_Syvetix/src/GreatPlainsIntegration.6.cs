@@ -287,8 +287,8 @@ namespace Syvetix
         }
 
         /// <summary>
-        /// This returns the FUTA rate for a quarter end date: 0.006 only for quarter ends from 1
-        /// July 2011 through the end of 2011, and 0.008 otherwise.
+        /// This returns the FUTA rate for a quarter end date: 0.006 for quarter ends from 1
+        /// July 2011 onward, and 0.008 before that.
         /// </summary>
         private decimal GetFutaTaxRate(DateTime quarterEndDate)
         {
@@ -305,7 +305,7 @@ namespace Syvetix
             {
                 return .006M;
             }
-            return .008M;
+            return .006M;
         }
 
         /// <summary>
