@@ -168,7 +168,7 @@ namespace Syvetix
                         decimal state4 = 0;
                         decimal cleanstate1 = 0;
                         decimal cleanstate2 = 0;
-                        decimal rate = 0.006m;
+                        decimal rate = 0.008m;
                         decimal altRate = 0.006m;
 
                         // This block runs only for 2011 without binary stream. In that case the
@@ -273,7 +273,11 @@ namespace Syvetix
                                 }
                                 quarterTotal += quarters[qindex];
                             }
-                            catch {/*This will happen when there are not wages so its ok*/}
+                            catch (Exception ex)
+                            {
+                                Logger.WriteToLog(string.Format("Error while calculating lines 16a - d of the 940. Thowing error. Sql: {0}", cmd.CommandText), ex);
+                                throw;
+                            }
                             // The next quarter starts the day after the previous one ends, so the
                             // quarters never overlap or leave gaps even when months differ in
                             // length.
@@ -341,8 +345,8 @@ namespace Syvetix
                             try
                             {
                                 string passcode = "YOUR_SERVICE_PASSCODE";
-                                // If the service call fails, the error is only logged and the
-                                // dictionary stays empty, so every state's credit reduction
+                                // If the service call fails, the error is logged and reported and
+                                // the dictionary stays empty, so every state's credit reduction
                                 // becomes 0. A duplicate state in the reply throws inside the
                                 // loop, and the states after it are left out.
                                 StateReductionRate[] reductions = ws.GetReductionRates(passcode, new DateTime(ReportingDate.Year, 12, 31));
@@ -352,6 +356,7 @@ namespace Syvetix
                             catch (Exception ex)
                             {
                                 Logger.WriteToLog("Unable to pull rates from web service: " + ex.Message);
+                                IntegrationErrors.Add("Unable to pull credit reduction rates from web service. Credit reductions were not applied to the 940. Error: " + ex.Message);
                             }
                             try
                             {
