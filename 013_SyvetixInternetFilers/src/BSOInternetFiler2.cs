@@ -77,34 +77,42 @@ namespace Syvetix.InternetFilers
 		/// </summary>
 		public override void UploadFile(string filename, bool test)
 		{
-			// Each step below expects the page left in current by the one before: home, then
-			// details, then submission, then acknowledgment.
-			if(!loggedin)
-				login();
-
-			if(!loggedin)
-				throw new Exception("We were unable to connect to the SSA in order to process your submission.  Please try again.  If the problem persists, contact Syvetix technical support.");
-
-			if(feedback)
+			try
 			{
-				lbCurrent.Text = "Uploading file";
-				StartRollingBar();
-				pbTotal.Value += 1;
+				// Each step below expects the page left in current by the one before: home, then
+				// details, then submission, then acknowledgment.
+				if(!loggedin)
+					login();
+
+				if(!loggedin)
+					throw new Exception("We were unable to connect to the SSA in order to process your submission.  Please try again.  If the problem persists, contact Syvetix technical support.");
+
+				if(feedback)
+				{
+					lbCurrent.Text = "Uploading file";
+					StartRollingBar();
+					pbTotal.Value += 1;
+				}
+
+				gotoUploadPage();
+				Application.DoEvents();
+
+				selectOptions(test);
+				Application.DoEvents();
+
+				sendFile(filename);
+				Application.DoEvents();
+
+				// Cleared first so a test upload, or a failure before getWFID returns, never leaves
+				// the ID of an earlier filing.
+				this.efileid = null;
+				if(!test) efileid = getWFID();
 			}
-
-			gotoUploadPage();
-			Application.DoEvents();
-
-			selectOptions(test);
-			Application.DoEvents();
-
-			sendFile(filename);
-			Application.DoEvents();
-
-			// Cleared first so a test upload, or a failure before getWFID returns, never leaves
-			// the ID of an earlier filing.
-			this.efileid = null;
-			if(!test) efileid = getWFID();
+			catch
+			{
+				finished = true;
+				throw;
+			}
 
 			if(feedback)
 			{
@@ -206,7 +214,7 @@ namespace Syvetix.InternetFilers
 			// The status text is the span from the first '>' after the label to the first '<'
 			// after it, which assumes the label itself is followed directly by a tag that closes
 			// before the value.
-			int beginIndex = body.IndexOf(">", start), endIndex = body.IndexOf("<", start);
+			int beginIndex = body.IndexOf(">", start), endIndex = beginIndex == -1 ? -1 : body.IndexOf("<", beginIndex);
 			if(beginIndex == -1 || endIndex == -1)
 				throw new Exception("We were unable to obtain locate submission information for WFID " + efileid + ".");
 
@@ -251,7 +259,7 @@ namespace Syvetix.InternetFilers
 			IHTMLElementCollection links = current.links;
 			foreach(IHTMLAnchorElement element in links)
 			{
-				if(element.name.ToLower().Trim() == "logout")
+				if(element.name != null && element.name.ToLower().Trim() == "logout")
 				{
 					url = formatURL(element.href);
 					break;
@@ -283,7 +291,7 @@ namespace Syvetix.InternetFilers
 		private void StartRollingBar()
 		{
 			finished = false;
-			// The bar is moved on a thread-pool thread until finished is set; every
+			// A thread-pool thread advances the bar through the control's thread until finished is set; every
 			// StartRollingBar queues another loop, and all of them stop on the same flag.
 			System.Threading.ThreadPool.QueueUserWorkItem(new WaitCallback(ThreadedBar));
 		}
@@ -293,11 +301,22 @@ namespace Syvetix.InternetFilers
 			Thread.CurrentThread.Priority = ThreadPriority.AboveNormal;
 			while(!finished)
 			{
-				int t = pbCurrent.Value + 1;
-				pbCurrent.Value = (t > pbCurrent.Maximum) ? 0 : t;
-				Application.DoEvents();
+				try
+				{
+					pbCurrent.BeginInvoke(new MethodInvoker(stepBar));
+				}
+				catch(InvalidOperationException)
+				{
+					break;
+				}
 				Thread.Sleep(250);
 			}
+		}
+
+		private void stepBar()
+		{
+			int t = pbCurrent.Value + 1;
+			pbCurrent.Value = (t > pbCurrent.Maximum) ? 0 : t;
 		}
 
 
@@ -345,7 +364,7 @@ namespace Syvetix.InternetFilers
 			IHTMLFormElement form = (IHTMLFormElement)forms.item(0, null);
 
 			// post login
-			string posting = "PWPIN=" + username + "&Password=" + secure + "&SubmitPPW=Login&JSEnabled=y";
+			string posting = "PWPIN=" + username + "&Password=" + Uri.EscapeDataString(secure) + "&SubmitPPW=Login&JSEnabled=y";
 			// The form action is relative; baseURL was set from the URL of the terms post by
 			// getHTMLDocFromURL.
 			current = getHTMLDocFromURL(baseURL + form.action, true, posting.ToString());
@@ -420,7 +439,7 @@ namespace Syvetix.InternetFilers
 
 			StringBuilder output = new StringBuilder();
 			output.Append(boundary);
-			output.Append("\r\nContent-Dispostion: form-data; ");
+			output.Append("\r\nContent-Disposition: form-data; ");
 			output.Append("name=\"FileName\"; filename=\"");
 			output.Append(filename);
 			output.Append("\"");
@@ -434,7 +453,7 @@ namespace Syvetix.InternetFilers
 
 			output.Append("\r\n");
 			output.Append(boundary);
-			output.Append("\r\nContent-Dispostion: form-data; ");
+			output.Append("\r\nContent-Disposition: form-data; ");
 			output.Append("name=\"submit\"");
 			output.Append("\r\n\r\nSubmit File Now\r\n");
 			output.Append(boundary);
@@ -659,9 +678,8 @@ namespace Syvetix.InternetFilers
 
 				if(post)
 				{
-					// The length counts characters, so it matches the bytes sent only while the
-					// posted text is single-byte in the writer's encoding.
-					request.ContentLength = query.Length;
+					// The length counts the bytes the writer sends in its UTF-8 encoding.
+					request.ContentLength = Encoding.UTF8.GetByteCount(query);
 					request.Method = "POST";
 					request.ContentType = "application/x-www-form-urlencoded";
 					if(encoding != null && encoding.Trim() != String.Empty) request.ContentType = encoding;
@@ -709,8 +727,7 @@ namespace Syvetix.InternetFilers
 					else
 					{
 						// Merges by name: a cookie from the response replaces an older one with
-						// the same name; cookies only in the response are kept only when cc was
-						// empty.
+						// the same name; cookies only in the response are added as well.
 						CookieCollection tmp = new CookieCollection();
 						foreach(Cookie cookie in cc)
 						{
@@ -727,6 +744,7 @@ namespace Syvetix.InternetFilers
 
 							if(!found) tmp.Add(cookie);
 						}
+						tmp.Add(resp.Cookies);
 						
 						cc = tmp;
 					}
