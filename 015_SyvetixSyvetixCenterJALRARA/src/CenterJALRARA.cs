@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Globalization;
 using System.IO;
 using System.Windows.Forms;
 
@@ -142,9 +143,9 @@ namespace Syvetix.SyvetixCenter.JALRARA
 			if (qtrDateString == null)
 				throw new ArgumentException("Cannot get Qtr End Date the quarter specified is invalid.");
 
-			// The string is parsed in month/day/year order, so the result depends on the current
-			// culture; year 2010, quarter 2 gives "06/30/2010".
-			return DateTime.Parse(qtrDateString + year);
+			// The string is parsed in month/day/year order with the invariant culture; year 2010,
+			// quarter 2 gives "06/30/2010".
+			return DateTime.Parse(qtrDateString + year, CultureInfo.InvariantCulture);
 		}
 
 		public static DateTime PeriodStartDate(int qtr, int year)
@@ -162,8 +163,8 @@ namespace Syvetix.SyvetixCenter.JALRARA
 			if (qtrDateString == null)
 				throw new ArgumentException("Cannot get Qtr Start Date the quarter specified is invalid.");
 			
-			// Same culture-dependent parse as PeriodEndDate; quarter 3 of 2010 gives "07/01/2010".
-			return DateTime.Parse(qtrDateString + year);
+			// Same invariant-culture parse as PeriodEndDate; quarter 3 of 2010 gives "07/01/2010".
+			return DateTime.Parse(qtrDateString + year, CultureInfo.InvariantCulture);
 		}
 	}
 
