@@ -163,6 +163,8 @@ namespace Syvetix.GPWizardCommon
 		private void WriteLocalIds()
 		{
 			string [] columns = new string [] {"StateID", "LocalCode", "LocalID"};
+			if (localids == null)
+				return;
 			try
 			{
 				// Overwrites the whole file, so rows missing from the grid are lost.
