@@ -195,7 +195,11 @@ namespace SL_GOConnector
                 while (pool.HasMoreWork()) { }
                 pool.Dispose();
             }
-            catch { }
+            catch (Exception ex)
+            {
+                Logger.WriteToLog("Exception syncing paycheck data", ex);
+                throw;
+            }
             return null;
         }
 
