@@ -12,7 +12,7 @@ namespace Syvetix.Utils {
         public static byte[] ZipFile(string unzippedFilePath, string fileNameInArchive = null) {
             // FileMode.Open throws if the file does not exist. The stream is disposed only after
             // the archive has been saved.
-            using (var fileStream = new FileStream(unzippedFilePath, FileMode.Open)) {
+            using (var fileStream = new FileStream(unzippedFilePath, FileMode.Open, FileAccess.Read)) {
                 return ZipFile(fileStream,
                                fileNameInArchive ?? Path.GetFileName(unzippedFilePath));
             }
