@@ -665,7 +665,7 @@ namespace Syvetix
 								// A qualified name keeps only the part after the first dot,
 								// because reader columns are looked up unqualified. For example,
 								// "EMP.USERDEF1" becomes "USERDEF1".
-								if (employeeExtendedStateInformationField.Contains("."))
+								if (employeeExtendedStateInformationField != null && employeeExtendedStateInformationField.Contains("."))
 								{
 									employeeExtendedStateInformationField = employeeExtendedStateInformationField.Split('.')[1];
 								}
