@@ -31,6 +31,7 @@ namespace SL_GOConnector
         public static string Database;
         public static string Username;
         public static string Password;
+        private volatile bool fillFailed;
 
         public SqlConnection GetNewSqlConnection(string server, string database, string username, string password)
         {
@@ -45,7 +46,7 @@ namespace SL_GOConnector
         /// <summary>
         /// Expects a dictionary whose first entry has the SQL to run as its key and server,
         /// database, username and password, in that order, as its value. Any other object does
-        /// nothing. Failures are logged with the SQL and not rethrown.
+        /// nothing. Failures are logged with the SQL and end the sync once every insert has run.
         /// </summary>
         private void FillBulkInsertTable(object o)
         {
@@ -69,6 +70,7 @@ namespace SL_GOConnector
             catch (Exception ex)
             {
                 Logger.WriteToLog(string.Format("Exception filling bulkToSyncTable.  Insert SQL: {0}", gold), ex);
+                fillFailed = true;
             }
         }        
 
@@ -125,6 +127,7 @@ namespace SL_GOConnector
                     }
                 }
 
+                fillFailed = false;
                 foreach (var insert in insertScripts)
                 {
                     Dictionary<string, string[]> message = new Dictionary<string,string[]>();
@@ -133,6 +136,8 @@ namespace SL_GOConnector
                 }
                 while (pool.HasMoreWork()) { }
                 pool.Dispose();
+                if (fillFailed)
+                    throw new Exception("One or more bulk to sync tables could not be filled.");
                 pool = new GOThreadPool(5);
                 Dictionary<SyncObject, int> syncObjRows = new Dictionary<SyncObject, int>();
                 using (SqlConnection con = this.GetNewSqlConnection(server, database, username, password))
@@ -204,8 +209,8 @@ namespace SL_GOConnector
         }
 
         /// <summary>
-        /// Transmitted always ends true, whether or not the file was created or the upload
-        /// succeeded. The local file is deleted after any upload attempt.
+        /// Transmitted ends true when the file could not be created or the upload succeeded. The
+        /// local file is deleted only after the upload succeeded.
         /// </summary>
         private void SendBulkToSyncFile(object obj)
         {
@@ -225,6 +230,7 @@ namespace SL_GOConnector
             catch (Exception ex)
             {
                 Logger.WriteToLog(string.Format("Exception sending a bulk to sync file for table {0}", bulkObj.SyncObj.Origin), ex);
+                return;
             }
             try
             {
