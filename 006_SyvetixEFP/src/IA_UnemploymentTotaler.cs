@@ -62,12 +62,10 @@ namespace Syvetix.EFP
                 var credit = -dataProvider.TotalLiability(companyId, jurisdiction, "Unemployment", "Credit");
                 var reserve = dataProvider.TotalLiability(companyId, jurisdiction, "Unemployment", "Reserve Fund");
                 var surcharge = dataProvider.TotalLiability(companyId, jurisdiction, "Unemployment", "Surcharge");
-                // The previous underpayment is read but is not added into any total, so it never
-                // changes the amount due.
                 var underpayment = dataProvider.TotalLiability(companyId, jurisdiction, "Unemployment", "Previous Underpayment");
-                // With tax 300, penalty 10, interest 5, surcharge 20 and reserve 15, this gives
-                // 350; a credit of 50 then leaves 300 due.
-                var totalDue = employerSutaTax + penaltyAmount + interestAmount + surcharge + reserve;
+                // With tax 300, penalty 10, interest 5, surcharge 20, reserve 15 and no previous
+                // underpayment, this gives 350; a credit of 50 then leaves 300 due.
+                var totalDue = employerSutaTax + penaltyAmount + interestAmount + surcharge + reserve + underpayment;
                 var amountDue = totalDue - credit;
                 var totalPaymentHistory = dataProvider.TotalPaymentHistory(companyId, jurisdiction, "Unemployment");
 

@@ -41,7 +41,7 @@ namespace Syvetix.EFP
                 decimal lateFilingFee = dataProvider.TotalLiability(companyId, jurisdiction, "Unemployment", "Late Filing Penalty");
                 decimal previousUnderpayment = dataProvider.TotalLiability(companyId, jurisdiction, "Unemployment", "Previous Underpayment");
                 decimal credit = -dataProvider.TotalLiability(companyId, jurisdiction, "Unemployment", "Credit");
-                decimal totalAmountDue = employerTax + penalty - credit;
+                decimal totalAmountDue = employerTax + penalty + (lateFilingFee > 0 ? lateFilingFee : 0) + previousUnderpayment - credit;
                 decimal totalPaymentHistory = dataProvider.TotalPaymentHistory(companyId, jurisdiction, "Unemployment");
 
                 totals.Add(new EFPTotal("Total Employees", dataProvider.CountEmployeesForStateColumn(companyId, state, "QuarterlySutaWages"), companyId, TotalType.AVSRate));

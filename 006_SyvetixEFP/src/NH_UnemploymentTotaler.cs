@@ -89,18 +89,16 @@ namespace Syvetix.EFP
 
                 decimal administrativeContributions = dataProvider.TotalLiability(companyId, jurisdiction, "Unemployment", "Administrative Contribution"); //box 3A
 
-                // This value is read but never added to any total or emitted, so it does not
-                // affect the amount due.
                 decimal previousUnderpayment = dataProvider.TotalLiability(companyId, jurisdiction, "Unemployment", "Previous Underpayment");
 
                 // The total tax due is the contribution plus the administrative contribution only;
                 // penalty, interest and credit are left out.
                 decimal totalContributionLiability = totalUnemploymentLiability + administrativeContributions;
 
-                // Example: contribution 500, administrative 20, penalty 10, interest 5 and a
-                // credit of 50 give a total of 485. This total is the figure checked against
-                // payments.
-                decimal total = totalUnemploymentLiability + penalty + interest + administrativeContributions - credit; //box 9
+                // Example: contribution 500, administrative 20, penalty 10, interest 5, no previous
+                // underpayment and a credit of 50 give a total of 485. This total is the figure
+                // checked against payments.
+                decimal total = totalUnemploymentLiability + penalty + interest + administrativeContributions + previousUnderpayment - credit; //box 9
 
                 decimal totalPayments = dataProvider.TotalPaymentHistory(companyId, jurisdiction, "Unemployment", null);
 

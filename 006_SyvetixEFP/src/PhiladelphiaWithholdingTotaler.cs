@@ -73,7 +73,7 @@ namespace Syvetix.EFP
 					var nonResidentLocalWages = dataProvider.TotalEmployeesForLocalColumn(companyId, stateAbbr, "US-PA-Philadelphia", "US-PA-Philadelphia(PhilCounty)", "QuarterlyLocalWages");
 					var residentLocalTaxWithheld = dataProvider.TotalEmployeesForLocalColumn(companyId, stateAbbr, "US-PA-Philadelphia", "US-PA-PhiladelphiaCitySchoolDistrict/PhiladlephiaCity", "QuarterlyLocalTaxWithheld");
 					var nonResidentLocalTaxWithheld = dataProvider.TotalEmployeesForLocalColumn(companyId, stateAbbr, "US-PA-Philadelphia", "US-PA-Philadelphia(PhilCounty)", "QuarterlyLocalTaxWithheld");
-					var localPaymentsMade = dataProvider.TotalPaymentHistory(companyId, null, "Withholding", null);
+					var localPaymentsMade = dataProvider.TotalPaymentHistory(companyId, jurisdiction, "Withholding", null);
 	
 					totals.Add(new EFPTotal("Total Employees", totalEmployees, companyId, TotalType.TotalEmployees));
 					totals.Add(new EFPTotal("Quarterly Local Wages (Resident)", residentLocalWages, companyId, TotalType.StateUIWages));
