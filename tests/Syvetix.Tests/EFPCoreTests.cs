@@ -74,6 +74,18 @@ namespace Syvetix.Tests
             Assert.Equal(new object[] { EFPErrorSeverity.Warning, "Buckeye Co" }, new object[] { warning.Severity, warning.FriendlyWho });
         }
 
+        // The amount due holds a positive late filing fee (CT), a previous underpayment less a credit (ID) and the service
+        // capacity upgrade fund (KY), so the quarter's payments of all of it raise no warning.
+        [Theory]
+        [InlineData("US-CT", "090000001", 555)]
+        [InlineData("US-ID", "160000001", 420)]
+        [InlineData("US-KY", "210000001", 315)]
+        public void SutaAmountDueHoldsEveryLiabilityOfTheQuarter(string jurisdiction, string companyID, int amountDue)
+        {
+            Assert.Equal((decimal)amountDue, Totals(SubmissionType.FilingAndPayment, "Unemployment", jurisdiction, companyID)["Total Amount Due"]);
+            Assert.Empty(errors);
+        }
+
         [Fact]
         public void Federal941Totals()
         {

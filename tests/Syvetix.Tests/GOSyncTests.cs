@@ -104,6 +104,23 @@ namespace Syvetix.Tests
             Assert.Equal(new[] { "1001", "1002" }, Uploads("46")["46_PayRecordsBase_0.dat"].Select(row => row.Split('\t')[4]));
         }
 
+        // A Dynamics SL sync that can't reach its server tells its caller so.
+        [Fact]
+        public void SolomonSyncWithoutItsServerFails()
+        {
+            var errors = new StringWriter();
+            TextWriter saved = Console.Error;
+            Console.SetError(errors);
+            try
+            {
+                Assert.Equal(1, GOSync.Program.Main(new[] { "Dynamics SL", "7", "47", "ACME", "2025", "127.0.0.1,1", "SLAPP", "sa", "stand-in" }));
+            }
+            finally
+            {
+                Console.SetError(saved);
+            }
+        }
+
         [Fact]
         public void UnknownConnectorIsRefused()
         {

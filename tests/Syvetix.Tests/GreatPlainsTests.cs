@@ -126,6 +126,17 @@ namespace Syvetix.Tests
             Assert.Equal(new[] { "1", "1", "2" }, new[] { total("WorkedOn12th1"), total("WorkedOn12th2"), total("WorkedOn12th3") });
         }
 
+        // February of a year that is not a leap year is a month: its wages are the period's, not the quarter's.
+        [Fact]
+        public void DynamicsGpIntegrationTakesFebruaryAsAMonth()
+        {
+            gp.Sql.RunScript("INSERT INTO GSSUTACAPTURE VALUES ('COLE', '333445555', 'OH', 1200, 1200, 32.40, 1200, 1200, 400, 16000, 270000, 9000, '2023-02-01', '2023-02-28', '2023-03-10')", "TWO");
+            MagDataSet mds = new DynamicsGpIntegration(gp.Sql.Server, "TWO", "sa", "stand-in")
+                .Extract("US-OH", "Unemployment", "Filing", new DateTime(2023, 2, 1), new DateTime(2023, 2, 28));
+
+            Assert.Equal("1200.00000", Value(mds, "TotalInfo", "TotalName = 'PeriodSutaWages'", "TotalValue"));
+        }
+
         [Fact]
         public void GetLastPayPeriodReadsTheLatestTransactionDates()
         {
