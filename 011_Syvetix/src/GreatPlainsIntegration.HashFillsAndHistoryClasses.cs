@@ -24,17 +24,17 @@ namespace Syvetix
             GSSqlDataReader dr = null;
             try
             {
-                string text1;
+                string sql;
                 if (type != "Benefit")
                 {
-                    text1 = "SELECT EMPLOYID, DEDNPRCT_1 AS PERCENTAGE FROM UPR00500 WHERE DEDNPRCT_1 IS NOT NULL AND DEDUCTON = @code";
+                    sql = "SELECT EMPLOYID, DEDNPRCT_1 AS PERCENTAGE FROM UPR00500 WHERE DEDNPRCT_1 IS NOT NULL AND DEDUCTON = @code";
                 }
                 else
                 {
-                    text1 = "SELECT EMPLOYID, BNFPRCNT_1 AS PERCENTAGE FROM UPR00600 WHERE BNFPRCNT_1 IS NOT NULL AND BENEFIT = @code";
+                    sql = "SELECT EMPLOYID, BNFPRCNT_1 AS PERCENTAGE FROM UPR00600 WHERE BNFPRCNT_1 IS NOT NULL AND BENEFIT = @code";
                 }
                 con = GreatPlains.GetSqlConnection(this.sqlserver, this.companyID, this.userid, this.password);
-                SqlCommand cmd = new SqlCommand(text1, con);
+                SqlCommand cmd = new SqlCommand(sql, con);
                 // A null code is sent as an empty string, because AddWithValue cannot send a null
                 // as a parameter value.
                 cmd.Parameters.AddWithValue("@code", code ?? string.Empty);
@@ -70,13 +70,13 @@ namespace Syvetix
         private void HashFillOtherDeds()
         {
             this.otherdeds.Clear();
-            string text1 = "SELECT TYPE, GPCODE, GSCODE, DEDUCTIONAMOUNT, MUNICIPALITYCODE FROM GSOTHERDEDMAP";
+            string sql = "SELECT TYPE, GPCODE, GSCODE, DEDUCTIONAMOUNT, MUNICIPALITYCODE FROM GSOTHERDEDMAP";
             try
             {
                 SqlConnection sq = GreatPlains.GetSqlConnection(this.sqlserver, this.companyID, this.userid, this.password);
                 using (sq)
                 {
-                    SqlCommand com = new SqlCommand(text1, sq);
+                    SqlCommand com = new SqlCommand(sql, sq);
                     GSSqlDataReader dr = (GSSqlDataReader)com.ExecuteReader();
                     using (dr)
                     {
@@ -87,8 +87,8 @@ namespace Syvetix
                             // far.
                             if (dr.GetString("GSCODE") != string.Empty)
                             {
-                                OtherDedMap map1 = new OtherDedMap(dr.GetString("TYPE"), dr.GetString("GSCODE"), dr.GetString("DEDUCTIONAMOUNT"), dr.GetString("MUNICIPALITYCODE"));
-                                this.otherdeds.Add(dr.GetString("GPCODE"), map1);
+                                OtherDedMap map = new OtherDedMap(dr.GetString("TYPE"), dr.GetString("GSCODE"), dr.GetString("DEDUCTIONAMOUNT"), dr.GetString("MUNICIPALITYCODE"));
+                                this.otherdeds.Add(dr.GetString("GPCODE"), map);
                             }
                         }
                     }
@@ -103,12 +103,12 @@ namespace Syvetix
         private void HashFillNJDeds()
         {
             this.njdeds.Clear();
-            string text1 = "SELECT GSCODE, MDSFIELD, TYPE, GPCODE FROM GSNJW2";
+            string sql = "SELECT GSCODE, MDSFIELD, TYPE, GPCODE FROM GSNJW2";
             try
             {
                 using (SqlConnection con = GreatPlains.GetSqlConnection(this.sqlserver, this.companyID, this.userid, this.password))
                 {
-                    using (SqlCommand cmd = new SqlCommand(text1, con))
+                    using (SqlCommand cmd = new SqlCommand(sql, con))
                     {
                         using (GSSqlDataReader dr = (GSSqlDataReader)cmd.ExecuteReader())
                         {
@@ -116,23 +116,23 @@ namespace Syvetix
                             {
                                 // The text type becomes a payroll record type number: Deduction is
                                 // 2 and Local Tax is 5. Any other type stays 0 and is not loaded.
-                                int num1 = 0;
+                                int recordType = 0;
                                 if (dr.GetString("TYPE") == "Deduction")
                                 {
-                                    num1 = 2;
+                                    recordType = 2;
                                 }
                                 else if (dr.GetString("TYPE") == "Local Tax")
                                 {
-                                    num1 = 5;
+                                    recordType = 5;
                                 }
-                                string text2 = dr.GetString("GSCODE");
-                                string text3 = dr.GetString("GPCODE");
-                                if ((text2 != string.Empty) && (num1 > 0))
+                                string gsCode = dr.GetString("GSCODE");
+                                string gpCode = dr.GetString("GPCODE");
+                                if ((gsCode != string.Empty) && (recordType > 0))
                                 {
-                                    NJDedKey key1 = new NJDedKey(text3, num1);
-                                    if (!this.njdeds.ContainsKey(key1))
+                                    NJDedKey key = new NJDedKey(gpCode, recordType);
+                                    if (!this.njdeds.ContainsKey(key))
                                     {
-                                        this.njdeds.Add(key1, dr.GetString("MDSFIELD"));
+                                        this.njdeds.Add(key, dr.GetString("MDSFIELD"));
                                     }
                                 }
                             }
@@ -150,11 +150,11 @@ namespace Syvetix
         {
             this.maplocals.Clear();
             string GSPass = "GS_SERVICE_PASSWORD";
-            GSService service1 = new GSService();
-            GSLocalTaxCodeMapping[] mappings1 = new GSLocalTaxCodeMapping[0];
+            GSService service = new GSService();
+            GSLocalTaxCodeMapping[] mappings = new GSLocalTaxCodeMapping[0];
             try
             {
-                mappings1 = service1.GetAllPaAct32GSLocalTaxCodeMappings(GSPass);
+                mappings = service.GetAllPaAct32GSLocalTaxCodeMappings(GSPass);
             }
             catch (Exception exp)
             {
@@ -163,37 +163,37 @@ namespace Syvetix
 
             Dictionary<string, GSLocalTaxCodeMapping> gsLocalMap = new Dictionary<string, GSLocalTaxCodeMapping>();
 
-            foreach (GSLocalTaxCodeMapping ltcm in mappings1)
+            foreach (GSLocalTaxCodeMapping ltcm in mappings)
             {
                 // Add throws if the service returns two mappings with the same GS code. That
                 // happens outside the try, so the exception reaches the caller.
                 gsLocalMap.Add(ltcm.GSLocalTaxCode, ltcm);
             }
 
-            string text1 = "select MAP.gplocaltax, MAP.gslocaltax from gslmapping MAP join UPR41400 LOC on LOC.LOCALTAX = MAP.gplocaltax";
+            string sql = "select MAP.gplocaltax, MAP.gslocaltax from gslmapping MAP join UPR41400 LOC on LOC.LOCALTAX = MAP.gplocaltax";
             try
             {
                 using (SqlConnection con1 = GreatPlains.GetSqlConnection(this.sqlserver, this.companyID, this.userid, this.password))
                 {
-                    SqlCommand cmd1 = new SqlCommand(text1, con1);
+                    SqlCommand cmd1 = new SqlCommand(sql, con1);
                     using (GSSqlDataReader dr1 = (GSSqlDataReader)cmd1.ExecuteReader())
                     {
                         while (dr1.Read())
                         {
-                            string text2 = dr1.GetString("gplocaltax");
-                            string text3 = dr1.GetString("gslocaltax");
+                            string gpLocalTax = dr1.GetString("gplocaltax");
+                            string gsLocalTax = dr1.GetString("gslocaltax");
 
-                            if (gsLocalMap.ContainsKey(text3))
+                            if (gsLocalMap.ContainsKey(gsLocalTax))
                             {
-                                GSLocalTaxCodeMapping ltcm = gsLocalMap[text3];
+                                GSLocalTaxCodeMapping ltcm = gsLocalMap[gsLocalTax];
 
-                                LocalKey key1 = new LocalKey(ltcm.State, ltcm.LocalCode, ltcm.MunicipalityCode, ltcm.Description, GreatPlains.LocalTaxType.TaxCodeMapping);
+                                LocalKey localKey = new LocalKey(ltcm.State, ltcm.LocalCode, ltcm.MunicipalityCode, ltcm.Description, GreatPlains.LocalTaxType.TaxCodeMapping);
                                 // Act 32 mappings are loaded first. Because later entries never
                                 // replace earlier ones, an Act 32 mapping wins over a GSLOCALMAP
                                 // row for the same local code.
-                                if (!this.maplocals.ContainsKey(text2))
+                                if (!this.maplocals.ContainsKey(gpLocalTax))
                                 {
-                                    this.maplocals.Add(text2, key1);
+                                    this.maplocals.Add(gpLocalTax, localKey);
                                 }
                             }
                         }
@@ -211,16 +211,16 @@ namespace Syvetix
                     {
                         while (dr2.Read())
                         {
-                            string text2 = dr2.GetString("KEY");
-                            string text3 = dr2.GetString("VALUE");
+                            string agency = dr2.GetString("KEY");
+                            string accountNumber = dr2.GetString("VALUE");
 
                             // This removes the 18-character "Act32AgencyAccount" prefix, leaving
                             // the agency part of the key. A blank value is not stored.
-                            text2 = text2.Substring(18);
+                            agency = agency.Substring(18);
 
-                            if (!Act32CollectionBureauToAccountNumber.ContainsKey(text2) && text3.Length > 0)
+                            if (!Act32CollectionBureauToAccountNumber.ContainsKey(agency) && accountNumber.Length > 0)
                             {
-                                Act32CollectionBureauToAccountNumber.Add(text2, text3);
+                                Act32CollectionBureauToAccountNumber.Add(agency, accountNumber);
                             }
                         }
                     }
@@ -231,12 +231,12 @@ namespace Syvetix
                 IntegrationErrors.Add("Unexpected error getting data from gslmapping (Act 32 Local Mapping).  Error: " + exp.Message);
             }
 
-            text1 = "SELECT MAP.LOCALCODE, MAP.LOCALITY, MAP.STATE, MAP.MUNICIPALITY, LOC.TAXTYPE, LOC.DSCRIPTN, GL.[DESC] FROM GSLOCALMAP MAP LEFT JOIN UPR41400 LOC ON LOC.LOCALTAX = MAP.LOCALCODE LEFT JOIN GSLOCALITIES GL ON GL.LOCALITY = MAP.LOCALITY";
+            sql = "SELECT MAP.LOCALCODE, MAP.LOCALITY, MAP.STATE, MAP.MUNICIPALITY, LOC.TAXTYPE, LOC.DSCRIPTN, GL.[DESC] FROM GSLOCALMAP MAP LEFT JOIN UPR41400 LOC ON LOC.LOCALTAX = MAP.LOCALCODE LEFT JOIN GSLOCALITIES GL ON GL.LOCALITY = MAP.LOCALITY";
             try
             {
                 using (SqlConnection con1 = GreatPlains.GetSqlConnection(this.sqlserver, this.companyID, this.userid, this.password))
                 {
-                    SqlCommand cmd1 = new SqlCommand(text1, con1);
+                    SqlCommand cmd1 = new SqlCommand(sql, con1);
                     using (GSSqlDataReader dr1 = (GSSqlDataReader)cmd1.ExecuteReader())
                     {
                         while (dr1.Read())
@@ -248,10 +248,10 @@ namespace Syvetix
                             {
                                 description = dr1.GetString("LOCALITY");
                             }
-                            LocalKey key1 = new LocalKey(dr1.GetString("STATE"), dr1.GetString("LOCALITY"), dr1.GetString("MUNICIPALITY"), description, (GreatPlains.LocalTaxType)dr1.GetInt("TAXTYPE"));
+                            LocalKey localKey = new LocalKey(dr1.GetString("STATE"), dr1.GetString("LOCALITY"), dr1.GetString("MUNICIPALITY"), description, (GreatPlains.LocalTaxType)dr1.GetInt("TAXTYPE"));
                             if (!this.maplocals.ContainsKey(dr1.GetString("LOCALCODE")))
                             {
-                                this.maplocals.Add(dr1.GetString("LOCALCODE"), key1);
+                                this.maplocals.Add(dr1.GetString("LOCALCODE"), localKey);
                             }
                         }
                     }
@@ -305,52 +305,52 @@ namespace Syvetix
         {
             this.paycodes.Clear();
             this.paytypes.Clear();
-            string text1 = "SELECT PT.EMPLOYID, PT.PAYRCORD, INACTIVE, PAYTYPE,";
+            string sql = "SELECT PT.EMPLOYID, PT.PAYRCORD, INACTIVE, PAYTYPE,";
             if (this.binaryStream)
             {
-                text1 += " BSSI_Facility_ID,";
+                sql += " BSSI_Facility_ID,";
             }
-            text1 = (text1 + " BSPAYRCD, PAYRTAMT, PAYPEROD, SBJTSUTA") + " FROM UPR00400 PT";
+            sql = (sql + " BSPAYRCD, PAYRTAMT, PAYPEROD, SBJTSUTA") + " FROM UPR00400 PT";
             if (this.binaryStream)
             {
-                text1 += " LEFT JOIN B3980111 BSPT ON BSPT.EMPLOYID = PT.EMPLOYID AND BSPT.PAYRCORD = PT.PAYRCORD";
+                sql += " LEFT JOIN B3980111 BSPT ON BSPT.EMPLOYID = PT.EMPLOYID AND BSPT.PAYRCORD = PT.PAYRCORD";
             }
             try
             {
                 using (SqlConnection con = GreatPlains.GetSqlConnection(this.sqlserver, this.companyID, this.userid, this.password))
                 {
-                    SqlCommand cmd = new SqlCommand(text1, con);
+                    SqlCommand cmd = new SqlCommand(sql, con);
                     using (GSSqlDataReader dr = (GSSqlDataReader)cmd.ExecuteReader())
                     {
                         while (dr.Read())
                         {
                             try
                             {
-                                PayType type1 = new PayType(dr.GetByte("SBJTSUTA") == 1, dr.GetDecimal("PAYRTAMT"), dr.GetShort("PAYTYPE"), dr.GetShort("PAYPEROD"));
-                                PayTypeKey key1;
+                                PayType payType = new PayType(dr.GetByte("SBJTSUTA") == 1, dr.GetDecimal("PAYRTAMT"), dr.GetShort("PAYTYPE"), dr.GetShort("PAYPEROD"));
+                                PayTypeKey key;
                                 // With the facility option on, a nonblank facility ID replaces the
                                 // company ID in the key. This matches the key used when history
                                 // rows are looked up.
                                 if (this.binaryStream && (dr.GetString("BSSI_Facility_ID").Length > 0))
                                 {
-                                    key1 = new PayTypeKey(dr.GetString("BSSI_Facility_ID"), dr.GetString("EMPLOYID"), dr.GetString("PAYRCORD"));
+                                    key = new PayTypeKey(dr.GetString("BSSI_Facility_ID"), dr.GetString("EMPLOYID"), dr.GetString("PAYRCORD"));
                                 }
                                 else
                                 {
-                                    key1 = new PayTypeKey(this.companyID, dr.GetString("EMPLOYID"), dr.GetString("PAYRCORD"));
+                                    key = new PayTypeKey(this.companyID, dr.GetString("EMPLOYID"), dr.GetString("PAYRCORD"));
                                 }
                                 // Only pay type IDs 1 to 3 are added to the distinct pay code
                                 // list, but every pay type is stored in paytypes.
-                                if (((type1.PayTypeID == 1) || (type1.PayTypeID == 2)) || (type1.PayTypeID == 3))
+                                if (((payType.PayTypeID == 1) || (payType.PayTypeID == 2)) || (payType.PayTypeID == 3))
                                 {
-                                    if (!this.paycodes.Contains(key1.PayCode))
+                                    if (!this.paycodes.Contains(key.PayCode))
                                     {
-                                        this.paycodes.Add(key1.PayCode);
+                                        this.paycodes.Add(key.PayCode);
                                     }
                                 }
                                 // A duplicate key throws here. The inner catch records the error
                                 // and moves on to the next row, so the first entry is kept.
-                                this.paytypes.Add(key1, type1);
+                                this.paytypes.Add(key, payType);
                             }
                             catch (Exception exception)
                             {
@@ -425,11 +425,11 @@ namespace Syvetix
             // Building the result by string concatenation costs time in proportion to the square
             // of the length, which is acceptable for short address and phone fields.
             string result = string.Empty;
-            for (int num1 = 0; num1 < val.Length; num1++)
+            for (int i = 0; i < val.Length; i++)
             {
-                if (char.IsDigit(val[num1]))
+                if (char.IsDigit(val[i]))
                 {
-                    result += val[num1].ToString();
+                    result += val[i].ToString();
                 }
             }
             return result;
@@ -438,11 +438,11 @@ namespace Syvetix
         private string GetAlphaChars(string val)
         {
             string result = string.Empty;
-            for (int num1 = 0; num1 < val.Length; num1++)
+            for (int i = 0; i < val.Length; i++)
             {
-                if (char.IsLetter(val[num1]))
+                if (char.IsLetter(val[i]))
                 {
-                    result += val[num1].ToString();
+                    result += val[i].ToString();
                 }
             }
             return result;
@@ -451,11 +451,11 @@ namespace Syvetix
         private string GetAlphaNumericChars(string val)
         {
             string result = string.Empty;
-            for (int num1 = 0; num1 < val.Length; num1++)
+            for (int i = 0; i < val.Length; i++)
             {
-                if (char.IsLetterOrDigit(val[num1]))
+                if (char.IsLetterOrDigit(val[i]))
                 {
-                    result += val[num1].ToString();
+                    result += val[i].ToString();
                 }
             }
             return result;
@@ -563,8 +563,8 @@ namespace Syvetix
                 }
                 decimal hours = dr.GetDecimal("UNTSTOPY");
 
-                Syvetix.GSUtils.GreatPlains.PayType index = (Syvetix.GSUtils.GreatPlains.PayType)pType.PayTypeID;
-                switch (index)
+                Syvetix.GSUtils.GreatPlains.PayType gpPayType = (Syvetix.GSUtils.GreatPlains.PayType)pType.PayTypeID;
+                switch (gpPayType)
                 {
                     case Syvetix.GSUtils.GreatPlains.PayType.Hourly:
                         break;
@@ -624,14 +624,14 @@ namespace Syvetix
                 }
                 this.allEmployeesHours += hoursWorked;
                 this.allEmployeesPayroll += payrollAmount;
-                if (index == Syvetix.GSUtils.GreatPlains.PayType.Commission)
+                if (gpPayType == Syvetix.GSUtils.GreatPlains.PayType.Commission)
                 {
                     this.commissionsStartDate = transactionBeginDate;
                     this.commissionsEndDate = transactionEndDate;
 
                     this.allEmployeesCommissions += payrollAmount;
                 }
-                if (index == Syvetix.GSUtils.GreatPlains.PayType.Overtime)
+                if (gpPayType == Syvetix.GSUtils.GreatPlains.PayType.Overtime)
                 {
                     this.allEmployeesOvertimeHours += hoursWorked;
                 }
@@ -639,11 +639,11 @@ namespace Syvetix
                 {
                     this.pCNSEmployeesHours += hoursWorked;
                     this.pCNSEmployeesPayroll += payrollAmount;
-                    if (index == Syvetix.GSUtils.GreatPlains.PayType.Commission)
+                    if (gpPayType == Syvetix.GSUtils.GreatPlains.PayType.Commission)
                     {
                         this.pCNSEmployeesCommissions += payrollAmount;
                     }
-                    if (index == Syvetix.GSUtils.GreatPlains.PayType.Overtime)
+                    if (gpPayType == Syvetix.GSUtils.GreatPlains.PayType.Overtime)
                     {
                         this.pCNSEmployeesOvertimeHours += hoursWorked;
                     }
@@ -830,87 +830,87 @@ namespace Syvetix
             {
                 // The record type from this row selects which part of the header the row feeds: 1
                 // is pay, 2 is deduction, 4 is state tax and 5 is local tax.
-                int num1 = dr.GetShort("PYRLRTYP");
-                string text1 = dr.GetString("PAYROLCD").ToUpper().Trim();
-                string text2 = dr.GetString("EMPLOYID");
+                int recordType = dr.GetShort("PYRLRTYP");
+                string payCode = dr.GetString("PAYROLCD").ToUpper().Trim();
+                string employeeId = dr.GetString("EMPLOYID");
 
-                NJDedKey key1 = new NJDedKey(text1, num1);
+                NJDedKey njDedKey = new NJDedKey(payCode, recordType);
 
                 // An NJ W-2 mapping is keyed on both the pay code and the record type. The same
                 // code can therefore be mapped separately as a deduction (2) and as a local tax
                 // (5).
-                if (njdeds.Contains(key1))
+                if (njdeds.Contains(njDedKey))
                 {
-                    StateOther other1 = new StateOther();
+                    StateOther stateOther = new StateOther();
 
                     if (StateOthers.Contains("NJ"))
                     {
-                        other1 = (StateOther)StateOthers["NJ"];
+                        stateOther = (StateOther)StateOthers["NJ"];
                     }
                     else
                     {
-                        StateOthers.Add("NJ", other1);
+                        StateOthers.Add("NJ", stateOther);
                     }
-                    other1.AddNJDeduction(dr, (string)njdeds[key1]);
+                    stateOther.AddNJDeduction(dr, (string)njdeds[njDedKey]);
                     // The entry is stored again under "NJ". StateOther is a class, so this does
                     // not change a reference that is already in the table.
-                    StateOthers["NJ"] = other1;
+                    StateOthers["NJ"] = stateOther;
                 }
 
-                PayTypeKey key2 = new PayTypeKey(compid, text2, text1);
-                PayType type1 = (PayType)paytypes[key2];
+                PayTypeKey payTypeKey = new PayTypeKey(compid, employeeId, payCode);
+                PayType payType = (PayType)paytypes[payTypeKey];
 
-                switch (num1)
+                switch (recordType)
                 {
                     case 1:
                         // Hours count only for pay rows subject to SUTA whose pay type ID is below
                         // 3, or is 6 or 7.
-                        if (((type1 != null) && type1.SubjectToSuta) && ((type1.PayTypeID < 3) || (type1.PayTypeID == 6) || (type1.PayTypeID == 7)))
+                        if (((payType != null) && payType.SubjectToSuta) && ((payType.PayTypeID < 3) || (payType.PayTypeID == 6) || (payType.PayTypeID == 7)))
                         {
                             this.AddHours(dr);
                         }
                         break;
 
                     case 2:
-                        if (otherdeds.Contains(text1))
+                        if (otherdeds.Contains(payCode))
                         {
-                            OtherDedMap map1 = (OtherDedMap)otherdeds[text1];
-                            this.OtherDeds.Add(new OtherDedHisHead(dr, map1));
+                            OtherDedMap map = (OtherDedMap)otherdeds[payCode];
+                            this.OtherDeds.Add(new OtherDedHisHead(dr, map));
                         }
                         break;
 
                     case 4:
                         // Hashtable.Add throws on a duplicate key. A second state row with the
                         // same code in one header would stop this method before the tips step.
-                        this.States.Add(text1, new StateHisHead(dr));
+                        this.States.Add(payCode, new StateHisHead(dr));
                         break;
 
                     case 5:
-                        if (maplocals.Contains(text1))
+                        if (maplocals.Contains(payCode))
                         {
-                            if (text2 == "EMP10001")
-                                Logger.WriteToLog(String.Format("Processing EMP10001 ({0}). Mapped value: {1}", text1, ((LocalKey)maplocals[text1]).Local));
-                            ProcHisHead.LocalHisHead head1;
+                            if (employeeId == "EMP10001")
+                                Logger.WriteToLog(String.Format("Processing EMP10001 ({0}). Mapped value: {1}", payCode, ((LocalKey)maplocals[payCode]).Local));
+                            ProcHisHead.LocalHisHead localHead;
                             // LocalKey values are used as Hashtable keys here. Two codes that map
                             // to equal LocalKeys add up into one LocalHisHead only if LocalKey
                             // defines equality.
-                            if (this.Locals.Contains(maplocals[text1]))
+                            if (this.Locals.Contains(maplocals[payCode]))
                             {
-                                head1 = (LocalHisHead)this.Locals[maplocals[text1]];
+                                localHead = (LocalHisHead)this.Locals[maplocals[payCode]];
                             }
                             else
                             {
-                                head1 = new LocalHisHead();
-                                this.Locals.Add(maplocals[text1], head1);
+                                localHead = new LocalHisHead();
+                                this.Locals.Add(maplocals[payCode], localHead);
                             }
-                            head1.AddLocalRow(dr);
+                            localHead.AddLocalRow(dr);
                         }
                         break;
                 }
 
                 // Tips are added for pay types 14 and 15 whatever the record type, and this runs
                 // after the switch.
-                if ((type1 != null) && ((type1.PayTypeID == 14) || (type1.PayTypeID == 15)))
+                if ((payType != null) && ((payType.PayTypeID == 14) || (payType.PayTypeID == 15)))
                 {
                     this.AddTips(dr);
                 }
@@ -938,29 +938,29 @@ namespace Syvetix
                 // month. For a quarter starting in April (month 4), it reads MTDWAGES_4,
                 // MTDWAGES_5 and MTDWAGES_6. The loop relies on a quarter starting no later than
                 // October, so the column suffix never goes past 12.
-                for (int num1 = ProcHis.FirstOfQuarter.Month; num1 < (ProcHis.FirstOfQuarter.Month + 3); num1++)
+                for (int month = ProcHis.FirstOfQuarter.Month; month < (ProcHis.FirstOfQuarter.Month + 3); month++)
                 {
-                    this.tips += dr.GetDecimal("MTDWAGES_" + num1.ToString());
+                    this.tips += dr.GetDecimal("MTDWAGES_" + month.ToString());
                 }
             }
 
             private void AddHours(GSSqlDataReader dr)
             {
-                for (int num1 = ProcHis.FirstOfQuarter.Month; num1 < (ProcHis.FirstOfQuarter.Month + 3); num1++)
+                for (int month = ProcHis.FirstOfQuarter.Month; month < (ProcHis.FirstOfQuarter.Month + 3); month++)
                 {
-                    decimal num3 = dr.GetDecimal("MTDWAGES_" + num1.ToString());
-                    if (num3 != 0M)
+                    decimal wages = dr.GetDecimal("MTDWAGES_" + month.ToString());
+                    if (wages != 0M)
                     {
                         // MTDHOURS values are stored as whole hundredths, so dividing by 100 gives
                         // hours; a stored 4050 adds 40.5 hours. Hours are only counted for months
                         // whose wage is nonzero, so hours posted in a month with no wages are
                         // dropped.
-                        this.hours += ((decimal)dr.GetInt("MTDHOURS_" + num1.ToString())) / 100M;
+                        this.hours += ((decimal)dr.GetInt("MTDHOURS_" + month.ToString())) / 100M;
                     }
                 }
                 // The running total is capped at 999 hours after each row is added. Once it
                 // reaches the cap, later rows cannot raise it.
-                this.hours = Math.Min((decimal)0x3e7, this.hours);
+                this.hours = Math.Min(999M, this.hours);
             }
 
             public class StateOther
@@ -978,24 +978,24 @@ namespace Syvetix
 
                 public void AddNJDeduction(GSSqlDataReader dr, string whereitgoes)
                 {
-                    decimal num1 = 0M;
+                    decimal amount = 0M;
                     // The NJ amount is the total of all twelve monthly columns, which gives an
                     // annual figure even though hours and tips use only the quarter's months.
-                    for (int num2 = 1; num2 < 13; num2++)
+                    for (int month = 1; month < 13; month++)
                     {
-                        num1 += dr.GetDecimal("MTDWAGES_" + num2.ToString());
+                        amount += dr.GetDecimal("MTDWAGES_" + month.ToString());
                     }
                     if (whereitgoes == "StateW2MiscMoney1")
                     {
-                        this.miscmoney1 += num1;
+                        this.miscmoney1 += amount;
                     }
                     else if (whereitgoes == "StateW2MiscMoney2")
                     {
-                        this.miscmoney2 += num1;
+                        this.miscmoney2 += amount;
                     }
                     else if (whereitgoes == "StateW2MiscMoney3")
                     {
-                        this.miscmoney3 += num1;
+                        this.miscmoney3 += amount;
                     }
                     else if (whereitgoes == "Split")
                     {
@@ -1003,8 +1003,8 @@ namespace Syvetix
                         // and the two shares add back to the whole. For 370.00, money 1 gets
                         // 170.00 and money 2 gets 200.00. Values that do not divide evenly keep
                         // full decimal precision and are not rounded here.
-                        this.miscmoney1 = this.miscmoney1 + (num1 * (17m / 37m));
-                        this.miscmoney2 = this.miscmoney2 + (num1 * (20m / 37m));
+                        this.miscmoney1 = this.miscmoney1 + (amount * (17m / 37m));
+                        this.miscmoney2 = this.miscmoney2 + (amount * (20m / 37m));
                     }
                 }
 
