@@ -165,20 +165,20 @@ namespace Syvetix
 
                             if (binaryStream)
                             {
-                                string str = dr.GetString("BSSI_Facility_ID");
-                                if (str.Length > 0)
+                                string facilityId = dr.GetString("BSSI_Facility_ID");
+                                if (facilityId.Length > 0)
                                 {
                                     // When the facility, employee and pay code combination is not
                                     // in the pay-type map, the row is booked under the company ID
                                     // instead of the facility.
-                                    PayTypeKey ptk = new PayTypeKey(str, strEMPLOYID, dr.GetString("PAYROLCD"));
+                                    PayTypeKey ptk = new PayTypeKey(facilityId, strEMPLOYID, dr.GetString("PAYROLCD"));
                                     if (!paytypes.ContainsKey(ptk))
                                     {
                                         emphour.AddHistoryRow(dr, companyID, this.paytypes, anegative, firstEligibleDate);
                                     }
                                     else
                                     {
-                                        emphour.AddHistoryRow(dr, str, this.paytypes, anegative, firstEligibleDate);
+                                        emphour.AddHistoryRow(dr, facilityId, this.paytypes, anegative, firstEligibleDate);
                                     }
                                 }
                                 else
