@@ -38,43 +38,43 @@ namespace Syvetix.EFP
 		public int Priority => 3;
 		public List<EFPTotal> GetTotals(IDataProvider dataProvider, EFPCommon.EFPWebServiceSpace.FilingInfo eFiling, DateTime reportingPeriodStart, DateTime reportingPeriodEnd, List<EFPTotal> totalsFromCreator, List<EFPError> additionalErrors, SourceWorkspaceType sourceWorkspaceType)
 		{
-			List<EFPTotal> list = new List<EFPTotal>();
+			List<EFPTotal> totals = new List<EFPTotal>();
 			// The characters after "US-" become the state code. SupportsJurisdiction guarantees
 			// the length of 5 that Substring(3, 2) needs.
-			string text = eFiling.Jurisdiction.Substring(3, 2);
-			foreach (Dictionary<string, object> item in dataProvider.CompaniesForState(text))
+			string state = eFiling.Jurisdiction.Substring(3, 2);
+			foreach (Dictionary<string, object> company in dataProvider.CompaniesForState(state))
 			{
-				string @string = item.GetString("CompanyID");
-				string string2 = item.GetString("CompanyName");
-				decimal @decimal = item.GetDecimal("SutaTaxRate");
-				decimal num = dataProvider.TotalEmployeesForStateColumn(@string, text, "QuarterlyStateTaxWithheld");
-				decimal num2 = dataProvider.TotalPaymentHistory(@string, eFiling.Jurisdiction, "Withholding");
+				string companyId = company.GetString("CompanyID");
+				string companyName = company.GetString("CompanyName");
+				decimal sutaTaxRate = company.GetDecimal("SutaTaxRate");
+				decimal quarterlyStateTaxWithheld = dataProvider.TotalEmployeesForStateColumn(companyId, state, "QuarterlyStateTaxWithheld");
+				decimal totalPaymentsMadeWithholding = dataProvider.TotalPaymentHistory(companyId, eFiling.Jurisdiction, "Withholding");
 				// The unemployment liability is taken without a component filter, so every
 				// component counts toward what is owed.
-				decimal num3 = dataProvider.TotalLiability(@string, eFiling.Jurisdiction, "Unemployment");
-				decimal num4 = dataProvider.TotalPaymentHistory(@string, eFiling.Jurisdiction, "Unemployment");
-				list.Add(new EFPTotal("Total Employees", dataProvider.TotalEmployees(@string), @string, TotalType.Payloadfield));
-				list.Add(new EFPTotal("Unemployment Tax Rate", @decimal, @string, TotalType.Rate));
-				list.Add(new EFPTotal("Quarterly Suta Wages", dataProvider.TotalEmployeesForStateColumn(@string, text, "QuarterlySutaWages"), @string, TotalType.Wages));
-				list.Add(new EFPTotal("Quarterly Suta Taxable Wages", dataProvider.TotalEmployeesForStateColumn(@string, text, "QuarterlyTaxableWages"), @string, TotalType.TaxableWages));
-				list.Add(new EFPTotal("Quarterly Suta Excess Wages", dataProvider.TotalEmployeesForStateColumn(@string, text, "QuarterlySutaExcessWages"), @string, TotalType.ExcessWages));
-				list.Add(new EFPTotal("Quarterly Suta Tax Liability", num3, @string, TotalType.TaxLiability));
-				list.Add(new EFPTotal("Quarterly Suta Payments Made", num4, @string, TotalType.PaymentMade));
+				decimal totalLiabilityUnemployment = dataProvider.TotalLiability(companyId, eFiling.Jurisdiction, "Unemployment");
+				decimal totalPaymentsMadeUnemployment = dataProvider.TotalPaymentHistory(companyId, eFiling.Jurisdiction, "Unemployment");
+				totals.Add(new EFPTotal("Total Employees", dataProvider.TotalEmployees(companyId), companyId, TotalType.Payloadfield));
+				totals.Add(new EFPTotal("Unemployment Tax Rate", sutaTaxRate, companyId, TotalType.Rate));
+				totals.Add(new EFPTotal("Quarterly Suta Wages", dataProvider.TotalEmployeesForStateColumn(companyId, state, "QuarterlySutaWages"), companyId, TotalType.Wages));
+				totals.Add(new EFPTotal("Quarterly Suta Taxable Wages", dataProvider.TotalEmployeesForStateColumn(companyId, state, "QuarterlyTaxableWages"), companyId, TotalType.TaxableWages));
+				totals.Add(new EFPTotal("Quarterly Suta Excess Wages", dataProvider.TotalEmployeesForStateColumn(companyId, state, "QuarterlySutaExcessWages"), companyId, TotalType.ExcessWages));
+				totals.Add(new EFPTotal("Quarterly Suta Tax Liability", totalLiabilityUnemployment, companyId, TotalType.TaxLiability));
+				totals.Add(new EFPTotal("Quarterly Suta Payments Made", totalPaymentsMadeUnemployment, companyId, TotalType.PaymentMade));
 				// The casts to int truncate fractional hours and weeks.
-				list.Add(new EFPTotal("Hours Worked", (int)dataProvider.TotalEmployeesForStateColumn(@string, text, "HoursWorked"), @string, TotalType.HoursWorked));
-				list.Add(new EFPTotal("Weeks Worked", (int)dataProvider.TotalEmployeesForStateColumn(@string, text, "WeeksWorked"), @string, TotalType.WeeksWorked));
-				list.Add(new EFPTotal("Worked On 12th 1", dataProvider.CountEmployeesForStateColumn(@string, text, "WorkedOn12th1"), @string, TotalType.WorkedOn12th1));
-				list.Add(new EFPTotal("Worked On 12th 2", dataProvider.CountEmployeesForStateColumn(@string, text, "WorkedOn12th2"), @string, TotalType.WorkedOn12th2));
-				list.Add(new EFPTotal("Worked On 12th 3", dataProvider.CountEmployeesForStateColumn(@string, text, "WorkedOn12th3"), @string, TotalType.WorkedOn12th3));
-				list.Add(new EFPTotal("Quarterly State Wages", dataProvider.TotalEmployeesForStateColumn(@string, text, "QuarterlyStateWages"), @string, TotalType.StateWages));
-				list.Add(new EFPTotal("Quarterly State Tax Withheld", num, @string, TotalType.StateTaxWithheld));
-				list.Add(new EFPTotal("Quarterly State Payments Made", num2, @string, TotalType.PaymentMade));
+				totals.Add(new EFPTotal("Hours Worked", (int)dataProvider.TotalEmployeesForStateColumn(companyId, state, "HoursWorked"), companyId, TotalType.HoursWorked));
+				totals.Add(new EFPTotal("Weeks Worked", (int)dataProvider.TotalEmployeesForStateColumn(companyId, state, "WeeksWorked"), companyId, TotalType.WeeksWorked));
+				totals.Add(new EFPTotal("Worked On 12th 1", dataProvider.CountEmployeesForStateColumn(companyId, state, "WorkedOn12th1"), companyId, TotalType.WorkedOn12th1));
+				totals.Add(new EFPTotal("Worked On 12th 2", dataProvider.CountEmployeesForStateColumn(companyId, state, "WorkedOn12th2"), companyId, TotalType.WorkedOn12th2));
+				totals.Add(new EFPTotal("Worked On 12th 3", dataProvider.CountEmployeesForStateColumn(companyId, state, "WorkedOn12th3"), companyId, TotalType.WorkedOn12th3));
+				totals.Add(new EFPTotal("Quarterly State Wages", dataProvider.TotalEmployeesForStateColumn(companyId, state, "QuarterlyStateWages"), companyId, TotalType.StateWages));
+				totals.Add(new EFPTotal("Quarterly State Tax Withheld", quarterlyStateTaxWithheld, companyId, TotalType.StateTaxWithheld));
+				totals.Add(new EFPTotal("Quarterly State Payments Made", totalPaymentsMadeWithholding, companyId, TotalType.PaymentMade));
 				// Withholding and unemployment are checked together, not each against its own
 				// payments. An overpayment in one can hide a shortfall in the other, because only
 				// the sums must match.
-				ValidationHelper.ValidatePaymentsEqualLiabilities(num + num3, num2 + num4, additionalErrors, string2);
+				ValidationHelper.ValidatePaymentsEqualLiabilities(quarterlyStateTaxWithheld + totalLiabilityUnemployment, totalPaymentsMadeWithholding + totalPaymentsMadeUnemployment, additionalErrors, companyName);
 			}
-			return list;
+			return totals;
 		}
 	}
 }
