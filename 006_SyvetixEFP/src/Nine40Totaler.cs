@@ -51,15 +51,15 @@ namespace Syvetix.EFP
 					// it can go negative if the inputs overlap.
 					var taxableFutaWages = totalPayments - (paymentsMoreThan7000 + exemptPayments);
 					var quarter1FutaTaxLiability = company.GetDecimal("QuarterFUTALiability1");
-					// The variable names are misleading: this one holds quarter 2
-					// (QuarterFUTALiability2), and quarter3FutaTaxLiability2 holds quarter 3. The
-					// labels further down match the keys, not the names.
-					var quarter3FutaTaxLiability = company.GetDecimal("QuarterFUTALiability2");
-					var quarter3FutaTaxLiability2 = company.GetDecimal("QuarterFUTALiability3");
+					// Each variable holds the quarter its name gives: this one holds quarter 2
+					// (QuarterFUTALiability2), and quarter3FutaTaxLiability holds quarter 3. The
+					// labels further down match the keys and the names.
+					var quarter2FutaTaxLiability = company.GetDecimal("QuarterFUTALiability2");
+					var quarter3FutaTaxLiability = company.GetDecimal("QuarterFUTALiability3");
 					var quarter4FutaTaxLiability = company.GetDecimal("QuarterFUTALiability4");
 					var totalFutaTaxLiability = quarter1FutaTaxLiability +
+							quarter2FutaTaxLiability +
 							quarter3FutaTaxLiability +
-							quarter3FutaTaxLiability2 +
 							quarter4FutaTaxLiability;
 					var totalFutaDeposits = company.GetDecimal("TotalDeposits");
 					// Both differences are computed every time, but only the positive one is
@@ -69,12 +69,12 @@ namespace Syvetix.EFP
 					var balanceDue = totalFutaTaxLiability - totalFutaDeposits;
 					var overPayment = totalFutaDeposits - totalFutaTaxLiability;
 					var futaTaxIncrease = company.GetDecimal("FUTATaxAllIncrease");
-					var futaTaxAdjustment2 = company.GetDecimal("FUTATaxSomeIncrease");
+					var futaTaxSomeIncrease = company.GetDecimal("FUTATaxSomeIncrease");
 					// The credit reduction comes from a per-state column total, not from the
 					// company record. It is summed with the two increase fields to make the
 					// combined adjustment.
-					var futaTaxAdjustment3 = dataProvider.Total940StateCreditReductionColumn(companyId, "CreditReduction");
-					var totalFutaTaxAdjustment = futaTaxIncrease + futaTaxAdjustment2 + futaTaxAdjustment3;
+					var futaTaxCreditReduction = dataProvider.Total940StateCreditReductionColumn(companyId, "CreditReduction");
+					var totalFutaTaxAdjustment = futaTaxIncrease + futaTaxSomeIncrease + futaTaxCreditReduction;
 
 					totals.Add(new EFPTotal("Total Payments (Box 3)", totalPayments, companyId, TotalType.Employer940totalPayments));
 					totals.Add(new EFPTotal("Exempt Payments (Box 4)", exemptPayments, companyId, TotalType.Employer940exemptPayments));
@@ -82,8 +82,8 @@ namespace Syvetix.EFP
 					totals.Add(new EFPTotal("Taxable Futa Wages (Box 7)", taxableFutaWages, companyId, TotalType.Employer940taxableWages));
 					totals.Add(new EFPTotal("Adjustments to Futa Tax (Box 9 + 10 + 11)", totalFutaTaxAdjustment, companyId, TotalType.Employer940taxAdjustments));
 					totals.Add(new EFPTotal("Quarter 1 Futa Tax Liability (Box 16a)", quarter1FutaTaxLiability, companyId, TotalType.Employer940quarterLiability1));
-					totals.Add(new EFPTotal("Quarter 2 Futa Tax Liability (Box 16b)", quarter3FutaTaxLiability, companyId, TotalType.Employer940quarterLiability2));
-					totals.Add(new EFPTotal("Quarter 3 Futa Tax Liability (Box 16c)", quarter3FutaTaxLiability2, companyId, TotalType.Employer940quarterLiability3));
+					totals.Add(new EFPTotal("Quarter 2 Futa Tax Liability (Box 16b)", quarter2FutaTaxLiability, companyId, TotalType.Employer940quarterLiability2));
+					totals.Add(new EFPTotal("Quarter 3 Futa Tax Liability (Box 16c)", quarter3FutaTaxLiability, companyId, TotalType.Employer940quarterLiability3));
 					totals.Add(new EFPTotal("Quarter 4 Futa Tax Liability (Box 16d)", quarter4FutaTaxLiability, companyId, TotalType.Employer940quarterLiability4));
 					totals.Add(new EFPTotal("Total Futa Tax Liability (Box 12,17)", totalFutaTaxLiability, companyId, TotalType.Employer940totalLiability));
 					totals.Add(new EFPTotal("Total Futa Deposits (Box 13)", totalFutaDeposits, companyId, TotalType.Employer940totalDeposits));
