@@ -70,9 +70,9 @@ namespace Syvetix.EFP
             {
                 // Yields the cached dictionary objects themselves, so a caller that changes one
                 // changes it for every later lookup.
-                foreach (Dictionary<string, object> variable in this._vendor1099BCache[areaKey])
+                foreach (Dictionary<string, object> row in this._vendor1099BCache[areaKey])
                 {
-                    yield return variable;
+                    yield return row;
                 }
             } 
         }
@@ -129,9 +129,9 @@ namespace Syvetix.EFP
             // No rows yields nothing, for the snapshot or for the key.
             if (this._vendorW2GCache.Count > 0 && this._vendorW2GCache.ContainsKey(areaKey))
             {
-                foreach (Dictionary<string, object> variable in this._vendorW2GCache[areaKey])
+                foreach (Dictionary<string, object> row in this._vendorW2GCache[areaKey])
                 {
-                    yield return variable;
+                    yield return row;
                 }
             } 
         }
@@ -186,9 +186,9 @@ namespace Syvetix.EFP
             // No rows yields nothing, for the snapshot or for the key.
             if (this._vendor1099sCache.Count > 0 && this._vendor1099sCache.ContainsKey(areaKey))
             {
-                foreach (Dictionary<string, object> variable in this._vendor1099sCache[areaKey])
+                foreach (Dictionary<string, object> row in this._vendor1099sCache[areaKey])
                 {
-                    yield return variable;
+                    yield return row;
                 }
             } 
         }
@@ -242,9 +242,9 @@ namespace Syvetix.EFP
             // No rows yields nothing, for the snapshot or for the key.
             if (this._vendor1098CsCache.Count > 0 && this._vendor1098CsCache.ContainsKey(areaKey))
             {
-                foreach (Dictionary<string, object> variable in this._vendor1098CsCache[areaKey])
+                foreach (Dictionary<string, object> row in this._vendor1098CsCache[areaKey])
                 {
-                    yield return variable;
+                    yield return row;
                 }
             } 
         }
@@ -299,9 +299,9 @@ namespace Syvetix.EFP
             // No rows yields nothing, for the snapshot or for the key.
             if (this._vendor1098EsCache.Count > 0 && this._vendor1098EsCache.ContainsKey(areaKey))
             {
-                foreach (Dictionary<string, object> variable in this._vendor1098EsCache[areaKey])
+                foreach (Dictionary<string, object> row in this._vendor1098EsCache[areaKey])
                 {
-                    yield return variable;
+                    yield return row;
                 }
             } 
         }

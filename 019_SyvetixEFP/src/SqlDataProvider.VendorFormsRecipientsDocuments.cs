@@ -11,17 +11,17 @@ namespace Syvetix.EFP
         {
             // Because this is an iterator, nothing here runs until the caller first enumerates the
             // result. The database load and cache fill happen then, not when the method is called.
-            var vt = new CompanyVendorKey(companyID, null);
+            var companyKey = new CompanyVendorKey(companyID, null);
             // The cache is built once per provider instance and then reused for every company.
             // Rows added in the database after that are not seen.
             if (_vendor1098TsCache == null)
             {
                 _vendor1098TsCache = new Dictionary<CompanyVendorKey, List<Dictionary<string, object>>>();
-                var v = new Dictionary<CompanyVendorKey, Dictionary<string, object>>();
-                using (SqlConnection sql = new SqlConnection(ConnectionString))
+                var tmpCache = new Dictionary<CompanyVendorKey, Dictionary<string, object>>();
+                using (SqlConnection conn = new SqlConnection(ConnectionString))
                 {
-                    sql.Open();
-                    using (SqlCommand cm = new SqlCommand("ESP_GetVendor1098Ts", sql))
+                    conn.Open();
+                    using (SqlCommand cm = new SqlCommand("ESP_GetVendor1098Ts", conn))
                     {
                         cm.CommandType = CommandType.StoredProcedure;
                         cm.Parameters.AddWithValue("@SnapshotID", SnapshotID);
@@ -41,30 +41,30 @@ namespace Syvetix.EFP
                                 // Dictionary.Add throws ArgumentException if two rows yield the
                                 // same key, so the procedure must return at most one row per
                                 // company and vendor.
-                                v.Add(k, d);
+                                tmpCache.Add(k, d);
                             }
                         }
                     }
 
                 }
-                foreach (var key in v.Keys)
+                foreach (var key in tmpCache.Keys)
                 {
                     // Each row is filed under every key that GenerateAllNullKeyCombinations
-                    // returns for its key. A lookup by company with a null vendor (vt above) then
+                    // returns for its key. A lookup by company with a null vendor (companyKey above) then
                     // finds all of that company's rows without a second query.
                     var subKeys = key.GenerateAllNullKeyCombinations<CompanyVendorKey>();
                     foreach (CompanyVendorKey k in subKeys)
                     {
                         if (!_vendor1098TsCache.ContainsKey(k))
                             _vendor1098TsCache.Add(k, new List<Dictionary<string, object>>());
-                        _vendor1098TsCache[k].Add(v[key]);
+                        _vendor1098TsCache[k].Add(tmpCache[key]);
                     }
                 }
 
             }
             // A key not in the index (no rows for it) yields nothing.
-            if (_vendor1098TsCache.Count > 0 && _vendor1098TsCache.ContainsKey(vt))
-                foreach (Dictionary<string, object> d in _vendor1098TsCache[vt])
+            if (_vendor1098TsCache.Count > 0 && _vendor1098TsCache.ContainsKey(companyKey))
+                foreach (Dictionary<string, object> d in _vendor1098TsCache[companyKey])
                     yield return d;
 
 
@@ -74,15 +74,15 @@ namespace Syvetix.EFP
         {
             // Same two-step load as GetVendor1098Ts: one snapshot-wide read, then every row is
             // filed under each key from GenerateAllNullKeyCombinations.
-            var vt = new CompanyVendorKey(companyID, null);
+            var companyKey = new CompanyVendorKey(companyID, null);
             if (_vendor1042SsCache == null)
             {
                 _vendor1042SsCache = new Dictionary<CompanyVendorKey, List<Dictionary<string, object>>>();
-                var v = new Dictionary<CompanyVendorKey, Dictionary<string, object>>();
-                using (SqlConnection sql = new SqlConnection(ConnectionString))
+                var tmpCache = new Dictionary<CompanyVendorKey, Dictionary<string, object>>();
+                using (SqlConnection conn = new SqlConnection(ConnectionString))
                 {
-                    sql.Open();
-                    using (SqlCommand cm = new SqlCommand("ESP_GetVendor1042Ss", sql))
+                    conn.Open();
+                    using (SqlCommand cm = new SqlCommand("ESP_GetVendor1042Ss", conn))
                     {
                         cm.CommandType = CommandType.StoredProcedure;
                         cm.Parameters.AddWithValue("@SnapshotID", SnapshotID);
@@ -94,7 +94,7 @@ namespace Syvetix.EFP
                             {
                                 var k = CachingKey.GetKeyFromSqlDataReader<CompanyVendorKey>(dr);
                                 var d = GetDataFromSqlDataReader(dr);
-                                v.Add(k, d);
+                                tmpCache.Add(k, d);
                             }
                         }
                     }
@@ -102,20 +102,20 @@ namespace Syvetix.EFP
                 }
                 // Builds the same subkey index as the 1098-T loader, so a company key with a null
                 // vendor lists all of that company's 1042-S rows.
-                foreach (var key in v.Keys)
+                foreach (var key in tmpCache.Keys)
                 {
                     var subKeys = key.GenerateAllNullKeyCombinations<CompanyVendorKey>();
                     foreach (CompanyVendorKey k in subKeys)
                     {
                         if (!_vendor1042SsCache.ContainsKey(k))
                             _vendor1042SsCache.Add(k, new List<Dictionary<string, object>>());
-                        _vendor1042SsCache[k].Add(v[key]);
+                        _vendor1042SsCache[k].Add(tmpCache[key]);
                     }
                 }
 
             }
-            if (_vendor1042SsCache.Count > 0 && _vendor1042SsCache.ContainsKey(vt))
-                foreach (Dictionary<string, object> d in _vendor1042SsCache[vt])
+            if (_vendor1042SsCache.Count > 0 && _vendor1042SsCache.ContainsKey(companyKey))
+                foreach (Dictionary<string, object> d in _vendor1042SsCache[companyKey])
                     yield return d;
         }
 
@@ -128,11 +128,11 @@ namespace Syvetix.EFP
             // costs one query, and later calls with the same ID reuse the stored list.
             if (!_recipientsCache.ContainsKey(companyID))
             {
-                List<Dictionary<string, object>> _recipients = new List<Dictionary<string, object>>();
-                using (SqlConnection sql = new SqlConnection(ConnectionString))
+                List<Dictionary<string, object>> recipients = new List<Dictionary<string, object>>();
+                using (SqlConnection conn = new SqlConnection(ConnectionString))
                 {
-                    sql.Open();
-                    using (SqlCommand cm = new SqlCommand("ESP_GetRecipients", sql))
+                    conn.Open();
+                    using (SqlCommand cm = new SqlCommand("ESP_GetRecipients", conn))
                     {
                         cm.CommandType = CommandType.StoredProcedure;
                         cm.Parameters.AddWithValue("@CompanyID", companyID);
@@ -142,7 +142,7 @@ namespace Syvetix.EFP
                             while (dr.Read())
                             {
                                 Dictionary<string, object> d = GetDataFromSqlDataReader(dr);
-                                _recipients.Add(d);
+                                recipients.Add(d);
                             }
                         }
                     }
@@ -150,7 +150,7 @@ namespace Syvetix.EFP
                 }
                 // The list is stored only after the reader finishes. If the query throws, nothing
                 // is cached and the next enumeration tries again.
-                _recipientsCache[companyID] = _recipients;
+                _recipientsCache[companyID] = recipients;
             }
 
             foreach (Dictionary<string, object> d in _recipientsCache[companyID])
@@ -163,11 +163,11 @@ namespace Syvetix.EFP
             companyID = companyID ?? "";
             if (!_recipientT4sCache.ContainsKey(companyID))
             {
-                List<Dictionary<string, object>> _recipients = new List<Dictionary<string, object>>();
-                using (SqlConnection sql = new SqlConnection(ConnectionString))
+                List<Dictionary<string, object>> recipients = new List<Dictionary<string, object>>();
+                using (SqlConnection conn = new SqlConnection(ConnectionString))
                 {
-                    sql.Open();
-                    using (SqlCommand cm = new SqlCommand("ESP_GetRecipientT4s", sql))
+                    conn.Open();
+                    using (SqlCommand cm = new SqlCommand("ESP_GetRecipientT4s", conn))
                     {
                         cm.CommandType = CommandType.StoredProcedure;
                         cm.Parameters.AddWithValue("@CompanyID", companyID);
@@ -177,13 +177,13 @@ namespace Syvetix.EFP
                             while (dr.Read())
                             {
                                 Dictionary<string, object> d = GetDataFromSqlDataReader(dr);
-                                _recipients.Add(d);
+                                recipients.Add(d);
                             }
                         }
                     }
 
                 }
-                _recipientT4sCache[companyID] = _recipients;
+                _recipientT4sCache[companyID] = recipients;
             }
 
             foreach (Dictionary<string, object> d in _recipientT4sCache[companyID])
@@ -196,11 +196,11 @@ namespace Syvetix.EFP
             companyID = companyID ?? "";
             if (!_recipientT4AsCache.ContainsKey(companyID))
             {
-                List<Dictionary<string, object>> _recipients = new List<Dictionary<string, object>>();
-                using (SqlConnection sql = new SqlConnection(ConnectionString))
+                List<Dictionary<string, object>> recipients = new List<Dictionary<string, object>>();
+                using (SqlConnection conn = new SqlConnection(ConnectionString))
                 {
-                    sql.Open();
-                    using (SqlCommand cm = new SqlCommand("ESP_GetRecipientT4As", sql))
+                    conn.Open();
+                    using (SqlCommand cm = new SqlCommand("ESP_GetRecipientT4As", conn))
                     {
                         cm.CommandType = CommandType.StoredProcedure;
                         cm.Parameters.AddWithValue("@CompanyID", companyID);
@@ -210,13 +210,13 @@ namespace Syvetix.EFP
                             while (dr.Read())
                             {
                                 Dictionary<string, object> d = GetDataFromSqlDataReader(dr);
-                                _recipients.Add(d);
+                                recipients.Add(d);
                             }
                         }
                     }
 
                 }
-                _recipientT4AsCache[companyID] = _recipients;
+                _recipientT4AsCache[companyID] = recipients;
             }
 
             foreach (Dictionary<string, object> d in _recipientT4AsCache[companyID])
@@ -229,11 +229,11 @@ namespace Syvetix.EFP
             companyID = companyID ?? "";
             if (!_recipientT5sCache.ContainsKey(companyID))
             {
-                List<Dictionary<string, object>> _recipients = new List<Dictionary<string, object>>();
-                using (SqlConnection sql = new SqlConnection(ConnectionString))
+                List<Dictionary<string, object>> recipients = new List<Dictionary<string, object>>();
+                using (SqlConnection conn = new SqlConnection(ConnectionString))
                 {
-                    sql.Open();
-                    using (SqlCommand cm = new SqlCommand("ESP_GetRecipientT5s", sql))
+                    conn.Open();
+                    using (SqlCommand cm = new SqlCommand("ESP_GetRecipientT5s", conn))
                     {
                         cm.CommandType = CommandType.StoredProcedure;
                         cm.Parameters.AddWithValue("@CompanyID", companyID);
@@ -243,13 +243,13 @@ namespace Syvetix.EFP
                             while (dr.Read())
                             {
                                 Dictionary<string, object> d = GetDataFromSqlDataReader(dr);
-                                _recipients.Add(d);
+                                recipients.Add(d);
                             }
                         }
                     }
 
                 }
-                _recipientT5sCache[companyID] = _recipients;
+                _recipientT5sCache[companyID] = recipients;
             }
 
             foreach (Dictionary<string, object> d in _recipientT5sCache[companyID])
@@ -268,11 +268,11 @@ namespace Syvetix.EFP
             state = state ?? "";
             // All rows are read into a list before any are yielded. The connection is therefore
             // closed before the caller sees the first document.
-            List<Dictionary<string, object>> _documents = new List<Dictionary<string, object>>();
-            using (SqlConnection sql = new SqlConnection(ConnectionString))
+            List<Dictionary<string, object>> documents = new List<Dictionary<string, object>>();
+            using (SqlConnection conn = new SqlConnection(ConnectionString))
             {
-                sql.Open();
-                using (SqlCommand cm = new SqlCommand("esp_DocumentsToPrint_GetRecord", sql))
+                conn.Open();
+                using (SqlCommand cm = new SqlCommand("esp_DocumentsToPrint_GetRecord", conn))
                 {
                     cm.CommandType = CommandType.StoredProcedure;
                     cm.Parameters.AddWithValue("@CompanyID", companyID);
@@ -284,14 +284,14 @@ namespace Syvetix.EFP
                         while (dr.Read())
                         {
                             Dictionary<string, object> d = GetDataFromSqlDataReader(dr);
-                            _documents.Add(d);
+                            documents.Add(d);
                         }
                     }
                 }
 
             }
 
-            foreach (Dictionary<string, object> d in _documents)
+            foreach (Dictionary<string, object> d in documents)
                 yield return d;
         }
     }
