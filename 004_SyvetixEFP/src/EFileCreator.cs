@@ -2352,7 +2352,7 @@ namespace Syvetix.EFP
             int total = 0;
             // The loop counts the states produced by ForEach1099State, so the same filters apply:
             // combined-reporting states with positive withholding, each counted once.
-            foreach (Dictionary<string, object> data2 in ForEach1099State(ten99Type))
+            foreach (Dictionary<string, object> stateRow in ForEach1099State(ten99Type))
             {
                 total++;
             }
