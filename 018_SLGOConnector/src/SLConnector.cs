@@ -50,26 +50,26 @@ namespace SL_GOConnector
         /// </summary>
         private void FillBulkInsertTable(object o)
         {
-            string gold = "";
+            string sql = "";
             try
             {
                 if (o is Dictionary<string, string[]>)
                 {
                     string[] serverInfo = (o as Dictionary<string, string[]>).Values.ToArray()[0];
-                    gold = (o as Dictionary<string, string[]>).Keys.ToArray()[0];
+                    sql = (o as Dictionary<string, string[]>).Keys.ToArray()[0];
                     using (SqlConnection scon = this.GetNewSqlConnection(serverInfo[0], serverInfo[1], serverInfo[2], serverInfo[3]))
                     {
                         if (scon.State != System.Data.ConnectionState.Open)
                             scon.Open();
                         
-                        SqlCommand comd = new SqlCommand(gold, scon);
+                        SqlCommand comd = new SqlCommand(sql, scon);
                         comd.ExecuteNonQuery();
                     }
                 }
             }
             catch (Exception ex)
             {
-                Logger.WriteToLog(string.Format("Exception filling bulkToSyncTable.  Insert SQL: {0}", gold), ex);
+                Logger.WriteToLog(string.Format("Exception filling bulkToSyncTable.  Insert SQL: {0}", sql), ex);
                 fillFailed = true;
             }
         }        
