@@ -31,12 +31,12 @@ namespace Syvetix.EFP.DeadlineCalculator.PaymentWorkers
             // Y-1.
             DateTime dueDateLast12MonthInclusive = new DateTime(liability.TransactionDate.Year - 1, 06, 30);
 
-            decimal sum0617 = GetLast12MonthLiability(dueDateLast12MonthInclusive, liability.TJ);
+            decimal liabilityLast12Months = GetLast12MonthLiability(dueDateLast12MonthInclusive, liability.TJ);
             // The state liability is added to the local one because the threshold applies to their
             // combined total.
-            decimal sum0168 = GetLast12MonthLiability(dueDateLast12MonthInclusive, new TypeJur("Withholding", "US-OH"));
+            decimal stateLiabilityLast12Months = GetLast12MonthLiability(dueDateLast12MonthInclusive, new TypeJur("Withholding", "US-OH"));
 
-            decimal totalLiability = sum0617 + sum0168;
+            decimal totalLiability = liabilityLast12Months + stateLiabilityLast12Months;
 
             // A combined total of exactly 2000 still counts as quarterly; only amounts above it
             // are monthly.
