@@ -291,7 +291,7 @@ namespace GP_GOConnector
       // The array holds name, three address lines, city, state, zip, contact and phone, in that
       // order. If no row matches the company ID, all nine entries stay null. The method returns
       // null only when an exception is thrown.
-      var dset = new string[9];   
+      var returnArray = new string[9];   
       try {
         using (var sc = new SqlCommand(String.Format("select CMPNYNAM, ADDRESS1, ADDRESS2, ADDRESS3, CITY, STATE, ZIPCODE, ADRCNTCT, PHONE1 FROM {0}..SY01500 dyn where INTERID = @companyID", systemCatalogName), con))
         {
@@ -302,15 +302,15 @@ namespace GP_GOConnector
             {
                 if (sdr.Read())
                 {
-                    dset[0] = sdr.GetString(0);
-                    dset[1] = sdr.GetString(1);
-                    dset[2] = sdr.GetString(2);
-                    dset[3] = sdr.GetString(3);
-                    dset[4] = sdr.GetString(4);
-                    dset[5] = sdr.GetString(5);
-                    dset[6] = sdr.GetString(6);
-                    dset[7] = sdr.GetString(7);
-                    dset[8] = sdr.GetString(8);
+                    returnArray[0] = sdr.GetString(0);
+                    returnArray[1] = sdr.GetString(1);
+                    returnArray[2] = sdr.GetString(2);
+                    returnArray[3] = sdr.GetString(3);
+                    returnArray[4] = sdr.GetString(4);
+                    returnArray[5] = sdr.GetString(5);
+                    returnArray[6] = sdr.GetString(6);
+                    returnArray[7] = sdr.GetString(7);
+                    returnArray[8] = sdr.GetString(8);
                 }
             }
         }
@@ -321,7 +321,7 @@ namespace GP_GOConnector
         return null;
       }
 
-      return dset;
+      return returnArray;
     }
 
     //-- Additional Methods
