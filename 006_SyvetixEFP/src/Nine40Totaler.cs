@@ -51,9 +51,6 @@ namespace Syvetix.EFP
 					// it can go negative if the inputs overlap.
 					var taxableFutaWages = totalPayments - (paymentsMoreThan7000 + exemptPayments);
 					var quarter1FutaTaxLiability = company.GetDecimal("QuarterFUTALiability1");
-					// Each variable holds the quarter its name gives: this one holds quarter 2
-					// (QuarterFUTALiability2), and quarter3FutaTaxLiability holds quarter 3. The
-					// labels further down match the keys and the names.
 					var quarter2FutaTaxLiability = company.GetDecimal("QuarterFUTALiability2");
 					var quarter3FutaTaxLiability = company.GetDecimal("QuarterFUTALiability3");
 					var quarter4FutaTaxLiability = company.GetDecimal("QuarterFUTALiability4");
