@@ -165,7 +165,7 @@ namespace Syvetix.Submitter.CommonPages
     }
 
     /// <summary>
-    /// Uploads the e-file to the agency's web site with an internet filer (013) when Upload is pressed, or only tries it
+    /// Uploads the e-file to the agency's web site with an internet filer when Upload is pressed, or only tries it
     /// (test). An upload the agency gave an ID (InternetFiler.EFileID) is the filing's submission: the ID becomes its
     /// EFileID, which its history keeps, and, unless it was a test, the upload is logged with Syvetix
     /// (InternetFiler.LogSubmission).
@@ -211,7 +211,7 @@ namespace Syvetix.Submitter.CommonPages
     }
 
     /// <summary>
-    /// The agency's status of the filing's upload (its EFileID), from its web site through an internet filer (013).
+    /// The agency's status of the filing's upload (its EFileID), from its web site through an internet filer.
     /// </summary>
     public abstract class InternetStatus : WizardPage
     {
