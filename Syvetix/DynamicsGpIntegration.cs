@@ -1207,13 +1207,13 @@ namespace Syvetix
 								row = mds.Totals.NewRow();
 								row["CompanyID"] = companyID;
 								row["State"] = state;
-								row["TotalName"] = "AnnualSutaWages";
+								row["TotalName"] = "AnnualStateWages";
 								row["TotalValue"] = annualStateWages;
 								mds.Totals.Rows.Add(row);
 								row = mds.Totals.NewRow();
 								row["CompanyID"] = companyID;
 								row["State"] = state;
-								row["TotalName"] = "AnnualTaxableWages";
+								row["TotalName"] = "AnnualStateTaxWithheld";
 								row["TotalValue"] = annualStateWithholdingWages;
 								mds.Totals.Rows.Add(row);
 							}

@@ -692,7 +692,8 @@ namespace Syvetix
                                             ((ArrayList)this.darMapD401k[payrollcode]).Add(map);
                                             // Extra Darwin mappings for a code already seen are
                                             // only added to the list, so mapD401k keeps the first
-                                            // map.
+                                            // map; their bank is still collected.
+                                            if (!banks.Contains(map.Bank)) banks.Add(map.Bank);
                                             continue;
                                         }
                                         else
@@ -725,6 +726,7 @@ namespace Syvetix
                                         if (this.mapB401k.Contains(payrollcode))
                                         {
                                             ((ArrayList)this.darMapB401k[payrollcode]).Add(map);
+                                            if (!banks.Contains(map.Bank)) banks.Add(map.Bank);
                                             continue;
                                         }
                                         else

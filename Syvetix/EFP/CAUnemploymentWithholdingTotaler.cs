@@ -65,9 +65,7 @@ namespace Syvetix.EFP
 				// Unemployment, labelled ETT below.
 				var sdiLiability = dataProvider.TotalLiability(companyId, eFiling.Jurisdiction, "Unemployment", "Employment Training Tax");
 	
-				// Counts all employees of the company, with no state filter, unlike the other
-				// figures.
-				totals.Add(new EFPTotal("Total Employees", dataProvider.TotalEmployees(companyId), companyId, TotalType.StateUIWages));
+				totals.Add(new EFPTotal("Total Employees", dataProvider.TotalEmployeesForState(companyId, stateAbbr), companyId, TotalType.StateUIWages));
 				totals.Add(new EFPTotal("Unemployment Tax Rate", sutaTaxRate, companyId, TotalType.FreeTextField4));
 				totals.Add(new EFPTotal("Quarterly Suta Wages", dataProvider.TotalEmployeesForStateColumn(companyId, stateAbbr, "QuarterlySutaWages"), companyId, TotalType.FreeTextField1));
 				totals.Add(new EFPTotal("Quarterly Suta Taxable Wages", dataProvider.TotalEmployeesForStateColumn(companyId, stateAbbr, "QuarterlyTaxableWages"), companyId, TotalType.FreeTextField3));

@@ -56,7 +56,7 @@ namespace Syvetix.EFP
 				decimal newYorkCityTaxWithheld = dataProvider.TotalLiability(companyId, eFiling.Jurisdiction, "Withholding", "New York City");
 				decimal yonkersTaxWithheld = dataProvider.TotalLiability(companyId, eFiling.Jurisdiction, "Withholding", "Yonkers");
 				decimal reemploymentServiceFundLiability = dataProvider.TotalLiability(companyId, eFiling.Jurisdiction, "Unemployment", "Re-employment Service Fund");
-				totals.Add(new EFPTotal("Total Employees", dataProvider.TotalEmployees(companyId), companyId, TotalType.Payloadfield));
+				totals.Add(new EFPTotal("Total Employees", dataProvider.TotalEmployeesForState(companyId, state), companyId, TotalType.Payloadfield));
 				totals.Add(new EFPTotal("Unemployment Tax Rate", sutaTaxRate, companyId, TotalType.Rate));
 				totals.Add(new EFPTotal("Quarterly Suta Wages", dataProvider.TotalEmployeesForStateColumn(companyId, state, "QuarterlySutaWages"), companyId, TotalType.Wages));
 				totals.Add(new EFPTotal("Quarterly Suta Taxable Wages", dataProvider.TotalEmployeesForStateColumn(companyId, state, "QuarterlyTaxableWages"), companyId, TotalType.TaxableWages));

@@ -40,12 +40,17 @@ namespace Syvetix.EFP
 			
 			var stateAbbr = "PA";
 			
+			List<string> companies = new List<string>();
 			
-			// Every row is totalled and none is skipped as a duplicate, so a company listed twice
-			// contributes twice.
+			// A company is listed once for each of its locals; company IDs seen before are skipped.
 			foreach (Dictionary<string, object> row in dataProvider.CompaniesForLocal(stateAbbr, null))
 			{
 				var companyId = (string)row["CompanyID"];
+				if (companies.Contains(companyId))
+				{
+					continue;
+				}
+				companies.Add(companyId);
 				// This quarterly count uses the same jurisdiction and tax filter as the wage and tax
 				// figures.
 				var totalEmployees = dataProvider.CountEmployeesForLocalOtherColumn(companyId, stateAbbr, eFiling.Jurisdiction, null, "Local Services", "QuarterlyOtherLocalWages");

@@ -56,7 +56,7 @@ namespace Syvetix.EFP
 			List<string> companies = new List<string>();
 			// The company query can return one company on several rows, so each company ID is
 			// totalled only once and later rows are skipped.
-			foreach (Dictionary<string, object> row in dataProvider.CompaniesForLocal(stateAbbr, null))
+			foreach (Dictionary<string, object> row in dataProvider.CompaniesForLocal(stateAbbr, jurisdiction))
 			{
 				var companyId = row.GetString("CompanyID");
 				var companyName = row.GetString("CompanyName");

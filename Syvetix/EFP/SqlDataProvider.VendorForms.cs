@@ -16,11 +16,10 @@ namespace Syvetix.EFP
             // combinations below, which gather every vendor's record for the company and state.
             var areaKey = new CompanyVendorStateKey(companyID , null , state );
 
-            // The cache field is set before the query runs, so if the load throws, later calls see
-            // a non-null cache with partial or no content and do not reload.
+            // The cache field is set only after the query has run, so if the load throws, the next
+            // call loads again.
             if (this._vendor1099BCache == null)
             {
-                this._vendor1099BCache = new Dictionary<CompanyVendorStateKey, List<Dictionary<string, object>>>();
                 var tmpCache = new Dictionary<CompanyVendorStateKey, Dictionary<string, object>>();
                 using (SqlConnection conn = new SqlConnection(this.ConnectionString))
                 {
@@ -48,6 +47,7 @@ namespace Syvetix.EFP
                         }
                     }
                 }
+                this._vendor1099BCache = new Dictionary<CompanyVendorStateKey, List<Dictionary<string, object>>>();
                 // Every record is added under each key generated from its own key, so one lookup
                 // by any partial key returns all matching records without another query.
                 foreach (CompanyVendorStateKey key in tmpCache.Keys)
@@ -84,10 +84,9 @@ namespace Syvetix.EFP
         {
             var areaKey = new CompanyVendorStateKey(companyID, null, state);
 
-            // The cache field is set before the query runs, so a failed load is not retried.
+            // The cache field is set only after the query has run, so a failed load is retried.
             if (this._vendorW2GCache == null)
             {
-                this._vendorW2GCache = new Dictionary<CompanyVendorStateKey, List<Dictionary<string, object>>>();
                 var tmpCache = new Dictionary<CompanyVendorStateKey, Dictionary<string, object>>();
                 using (SqlConnection conn = new SqlConnection(this.ConnectionString))
                 {
@@ -113,6 +112,7 @@ namespace Syvetix.EFP
                         }
                     }
                 }
+                this._vendorW2GCache = new Dictionary<CompanyVendorStateKey, List<Dictionary<string, object>>>();
                 foreach (CompanyVendorStateKey key in tmpCache.Keys)
                 {
                     List<CompanyVendorStateKey> keyCombinations = key.GenerateAllNullKeyCombinations<CompanyVendorStateKey>();
@@ -144,10 +144,9 @@ namespace Syvetix.EFP
             // Vendor left null so the lookup matches the company-wide combination.
             var areaKey = new CompanyVendorKey(companyID, null );
 
-            // The cache field is set before the query runs, so a failed load is not retried.
+            // The cache field is set only after the query has run, so a failed load is retried.
             if (this._vendor1099sCache == null)
             {
-                this._vendor1099sCache = new Dictionary<CompanyVendorKey, List<Dictionary<string, object>>>();
                 var tmpCache = new Dictionary<CompanyVendorKey, Dictionary<string, object>>();
                 using (SqlConnection conn = new SqlConnection(this.ConnectionString))
                 {
@@ -170,6 +169,7 @@ namespace Syvetix.EFP
                         }
                     }
                 }
+                this._vendor1099sCache = new Dictionary<CompanyVendorKey, List<Dictionary<string, object>>>();
                 foreach (CompanyVendorKey key in tmpCache.Keys)
                 {
                     List<CompanyVendorKey> keyCombinations = key.GenerateAllNullKeyCombinations<CompanyVendorKey>();
@@ -200,10 +200,9 @@ namespace Syvetix.EFP
         {
             var areaKey = new CompanyVendorKey(companyID, null );
 
-            // The cache field is set before the query runs, so a failed load is not retried.
+            // The cache field is set only after the query has run, so a failed load is retried.
             if (this._vendor1098CsCache == null)
             {
-                this._vendor1098CsCache = new Dictionary<CompanyVendorKey, List<Dictionary<string, object>>>();
                 var tmpCache = new Dictionary<CompanyVendorKey, Dictionary<string, object>>();
                 using (SqlConnection conn = new SqlConnection(this.ConnectionString))
                 {
@@ -226,6 +225,7 @@ namespace Syvetix.EFP
                         }
                     }
                 }
+                this._vendor1098CsCache = new Dictionary<CompanyVendorKey, List<Dictionary<string, object>>>();
                 foreach (CompanyVendorKey key in tmpCache.Keys)
                 {
                     List<CompanyVendorKey> keyCombinations = key.GenerateAllNullKeyCombinations<CompanyVendorKey>();
@@ -257,10 +257,9 @@ namespace Syvetix.EFP
         {
             var areaKey = new CompanyVendorKey(companyID, null );
 
-            // The cache field is set before the query runs, so a failed load is not retried.
+            // The cache field is set only after the query has run, so a failed load is retried.
             if (this._vendor1098EsCache == null)
             {
-                this._vendor1098EsCache = new Dictionary<CompanyVendorKey, List<Dictionary<string, object>>>();
                 var tmpCache = new Dictionary<CompanyVendorKey, Dictionary<string, object>>();
                 using (SqlConnection conn = new SqlConnection(this.ConnectionString))
                 {
@@ -283,6 +282,7 @@ namespace Syvetix.EFP
                         }
                     }
                 }
+                this._vendor1098EsCache = new Dictionary<CompanyVendorKey, List<Dictionary<string, object>>>();
                 foreach (CompanyVendorKey key in tmpCache.Keys)
                 {
                     List<CompanyVendorKey> keyCombinations = key.GenerateAllNullKeyCombinations<CompanyVendorKey>();

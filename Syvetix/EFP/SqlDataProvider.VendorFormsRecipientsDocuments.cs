@@ -16,7 +16,6 @@ namespace Syvetix.EFP
             // Rows added in the database after that are not seen.
             if (_vendor1098TsCache == null)
             {
-                _vendor1098TsCache = new Dictionary<CompanyVendorKey, List<Dictionary<string, object>>>();
                 var tmpCache = new Dictionary<CompanyVendorKey, Dictionary<string, object>>();
                 using (SqlConnection conn = new SqlConnection(ConnectionString))
                 {
@@ -47,6 +46,7 @@ namespace Syvetix.EFP
                     }
 
                 }
+                _vendor1098TsCache = new Dictionary<CompanyVendorKey, List<Dictionary<string, object>>>();
                 foreach (var key in tmpCache.Keys)
                 {
                     // Each row is filed under every key that GenerateAllNullKeyCombinations
@@ -77,7 +77,6 @@ namespace Syvetix.EFP
             var companyKey = new CompanyVendorKey(companyID, null);
             if (_vendor1042SsCache == null)
             {
-                _vendor1042SsCache = new Dictionary<CompanyVendorKey, List<Dictionary<string, object>>>();
                 var tmpCache = new Dictionary<CompanyVendorKey, Dictionary<string, object>>();
                 using (SqlConnection conn = new SqlConnection(ConnectionString))
                 {
@@ -100,6 +99,7 @@ namespace Syvetix.EFP
                     }
 
                 }
+                _vendor1042SsCache = new Dictionary<CompanyVendorKey, List<Dictionary<string, object>>>();
                 // Builds the same subkey index as the 1098-T loader, so a company key with a null
                 // vendor lists all of that company's 1042-S rows.
                 foreach (var key in tmpCache.Keys)

@@ -15,13 +15,11 @@ namespace Syvetix.EFP
 		{
 			CompanyStateKey key = new CompanyStateKey(companyID, null);
 
-			// The cache is filled once per provider on first use and never refreshed. It must be
-			// assigned before loading, so a failure partway through leaves it non-null but
-			// incomplete.
+			// The cache is filled once per provider on first use and never refreshed. It is
+			// assigned only after loading, so a failure partway through leaves it null and the
+			// next call loads again.
 			if (this._companies940CreditReductionCache == null)
 			{
-				this._companies940CreditReductionCache = new Dictionary<CompanyStateKey, List<Dictionary<string, object>>>();
-
 				Dictionary<CompanyStateKey, Dictionary<string, object>> temp = new Dictionary<CompanyStateKey, Dictionary<string, object>>();
 
 				using (SqlConnection connection = new SqlConnection(this.ConnectionString))
@@ -41,8 +39,7 @@ namespace Syvetix.EFP
 							while (reader.Read())
 							{
 								// The key is built from the row's own columns. Duplicate keys make
-								// Add throw, which leaves the cache as an empty dictionary that is
-								// never filled on later calls.
+								// Add throw, which leaves the cache null.
 								CompanyStateKey rowKey = CachingKey.GetKeyFromSqlDataReader<CompanyStateKey>(reader);
 								Dictionary<string, object> rowData = this.GetDataFromSqlDataReader(reader);
 
@@ -52,6 +49,7 @@ namespace Syvetix.EFP
 					}
 				}
 
+				this._companies940CreditReductionCache = new Dictionary<CompanyStateKey, List<Dictionary<string, object>>>();
 				// Each row is filed under every combination of its key with some parts replaced by
 				// null. A lookup with nulls in some positions then acts as a wildcard: a (company,
 				// null) key finds all states for that company.
@@ -95,8 +93,6 @@ namespace Syvetix.EFP
 
 			if (this._companies940ScheduleRCache == null)
 			{
-				this._companies940ScheduleRCache = new Dictionary<CompanyClientKey, List<Dictionary<string, object>>>();
-
 				Dictionary<CompanyClientKey, Dictionary<string, object>> temp = new Dictionary<CompanyClientKey, Dictionary<string, object>>();
 
 				using (SqlConnection connection = new SqlConnection(this.ConnectionString))
@@ -122,6 +118,7 @@ namespace Syvetix.EFP
 					}
 				}
 
+				this._companies940ScheduleRCache = new Dictionary<CompanyClientKey, List<Dictionary<string, object>>>();
 				foreach (CompanyClientKey rowKey in temp.Keys)
 				{
 					List<CompanyClientKey> matchKeys = rowKey.GenerateAllNullKeyCombinations<CompanyClientKey>();
@@ -158,8 +155,6 @@ namespace Syvetix.EFP
 
 			if (this._companyWorkersCompensationCache == null)
 			{
-				this._companyWorkersCompensationCache = new Dictionary<CompanyStateKey, List<Dictionary<string, object>>>();
-
 				Dictionary<CompanyStateKey, Dictionary<string, object>> temp = new Dictionary<CompanyStateKey, Dictionary<string, object>>();
 
 				using (SqlConnection connection = new SqlConnection(this.ConnectionString))
@@ -185,6 +180,7 @@ namespace Syvetix.EFP
 					}
 				}
 
+				this._companyWorkersCompensationCache = new Dictionary<CompanyStateKey, List<Dictionary<string, object>>>();
 				foreach (CompanyStateKey rowKey in temp.Keys)
 				{
 					List<CompanyStateKey> matchKeys = rowKey.GenerateAllNullKeyCombinations<CompanyStateKey>();
@@ -222,8 +218,6 @@ namespace Syvetix.EFP
 
 			if (this._federalEmployeeCache == null)
 			{
-				this._federalEmployeeCache = new Dictionary<CompanyEmployeeKey, List<Dictionary<string, object>>>();
-
 				Dictionary<CompanyEmployeeKey, Dictionary<string, object>> temp = new Dictionary<CompanyEmployeeKey, Dictionary<string, object>>();
 
 				using (SqlConnection connection = new SqlConnection(this.ConnectionString))
@@ -249,6 +243,7 @@ namespace Syvetix.EFP
 					}
 				}
 
+				this._federalEmployeeCache = new Dictionary<CompanyEmployeeKey, List<Dictionary<string, object>>>();
 				foreach (CompanyEmployeeKey rowKey in temp.Keys)
 				{
 					List<CompanyEmployeeKey> matchKeys = rowKey.GenerateAllNullKeyCombinations<CompanyEmployeeKey>();
@@ -286,8 +281,6 @@ namespace Syvetix.EFP
 
 			if (this._employeeForStateCache == null)
 			{
-				this._employeeForStateCache = new Dictionary<CompanyEmployeeStateKey, List<Dictionary<string, object>>>();
-
 				Dictionary<CompanyEmployeeStateKey, Dictionary<string, object>> temp = new Dictionary<CompanyEmployeeStateKey, Dictionary<string, object>>();
 
 				using (SqlConnection connection = new SqlConnection(this.ConnectionString))
@@ -398,6 +391,7 @@ namespace Syvetix.EFP
 					}
 				}
 
+				this._employeeForStateCache = new Dictionary<CompanyEmployeeStateKey, List<Dictionary<string, object>>>();
 				// Indexing runs only after all three procedures have been merged, so each combined
 				// row is added to each wildcard list exactly once.
 				foreach (CompanyEmployeeStateKey rowKey in temp.Keys)

@@ -48,9 +48,8 @@ namespace Syvetix.EFP
 				decimal empFederalTaxWithheld = dataProvider.TotalEmployeesForStateColumn(coID, state, "FederalTaxWithheld");
 				decimal empQuarterlyStateTax = dataProvider.TotalEmployeesForStateColumn(coID, state, "QuarterlyStateTaxWithheld");
 
-				// Unlike the other totalers, this takes all payment history with no date range,
-				// and compares it with this quarter's withheld tax.
-				decimal payments = dataProvider.TotalPaymentHistory(coID, jurisd, "Withholding", null);
+				// The payments of the reporting period are compared with this quarter's withheld tax.
+				decimal payments = dataProvider.TotalPaymentHistoryBetweenDates(coID, jurisd, "Withholding", null, reportingPeriodStart, reportingPeriodEnd);
 
 				totals.Add(new EFPTotal("Number Of Employees", empCount, coID, TotalType.None));
 				totals.Add(new EFPTotal("Utah Wages", empQuarterlyWages, coID, TotalType.MonthlyTotal));

@@ -54,9 +54,8 @@ namespace Syvetix.EFP
 	
 			List<string> companies = new List<string>();
 			
-			// Companies are found across the whole state, with no local filter; company IDs seen
-			// before are skipped.
-			foreach (Dictionary<string, object> row in dataProvider.CompaniesForLocal(stateAbbr, null))
+			// Companies are found for this local; company IDs seen before are skipped.
+			foreach (Dictionary<string, object> row in dataProvider.CompaniesForLocal(stateAbbr, jurisdiction))
 			{
 				var companyId = row.GetString("CompanyID");
 				var companyName = row.GetString("CompanyName");

@@ -53,7 +53,7 @@ namespace Syvetix.EFP
 				// component counts toward what is owed.
 				decimal totalLiabilityUnemployment = dataProvider.TotalLiability(companyId, eFiling.Jurisdiction, "Unemployment");
 				decimal totalPaymentsMadeUnemployment = dataProvider.TotalPaymentHistory(companyId, eFiling.Jurisdiction, "Unemployment");
-				totals.Add(new EFPTotal("Total Employees", dataProvider.TotalEmployees(companyId), companyId, TotalType.Payloadfield));
+				totals.Add(new EFPTotal("Total Employees", dataProvider.TotalEmployeesForState(companyId, state), companyId, TotalType.Payloadfield));
 				totals.Add(new EFPTotal("Unemployment Tax Rate", sutaTaxRate, companyId, TotalType.Rate));
 				totals.Add(new EFPTotal("Quarterly Suta Wages", dataProvider.TotalEmployeesForStateColumn(companyId, state, "QuarterlySutaWages"), companyId, TotalType.Wages));
 				totals.Add(new EFPTotal("Quarterly Suta Taxable Wages", dataProvider.TotalEmployeesForStateColumn(companyId, state, "QuarterlyTaxableWages"), companyId, TotalType.TaxableWages));

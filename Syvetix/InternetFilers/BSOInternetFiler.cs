@@ -642,7 +642,7 @@ namespace Syvetix.InternetFilers
                 b.Append("\r\nContent-Type: text/plain\r\n\r\n");
 
                 // append the file contents to the form data string
-                using (StreamReader sr = new StreamReader(filename))
+                using (StreamReader sr = new StreamReader(filename, Encoding.GetEncoding("iso-8859-1")))
                 {
                     string sf = sr.ReadToEnd();
                     b.Append(sf);

@@ -590,7 +590,8 @@ namespace Syvetix.InternetFilers
 			mime.Append(formatMIMEPair("__VIEWSTATE", viewState));
 			mime.Append(formatMIMEPair("Type2", (test) ? "TEST" : "ORIG"));
 
-			using (StreamReader reader = new StreamReader(filename))
+			// ISO-8859-1 reads each byte as one character, so a zip file's bytes reach the post as they are.
+			using (StreamReader reader = new StreamReader(filename, Encoding.GetEncoding("iso-8859-1")))
 			{
 				string fileContents = reader.ReadToEnd();
 

@@ -127,7 +127,8 @@ namespace WebAutomater
                         else
                             request.Headers[name] = value;
                     }
-                    byte[] bytes = Encoding.UTF8.GetBytes(body);
+                    // A multipart body holds its files' bytes as ISO-8859-1 characters, one for each byte.
+                    byte[] bytes = (headers.IndexOf("multipart/form-data", StringComparison.OrdinalIgnoreCase) >= 0 ? Encoding.GetEncoding("iso-8859-1") : Encoding.UTF8).GetBytes(body);
                     request.ContentLength = bytes.Length;
                     using (Stream stream = request.GetRequestStream())
                         stream.Write(bytes, 0, bytes.Length);

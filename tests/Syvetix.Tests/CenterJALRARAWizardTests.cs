@@ -397,5 +397,22 @@ namespace Syvetix.Tests
                 System.Threading.Monitor.Exit(SyvetixCenterTests.extracting);
             }
         }
+
+        [Fact]
+        public void UploadOfACompanyWithNoDataFolderNorWorksiteFilesSendsNothing()
+        {
+            KeepingRegistry(delegate
+            {
+                using (RegistryKey key = Registry.LocalMachine.CreateSubKey(ComponentKey))
+                {
+                    key.SetValue("CompanyName", "Upload Co " + Guid.NewGuid().ToString("N"));
+                    foreach (string value in new[] { "SourceData", "JALRARAWorksites", "OracleWorksites" })
+                        key.DeleteValue(value, false);
+                }
+                string errors, output = SyvetixCenterTests.NewFolder();
+                Assert.Equal(0, SyvetixCenterTests.Run(out errors, "upload", "JALRARA", "2025", output));
+                Assert.Empty(Directory.GetFiles(output));
+            });
+        }
     }
 }

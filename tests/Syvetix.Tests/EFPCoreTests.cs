@@ -86,6 +86,24 @@ namespace Syvetix.Tests
             Assert.Empty(errors);
         }
 
+        // A company with one employee in each of CA, NV and NY counts one in each state's return (CA's, NY's and the
+        // generic totaler).
+        [Theory]
+        [InlineData("US-CA")]
+        [InlineData("US-NV")]
+        [InlineData("US-NY")]
+        public void UnemploymentWithholdingTotalsCountTheStatesEmployeesOnly(string jurisdiction)
+        {
+            Assert.Equal(1, Totals(SubmissionType.FilingAndPayment, "Unemployment-Withholding", jurisdiction, "060000001")["Total Employees"]);
+        }
+
+        [Fact]
+        public void UtahWithholdingTotalsTakeTheQuartersPaymentsOnly()
+        {
+            Assert.Equal(200m, Totals(SubmissionType.Filing, "Withholding", "US-UT", "490000001")["Utah Tax Withheld"]);
+            Assert.Empty(errors);
+        }
+
         [Fact]
         public void Federal941Totals()
         {
@@ -110,6 +128,11 @@ namespace Syvetix.Tests
             Assert.Equal(new object[] { 2, 15000m, 150m, 150m }, Values(totals, "Total Employees", "Quarterly Local Wages", "Quarterly Local Tax Withheld",
                 "Quarterly Local Payments Made"));
             Assert.Empty(errors);
+            // A company in two other locals is left out of this local's and Philadelphia's totals, and counted once in a
+            // Local Services one.
+            Assert.Empty(Totals(SubmissionType.FilingAndPayment, "Withholding", "US-PA-Keystone", "250000002"));
+            Assert.Empty(Totals(SubmissionType.FilingAndPayment, "Withholding", "US-PA-Philadelphia", "250000002"));
+            Assert.Equal(0, Totals(SubmissionType.FilingAndPayment, "Local Services", "US-PA-Erie", "250000002")["Total Employees"]);
             EFPError error = ValidatePaAct32(SubmissionType.FilingAndPayment, false).Single();
             Assert.Equal(new object[] { EFPErrorSeverity.Error, "250000001", "P2", "Sam Two", "WorksiteID" },
                 new object[] { error.Severity, error.CompanyID, error.EmployeeID, error.FriendlyWho, error.DataColumn });

@@ -73,6 +73,26 @@ namespace Syvetix.Tests
             Assert.Equal(-1, new BSOInternetFiler(DateTime.Now).DaysLate());
         }
 
+        [Fact]
+        public void FireUploadsAZipFileAsItIs()
+        {
+            string zip = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".zip");
+            byte[] bytes = ZipUtils.ZipFile(Encoding.ASCII.GetBytes("T2026 21A01"), "IRSTAX.txt");
+            File.WriteAllBytes(zip, bytes);
+            // One page with the titles and values that each step of a test upload looks for.
+            using (var site = new ScriptedSite(request => Page("IRS FIRE Login - Important Bulletins - Main Menu - TCC - Filing Information - Extension Type - upload complete",
+                "<input type=\"hidden\" name=\"__VIEWSTATE\" value=\"dDw+MTs/Pz4=\" /><script>theUniqueID = 7;</script>TEST.21A01.0001")))
+            {
+                new FIREInternetFiler(ReportingDate, FIREInternetFiler.Type._1099).UploadFile(zip, true);
+
+                string upload = site.Requests.Single(r => r.StartsWith("POST /FIREv1R/Secure/UploadYourFile.aspx?Type=TEST&ReplacementFilename=&UploadID=7 "));
+                Assert.Contains("Content-Type: application/x-zip-compressed\r\n\r\n" + Latin1.GetString(bytes) + "\r\n", upload);
+            }
+            File.Delete(zip);
+        }
+
+        static readonly Encoding Latin1 = Encoding.GetEncoding("iso-8859-1");
+
         static string Page(string title, string body)
         {
             return "<html><head><title>" + title + "</title></head><body>" + body + "</body></html>";
@@ -115,7 +135,7 @@ namespace Syvetix.Tests
                 }
                 listener.BeginGetContext(Serve, null);
                 string request;
-                using (var reader = new StreamReader(context.Request.InputStream))
+                using (var reader = new StreamReader(context.Request.InputStream, Latin1))
                     request = context.Request.HttpMethod + " " + context.Request.Url.PathAndQuery + " " + reader.ReadToEnd();
                 lock (Requests)
                     Requests.Add(request);

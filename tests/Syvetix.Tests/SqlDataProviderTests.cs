@@ -15,7 +15,7 @@ namespace Syvetix.Tests
     /// </summary>
     public class SnapshotFixture : IDisposable
     {
-        readonly SqlServerStandIn server = new SqlServerStandIn();
+        internal readonly SqlServerStandIn server = new SqlServerStandIn();
         readonly string extract;
         public readonly string ConnectionString;
         public readonly int SnapshotID;
@@ -49,15 +49,15 @@ namespace Syvetix.Tests
             }
         }
 
-        /// <summary>Loads the JALRARA XML, changed, into a new snapshot.</summary>
-        public int Load(Action<MagDataSet> change)
+        /// <summary>Loads the JALRARA XML, changed, into a new snapshot (of the ESP database, unless another is named).</summary>
+        public int Load(Action<MagDataSet> change, string connectionString = null)
         {
             var data = new MagDataSet();
             data.ReadXml(extract);
             change(data);
             var xml = new MemoryStream();
             data.WriteXml(xml);
-            return XmlToSqlSnapshot.LoadXmlToSqlSnapshot(xml.ToArray(), ConnectionString, 7, "US", "W2", "Alpha Co", "Filing");
+            return XmlToSqlSnapshot.LoadXmlToSqlSnapshot(xml.ToArray(), connectionString ?? ConnectionString, 7, "US", "W2", "Alpha Co", "Filing");
         }
 
         public void Dispose() { server.Dispose(); }
@@ -137,6 +137,18 @@ namespace Syvetix.Tests
 
             Assert.Empty(provider.Vendor1099Bs(Beta, null));
             Assert.Equal(2500m, provider.Total1099BColumn(Alpha, null, "PaymentAmount1"));
+        }
+
+        [Fact]
+        public void ALoadThatFailedIsTriedAgainByTheNextCall()
+        {
+            // A database that does not hold the snapshot's tables yet, as while its server is being set up.
+            string connectionString = snapshot.ConnectionString.Replace("Catalog=ESP;", "Catalog=ESPLate;");
+            var late = new SqlDataProvider(connectionString, 1);
+            Assert.Throws<SqlException>(() => late.Total1099BColumn(Alpha, null, "PaymentAmount1"));
+            snapshot.server.RunScript("EFP/ESPSnapshot.sql", "ESPLate");
+            Assert.Equal(1, snapshot.Load(data => data.Vendor1099Info.Rows.Add(Alpha, "V1", "B", "NJ", null, "15", "2500"), connectionString));
+            Assert.Equal(2500m, late.Total1099BColumn(Alpha, null, "PaymentAmount1"));
         }
 
         [Fact]

@@ -87,6 +87,7 @@ namespace Syvetix.Tests
             const string a = "CompanyID = '111111111'", ann = "CompanyID = '111111111' AND EmployeeID = '123456789'";
             Assert.Equal("1", Value(ds, "CompanyInfo", a, "IsSubmitter"));
             Assert.Equal("Beta Inc", Value(ds, "CompanyInfo", "CompanyID = '222222222'", "CompanyName"));
+            // beta.txt's second line has no employee ID and is left out.
             Assert.Equal(3, ds.Tables["EmployeeInfo"].Rows.Count);
             Assert.Equal("AB12CD34", Value(ds, "CompanyFederalW2Info", a, "MMREFPin"));
             Assert.Equal("1500", Value(ds, "EmployeeFederalW2Info", ann, "FederalWages"));

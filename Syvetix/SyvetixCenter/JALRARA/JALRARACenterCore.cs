@@ -78,7 +78,9 @@ namespace Syvetix.SyvetixCenter.JALRARA
 				pb = new ProgressBar();
 			// The bar's maximum grows by one per company data folder plus one for each worksite
 			// file; data files also call Increment without raising the maximum.
-			pb.Maximum += Directory.GetDirectories(GeneralProperties.GSCCorePath + "\\GSDATA\\" + FileUtils.GetFileSafeName(this.CompanyName)).Length;
+			string companyFolder = GeneralProperties.GSCCorePath + "\\GSDATA\\" + FileUtils.GetFileSafeName(this.CompanyName);
+			if (Directory.Exists(companyFolder))
+				pb.Maximum += Directory.GetDirectories(companyFolder).Length;
 			// One step for the JALRARA worksite file and one for the Oracle worksite file, each
 			// counted whether or not it exists.
 			pb.Maximum += 2;
@@ -161,7 +163,7 @@ namespace Syvetix.SyvetixCenter.JALRARA
 
 			//Add the JALRARA WS file
 			string file = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("SOFTWARE\\Syvetix\\SyvetixCenter\\Components\\JALRARA",
-				false).GetValue("JALRARAWorksites").ToString();
+				false)?.GetValue("JALRARAWorksites")?.ToString();
 			if (File.Exists(file))
 			{
 				try
@@ -178,7 +180,7 @@ namespace Syvetix.SyvetixCenter.JALRARA
 
 			//Add the Oracle WS file
 			file = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("SOFTWARE\\Syvetix\\SyvetixCenter\\Components\\JALRARA", 
-				false).GetValue("OracleWorksites").ToString();
+				false)?.GetValue("OracleWorksites")?.ToString();
 			if (File.Exists(file))
 			{
 				try

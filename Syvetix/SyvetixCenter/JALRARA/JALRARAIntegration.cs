@@ -1097,7 +1097,7 @@ namespace Syvetix.SyvetixCenter.JALRARA
 								MagDataSet.WriteIfLogging(string.Format("The following line from {0} does not contain a CompanyID.\r\n{1}\r\n", df, line));
 								continue;
 							}
-							if (empid == string.Empty)
+							if (split[7].Trim().Replace("-", string.Empty) == string.Empty)
 							{
 								MagDataSet.WriteIfLogging(string.Format("The following line from {0} does not contain an EmployeeID.\r\n{1}\r\n", df, line));
 								continue;
