@@ -693,7 +693,10 @@ namespace Syvetix
                                             // Extra Darwin mappings for a code already seen are
                                             // only added to the list, so mapD401k keeps the first
                                             // map; their bank is still collected.
-                                            if (!banks.Contains(map.Bank)) banks.Add(map.Bank);
+                                            if (!banks.Contains(map.Bank))
+                                            {
+                                                banks.Add(map.Bank);
+                                            }
                                             continue;
                                         }
                                         else
@@ -726,7 +729,10 @@ namespace Syvetix
                                         if (this.mapB401k.Contains(payrollcode))
                                         {
                                             ((ArrayList)this.darMapB401k[payrollcode]).Add(map);
-                                            if (!banks.Contains(map.Bank)) banks.Add(map.Bank);
+                                            if (!banks.Contains(map.Bank))
+                                            {
+                                                banks.Add(map.Bank);
+                                            }
                                             continue;
                                         }
                                         else
